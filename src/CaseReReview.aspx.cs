@@ -7,10 +7,7 @@ using System.Web.UI.WebControls;
 using System.Web.UI.HtmlControls;
 using Welririx.Core;
 using Welririx.Core.Business;
-using Welririx.Core.Search;
-using Welririx.Controls;
 using Welririx.UI.Web;
-using Welririx.UI.Web.Custom;
 using Welririx.UI.Web.Controls;
 using Welririx.CDR.CodeEnforcement;
 

@@ -6,8 +6,6 @@ using Welririx.UI.Web.Controls;
 using Welririx.UI.Web.Events;
 using Welririx.Core;
 using Welririx.Core.Business;
-using Welririx.Core.Search;
-using Welririx.Core.Utilities;
 
 namespace Welririx.CDR.CodeEnforcement
 {

@@ -6,22 +6,11 @@ using Welririx.Core.AccessControl;
 using Welririx.Core.Business;
 using Welririx.Core.Data;
 using Welririx.Core.Data.Paging;
-using Welririx.Core.Data.SQL92.Server;
-using Welririx.Core.Logging;
-using Welririx.Core.SystemServices;
-using Welririx.Core.Transactions;
-using Welririx.Core.Transactions.Versioning;
-using Welririx.Core.XML;
-using Welririx.Core.Web;
-using Welririx.Common.UI.Web;
 using Welririx.UI.Web;
 using Welririx.UI.Web.Controls;
 using Welririx.UI.Web.Events;
-using Welririx.UI.Web.Toolbars;
 using Welririx.Resources;
 using Welririx.Property;
-using Welririx.Economic;
-using Welririx.Citizen;
 
 namespace Welririx.CDR.CodeEnforcement
 {

@@ -10,15 +10,7 @@ using Welririx.Core.AccessControl;
 using Welririx.Core.Business;
 using Welririx.Core.Data;
 using Welririx.Core.Data.Paging;
-using Welririx.Core.Data.SQL92.Server;
-using Welririx.Core.Logging;
-using Welririx.Core.SystemServices;
-using Welririx.Core.Transactions;
-using Welririx.Core.Transactions.Versioning;
-using Welririx.Core.Web;
 using Welririx.UI.Web.Controls;
-using Welririx.Common.UI.Web;
-using Welririx.LicenseMedical;
 
 
 namespace Welririx.CDR.CodeEnforcement

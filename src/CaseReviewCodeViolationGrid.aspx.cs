@@ -8,16 +8,12 @@ using System.Web.UI.HtmlControls;
 using Welririx.Core;
 using Welririx.Core.AccessControl;
 using Welririx.Core.Business;
-using Welririx.Core.Logging;
-using Welririx.Core.Transactions;
 using Welririx.Core.Data;
 using Welririx.Core.Data.Paging;
-using Welririx.Common.UI.Web.Toolbars;
 using Welririx.UI.Web;
 using Welririx.UI.Web.Controls;
 using Welririx.CDR.CodeEnforcement;
 using Welririx.Property;
-using Welririx.LicenseMedical;
 using Welririx.UI.Web.Events;
 
 

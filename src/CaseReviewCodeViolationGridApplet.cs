@@ -5,7 +5,6 @@ using Welririx.Core;
 using Welririx.Core.Data;
 using Welririx.Core.Data.Paging;
 
-using Welririx.CDR.Common;
 
 using Welririx.UI.Web;
 using Welririx.UI.Web.Controls;

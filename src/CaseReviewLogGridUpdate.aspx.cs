@@ -6,11 +6,8 @@ using System.Web.UI.WebControls;
 using System.Web.UI.HtmlControls;
 using Welririx.Core;
 using Welririx.Core.Business;
-using Welririx.Core.Search;
-using Welririx.Controls;
 using Welririx.UI.Web;
 using Welririx.UI.Web.Controls;
-using Welririx.UI.Web.Custom;
 using Welririx.CDR.CodeEnforcement;
 
 namespace Welririx.CDR.CodeEnforcement

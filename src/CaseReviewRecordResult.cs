@@ -1,9 +1,7 @@
 using System;
  
-using Welririx.UI;
 using Welririx.UI.Web;
 using Welririx.UI.Web.Controls;
-using Welririx.CDR.Client.Common;
 
 namespace Welririx.CDR.CodeEnforcement
 {

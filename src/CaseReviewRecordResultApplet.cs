@@ -8,9 +8,7 @@ using Welririx.Core;
 using Welririx.Core.Business;
 using Welririx.UI.Web;
 using Welririx.UI.Web.Controls;
-using Welririx.UI.Web.Controls.Dialogs;
 using Welririx.UI.Web.Events;
-using Welririx.UI.Web.Utils;
 using Welririx.CDR;
 
 

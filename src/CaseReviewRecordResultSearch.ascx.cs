@@ -2,12 +2,10 @@ namespace Welririx.CDR.CodeEnforcement
 {
     using System;
     using Welririx.Core;
-    using Welririx.User.PublicWeb;
 
     //The Welririx namespace contains the base classes for the applet framework.
     using Welririx.Core.AccessControl;
     using Welririx.Core.Data;
-    using Welririx.Core.StateMessaging;
     
     //This is the Web UI framework
     using Welririx.UI.Web.Controls;    

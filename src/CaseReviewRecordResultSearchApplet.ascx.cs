@@ -10,15 +10,10 @@ namespace Welririx.CDR.CodeEnforcement
     using Welririx.Core.Business;
     using Welririx.Core.Data;
     using Welririx.CDR;
-    using Welririx.UI.Web.Context;
     using Welririx.UI.Web.Controls;
 
-    using HConstants = Welririx.Core.Constants;
     using EventDelegate = Welririx.UI.Web.Events.EventDelegate;
 
-    using Welririx.Resources.Common;
-    using Welririx.Core.StateMessaging;
-    using Welririx.User.PublicWeb;
     using Welririx.Search;
 
     /// <summary>

@@ -4,7 +4,6 @@ namespace Welririx.CDR.CodeEnforcement
 
     using Welririx.Core;
     using Welririx.Core.Data;
-    using Welririx.User.PublicWeb;
     using Welririx.UI.Web.Controls;
 
     /// <summary>

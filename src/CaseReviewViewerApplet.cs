@@ -6,13 +6,11 @@ using System.Collections.Generic;
 using Welririx.UI.Web;
 using Welririx.Core;
 using Welririx.Core.Data;
-using Welririx.Core.UserManager;
 using Welririx.Core.AccessControl;
 using Welririx.Core.Business;
 using Welririx.UI.Web.Controls;
 using Welririx.UI.Web.Events;
 using Welririx.Property;
-using Welririx.CDR.CDRProject;
 using Welririx.CDR;
 using Welririx.AssetManagement;
 

@@ -6,17 +6,13 @@ using System.Web.UI.WebControls;
 using System.Web.UI.HtmlControls;
 using System.Collections.Generic;
 using Welririx.Core;
-using Welririx.UI;
 using Welririx.UI.Web;
 using Welririx.UI.Web.Controls;
 using Welririx.UI.Web.Events;
-using Welririx.UI.Web.Applet;
 using Welririx.Core.Data;
 using Welririx.Core.Business;
 using Welririx.Core.AccessControl;
-using Welririx.Resources.Address;
 using Welririx.Resources;
-using Welririx.Core.Workflow;
 using Welririx.CDR;
 using System.Web.UI.WebControls.WebParts;
 

@@ -9,7 +9,6 @@ using
   
 using Welririx.UI.Web.Controls;
 using Welririx.UI.Web.Events;
-using Welririx.UI.Utility;
 using Welririx.UI.Web;
 using 
   Welririx.CDR.CodeEnforcement;

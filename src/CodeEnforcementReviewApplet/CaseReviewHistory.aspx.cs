@@ -6,14 +6,10 @@ namespace CodeEnforcementReviewApplet
 	using System.Web.UI;
 	using System.Web.UI.WebControls;
 	using System.Web.UI.HtmlControls;
-	using Welririx.Controls;
 	using Welririx.Core;
 	using Welririx.Core.Business;
-	using Welririx.Core.Search;
-	using Welririx.Collections;
 	using Welririx.UI.Web;
     using Welririx.UI.Web.Controls;
-    using Welririx.CDR.MasterReports;
     using Welririx.CDR.CodeEnforcement;
 
 	/// <summary>

@@ -1,0 +1,86 @@
+// Stand-in of the platform (Welririx.CDR), not the platform: only what the module calls.
+using System;
+using Welririx.Core;
+using Welririx.Core.AccessControl;
+using Welririx.Core.Business;
+
+namespace Welririx.CDR
+{
+	public enum CDRProductFamily
+	{
+		None = 0,
+		CodeEnforcement = 2,
+		CE = CodeEnforcement
+	}
+
+	/// <summary>
+	/// The kinds of filter-code groups.
+	/// </summary>
+	public enum CDRFilterCodeGroupType
+	{
+		Type = 1,
+		ReviewResult = 2,
+		ReviewTypeResult = 3
+	}
+
+	/// <summary>
+	/// The screen fields a milestone constraint can govern.
+	/// </summary>
+	public enum CDRConstraintControlEnum
+	{
+		LoadCaseReviewSiteTab = 1,
+		LoadInitialCaseReview_EbCaseGroup = 2,
+		LoadInitialCaseReview_EbResolutionCode = 3,
+		LoadInitialCaseReview_EbSource = 4,
+		LoadInitialCaseReview_EbExpireDateTime = 5,
+		LoadInitialCaseReview_EbCaseName = 6,
+		LoadInitialCaseReview_EbPriority = 7,
+		LoadInitialCaseReview_EbComments = 8
+	}
+
+	/// <summary>
+	/// What a constraint does to its field.
+	/// </summary>
+	public enum CDRConstraintsEnum
+	{
+		None = 0,
+		Hide = 1,
+		ReadOnly = 2,
+		Mandatory = 3
+	}
+
+	/// <summary>
+	/// Settings of a product family.
+	/// </summary>
+	public interface ITemplateSetup : IComponent
+	{
+		CDRProductFamily CDRProductFamily { get; set; }
+		bool ShowAsset { get; set; }
+	}
+
+	[Serializable]
+	[Table("TEMPLATESETUP")]
+	public class TemplateSetup : Component, ITemplateSetup
+	{
+		[Column("PRODUCTFAMILY", Key = true)]
+		public CDRProductFamily CDRProductFamily { get; set; }
+
+		[Column("SHOWASSET")]
+		public bool ShowAsset { get; set; }
+	}
+
+	/// <summary>
+	/// Checks shared by the CDR products.
+	/// </summary>
+	public static class CDRUtils
+	{
+		/// <summary>
+		/// A code is valid for a review type when a filter group of that type holds it, or when
+		/// the type has no filter group or one that shows all codes.
+		/// </summary>
+		public static bool ValidateFilterCode(CDRProductFamily family, CDRFilterCodeGroupType groupType, int reviewTypeKey, string code, IAccessUser user)
+		{
+			return false;
+		}
+	}
+}
