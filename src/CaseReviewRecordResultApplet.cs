@@ -578,12 +578,11 @@ namespace Welririx.CDR.CodeEnforcement
                 // that control and then removes the key.
                 VContext.Session[this.SessionPopupSource] = VContext.SourceID;
 
-                // The filter-code popup is limited to review-result codes for this review's review
-                // type, and is seeded with the code currently typed in.
-                r = CallChildApplet("Welririx.CDR.CodeEnforcement.CaseFilterCodePopupApplet",
+                // The result-code popup is seeded with the code currently typed in and keeps the
+                // review key for its condition formulas.
+                r = CallChildApplet("Welririx.CDR.CodeEnforcement.CaseReviewResultCodePopupApplet",
                         new EventDelegate(PopupClosed),
-                        CDRFilterCodeGroupType.ReviewResult,
-                        reviewComponent1.ReviewType.ReviewTypeKey, review.Code);
+                        review, reviewComponent1.ReviewKey);
             }
             return r;
         }

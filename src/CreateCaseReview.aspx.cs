@@ -585,7 +585,7 @@ namespace Welririx.CDR.CodeEnforcement
             if (objReview != null)
             {
                 VContext.Session[SessionPopupSource] = VContext.SourceID;
-                res = CallChildApplet("Welririx.CDR.CodeEnforcement.CaseFilterCodePopupApplet", new EventDelegate(PopupClosed), CDRFilterCodeGroupType.ReviewResult, objReview.ReviewType.ReviewTypeKey, oObject.Code);
+                res = CallChildApplet("Welririx.CDR.CodeEnforcement.CaseReviewResultCodePopupApplet", new EventDelegate(PopupClosed), oObject);
             }
 
             return res;
