@@ -149,6 +149,14 @@ namespace Welririx.Core.Data
 		}
 
 		/// <summary>
+		/// Removes every operative.
+		/// </summary>
+		public void Clear()
+		{
+			m_Items.Clear();
+		}
+
+		/// <summary>
 		/// Adds the condition that a lambda over component T states, e.g.
 		/// x => x.Case.ExpireDateTime > date becomes the condition on "T.Case.ExpireDateTime".
 		/// </summary>
