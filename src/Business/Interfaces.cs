@@ -77,6 +77,7 @@ namespace Welririx.CDR.CodeEnforcement
 	{
 		int CaseKey { get; set; }
 		string CaseNumber { get; set; }
+		string CaseName { get; set; }
 		ICaseType CaseType { get; set; }
 		IProcessState ProcessState { get; set; }
 		IAddress Address { get; set; }
@@ -85,6 +86,7 @@ namespace Welririx.CDR.CodeEnforcement
 		IAsset Asset { get; set; }
 		double LinearFromFeet { get; set; }
 		double LinearToFeet { get; set; }
+		DateTime OpenDateTime { get; set; }
 		DateTime ExpireDateTime { get; set; }
 		ICaseDetailCollection Details { get; }
 		IReviewCollection Reviews { get; }
@@ -94,20 +96,32 @@ namespace Welririx.CDR.CodeEnforcement
 		Result ProcessNextState();
 	}
 
+	public interface ICaseTypeCollection : IComponentCollection
+	{
+	}
+
 	public interface ICaseType : IComponent
 	{
 		int CaseTypeKey { get; set; }
 		string CaseType { get; set; }
+		string Description { get; set; }
 	}
 
 	public interface ICaseInfoStatus : IComponent
 	{
 		string Code { get; set; }
+		string Description { get; set; }
 	}
 
+	/// <summary>
+	/// A milestone of a case type; a case passes its case type's states in Sequence order.
+	/// </summary>
 	public interface IProcessState : IComponent
 	{
 		int ProcessStateKey { get; set; }
+		int CaseType { get; set; }
+		string Name { get; set; }
+		int Sequence { get; set; }
 	}
 
 	public interface IReviewType : IComponent
@@ -127,6 +141,7 @@ namespace Welririx.CDR.CodeEnforcement
 	public interface IViolationStatus : IComponent
 	{
 		string Code { get; set; }
+		string Description { get; set; }
 	}
 
 	public interface IReviewResult : IComponent
@@ -150,14 +165,31 @@ namespace Welririx.CDR.CodeEnforcement
 		string Name { get; set; }
 		bool ShowAllCode { get; set; }
 		CDRFilterCodeGroupType GroupType { get; set; }
+		IFilterGroupReviewTypeLinkCollection ReviewTypeLinks { get; }
 	}
 
 	public interface IFilterGroupCollection : IComponentCollection
 	{
 	}
 
+	/// <summary>
+	/// Links a filter group to a review type it serves.
+	/// </summary>
+	public interface IFilterGroupReviewTypeLink : IComponent
+	{
+		int LinkKey { get; set; }
+		int FilterGroup { get; set; }
+		int ReviewType { get; set; }
+	}
+
+	public interface IFilterGroupReviewTypeLinkCollection : IComponentCollection
+	{
+		int FilterGroup { get; set; }
+	}
+
 	public interface IReviewResultGroupLink : IComponent
 	{
+		int LinkKey { get; set; }
 		IFilterGroup FilterGroup { get; set; }
 		IReviewResult ReviewResult { get; set; }
 	}
@@ -169,6 +201,7 @@ namespace Welririx.CDR.CodeEnforcement
 	public interface IAccessItem : IComponent
 	{
 		int AccessId { get; set; }
+		string Path { get; set; }
 	}
 
 	public interface IReviewDetailType : IComponent
@@ -177,7 +210,10 @@ namespace Welririx.CDR.CodeEnforcement
 		IReviewType ReviewType { get; set; }
 		string Description { get; set; }
 		string ClassName { get; set; }
+		string PagePath { get; set; }
+		int DisplayOrder { get; set; }
 		IAccessItem AccessItem { get; set; }
+		IEventHandler AddOnConditionFormula { get; set; }
 	}
 
 	public interface IReviewDetail : IComponent
@@ -185,12 +221,26 @@ namespace Welririx.CDR.CodeEnforcement
 		int ReviewDetailKey { get; set; }
 		IReviewDetailType ReviewDetailType { get; set; }
 		IReview Review { get; set; }
+		string Value { get; set; }
+		DateTime CreatedDateTime { get; set; }
 		Result AddReviewDetail();
 	}
 
 	public interface IReviewDetailCollection : IComponentCollection
 	{
 		int Review { get; set; }
+	}
+
+	/// <summary>
+	/// One entry of a review detail's history.
+	/// </summary>
+	public interface IReviewDetailLog : IComponent
+	{
+		int ReviewDetailLogKey { get; set; }
+		int ReviewDetail { get; set; }
+		DateTime LogDateTime { get; set; }
+		IEmployee Employee { get; set; }
+		string Description { get; set; }
 	}
 
 	public interface IReviewDetailLogCollection : IComponentCollection
@@ -201,7 +251,9 @@ namespace Welririx.CDR.CodeEnforcement
 	public interface ICaseDetailType : IComponent
 	{
 		int CaseDetailTypeKey { get; set; }
+		ICaseType CaseType { get; set; }
 		string Description { get; set; }
+		string ClassName { get; set; }
 		IAccessItem AccessItem { get; set; }
 	}
 
@@ -210,12 +262,26 @@ namespace Welririx.CDR.CodeEnforcement
 		int CaseDetailKey { get; set; }
 		ICaseDetailType CaseDetailType { get; set; }
 		ICase Case { get; set; }
+		string Value { get; set; }
+		DateTime CreatedDateTime { get; set; }
 		Result AddCaseDetail();
 	}
 
 	public interface ICaseDetailCollection : IComponentCollection
 	{
 		int Case { get; set; }
+	}
+
+	/// <summary>
+	/// A file attached to a review.
+	/// </summary>
+	public interface IReviewAttachment : IComponent
+	{
+		int ReviewAttachmentKey { get; set; }
+		int Review { get; set; }
+		string FileName { get; set; }
+		string Description { get; set; }
+		DateTime AttachedDateTime { get; set; }
 	}
 
 	public interface IReviewAttachmentCollection : IComponentCollection
@@ -227,6 +293,9 @@ namespace Welririx.CDR.CodeEnforcement
 	{
 		int CaseInspectionCodeViolationKey { get; set; }
 		ICase Case { get; set; }
+		int ReviewKey { get; set; }
+		string Code { get; set; }
+		string Description { get; set; }
 		IViolationStatus ViolationStatus { get; set; }
 		DateTime ViolationDateTime { get; set; }
 		DateTime StatusDateTime { get; set; }
@@ -245,6 +314,7 @@ namespace Welririx.CDR.CodeEnforcement
 
 	public interface IConstraint : IComponent
 	{
+		int ConstraintKey { get; set; }
 		CDRConstraintControlEnum ConstraintControlType { get; set; }
 		IProcessState Milestone { get; set; }
 		CDRConstraintsEnum Setting { get; set; }
@@ -255,6 +325,10 @@ namespace Welririx.CDR.CodeEnforcement
 		int CaseEventLogKey { get; set; }
 		IReview Review { get; set; }
 		ICase Case { get; set; }
+		DateTime LogDateTime { get; set; }
+		IEmployee Employee { get; set; }
+		string Description { get; set; }
+		DateTime LastModifiedDateTime { get; set; }
 		Result AddLog();
 		Result UpdateLog();
 	}

@@ -1,8 +1,10 @@
 // Stand-in of the platform (Welririx.CDR), not the platform: only what the module calls.
 using System;
+using System.Data;
 using Welririx.Core;
 using Welririx.Core.AccessControl;
 using Welririx.Core.Business;
+using Welririx.Core.Data;
 
 namespace Welririx.CDR
 {
@@ -75,12 +77,40 @@ namespace Welririx.CDR
 	public static class CDRUtils
 	{
 		/// <summary>
-		/// A code is valid for a review type when a filter group of that type holds it, or when
-		/// the type has no filter group or one that shows all codes.
+		/// A code is valid for a review type when a filter group linked to that type holds it, or
+		/// when the type has no filter group or one that shows all codes. The code must be a
+		/// result code. Every kind of group (groupType) linked to the type counts: in this stand-in
+		/// all groups hold review result codes.
 		/// </summary>
 		public static bool ValidateFilterCode(CDRProductFamily family, CDRFilterCodeGroupType groupType, int reviewTypeKey, string code, IAccessUser user)
 		{
-			return false;
+			if (code == null || code.Trim().Length == 0)
+			{
+				return false;
+			}
+			DBProvider db = DBProvider.Current;
+			string wanted = code.Trim();
+			if (Converter.CastToInt(db.Scalar("SELECT COUNT(*) FROM CASEREVIEWRESULT WHERE CODE = @p0", wanted)) == 0)
+			{
+				return false;
+			}
+			DataTable groups = db.Query(
+				"SELECT G.FILTERGROUPKEY, G.SHOWALL FROM CEFILTERGROUP G JOIN CEFILTERGROUPREVTYPE L ON L.FILTERGROUPKEY = G.FILTERGROUPKEY WHERE L.REVIEWTYPEKEY = @p0",
+				reviewTypeKey);
+			if (groups.Rows.Count == 0)
+			{
+				return true;
+			}
+			foreach (DataRow row in groups.Rows)
+			{
+				if (Converter.CastToInt(row[1]) != 0)
+				{
+					return true;
+				}
+			}
+			return Converter.CastToInt(db.Scalar(
+				"SELECT COUNT(*) FROM CEFILTERGROUPRESULT R JOIN CEFILTERGROUPREVTYPE L ON L.FILTERGROUPKEY = R.FILTERGROUPKEY WHERE L.REVIEWTYPEKEY = @p0 AND R.RESULT = @p1",
+				reviewTypeKey, wanted)) > 0;
 		}
 	}
 }
