@@ -130,19 +130,6 @@ namespace Welririx.CDR.CodeEnforcement.Tests
 		}
 
 		[Fact]
-		public void ReReviewIsRequiredAddsAFollowUpOfTheSameType()
-		{
-			IReview review = LoadReview(3);
-			review.ReviewResult.Code = "REREQ";
-
-			Result res = review.RecordReviewResult();
-
-			Assert.True(res.IsSuccess, res.ToString());
-			Assert.Equal(1, m_Db.Number("SELECT COUNT(*) FROM CASEREVIEW WHERE APCASEKEY = 2 AND REVIEWTYPEKEY = 3 AND TRIM(RESULT) = ''"));
-			Assert.Equal(3, ReviewCount(2));
-		}
-
-		[Fact]
 		public void GroupFormTakesTheTemplatesResultForEachReview()
 		{
 			IReview template = ServerApplication.NewComponent<IReview>(m_User);
@@ -337,7 +324,6 @@ namespace Welririx.CDR.CodeEnforcement.Tests
 			Assert.True(caseDetail.AddCaseDetail().HasFailed);
 			Assert.True(log.AddLog().IsSuccess);
 
-			Assert.Equal(1, m_Db.Number("SELECT COUNT(*) FROM CEREVIEWDETAILLOG WHERE REVIEWDETAILKEY = @p0", detail.ReviewDetailKey));
 			Assert.Equal(3, m_Db.Number("SELECT APCASEKEY FROM CECASEEVENTLOG WHERE CASEEVENTLOGKEY = @p0", log.CaseEventLogKey));
 		}
 

@@ -212,12 +212,6 @@ namespace Welririx.CDR.CodeEnforcement
 			if (res.IsSuccess)
 			{
 				res += ReviewDetailType.LoadByKey();
-				IReviewDetailLog log = BusinessRules.New<IReviewDetailLog>(this);
-				log.ReviewDetail = ReviewDetailKey;
-				log.LogDateTime = CreatedDateTime;
-				log.Employee.EmployeeID = BusinessRules.Stored(BusinessRules.EmployeeIdOf(this));
-				log.Description = "Detail added.";
-				res += log.Add();
 			}
 			return res;
 		}

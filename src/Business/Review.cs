@@ -176,7 +176,7 @@ namespace Welririx.CDR.CodeEnforcement
 		/// <summary>
 		/// Records the review's result code with its date and who recorded it, and saves. A Comply
 		/// result with an automatic violation status gives that status to the case's open violated
-		/// codes; a ReReviewIsRequired result adds a follow-up review of the same type.
+		/// codes.
 		/// </summary>
 		public Result RecordReviewResult()
 		{
@@ -219,8 +219,8 @@ namespace Welririx.CDR.CodeEnforcement
 		}
 
 		/// <summary>
-		/// Records the result in one transaction: the review row, the re-review, the compliance of
-		/// the open violated codes and a log entry.
+		/// Records the result in one transaction: the review row, the re-review and the compliance
+		/// of the open violated codes.
 		/// </summary>
 		private Result Record(IReview template, IViolatedCode complianceInfo, IReview reReview, bool comply, bool reschedule)
 		{
@@ -277,10 +277,6 @@ namespace Welririx.CDR.CodeEnforcement
 				{
 					res += AddReReview(reReview);
 				}
-				else if (res.IsSuccess && reReview == null && action == CaseReviewResultAction.ReReviewIsRequired)
-				{
-					res += AddReReview(this);
-				}
 
 				// The compliance of the open violated codes.
 				string status = NullDefault.StringDefault;
@@ -306,11 +302,6 @@ namespace Welririx.CDR.CodeEnforcement
 					GetProvider().Execute(
 						"UPDATE CEVIOLATEDCODE SET STATUS = @p0, STATUSDTTM = @p1 WHERE APCASEKEY = @p2 AND (STATUS IS NULL OR TRIM(STATUS) = '')",
 						status, statusDate, Case.CaseKey);
-				}
-
-				if (res.IsSuccess)
-				{
-					res += WriteLog("Result " + code + " (" + ReviewResult.Description + ") recorded.");
 				}
 			}
 			catch (Exception ex)
@@ -377,39 +368,18 @@ namespace Welririx.CDR.CodeEnforcement
 				return res;
 			}
 
-			next.ReviewType.ReviewTypeKey = source.ReviewType != null && source.ReviewType.ReviewTypeKey > 1 && !ReferenceEquals(source, this)
+			next.ReviewType.ReviewTypeKey = source.ReviewType != null && source.ReviewType.ReviewTypeKey > 1
 				? source.ReviewType.ReviewTypeKey
 				: ReviewType.ReviewTypeKey;
-			if (!ReferenceEquals(source, this))
-			{
-				next.IssuedDateTime = source.IssuedDateTime;
-				next.ScheduledDateTime = source.ScheduledDateTime;
-				next.DueDate = source.DueDate;
-				next.Comments = source.Comments ?? NullDefault.StringDefault;
-				next.AssignedTo.EmployeeID = source.AssignedTo != null ? source.AssignedTo.EmployeeID : NullDefault.StringDefault;
-				next.Department.Code = source.Department != null ? source.Department.Code : NullDefault.StringDefault;
-			}
-			else
-			{
-				next.AssignedTo.EmployeeID = AssignedTo.EmployeeID;
-				next.Department.Code = Department.Code;
-				next.Comments = "Re-review required by result " + ReviewResult.Code.Trim() + " of review #" + ReviewKey + ".";
-			}
+			next.IssuedDateTime = source.IssuedDateTime;
+			next.ScheduledDateTime = source.ScheduledDateTime;
+			next.DueDate = source.DueDate;
+			next.Comments = source.Comments ?? NullDefault.StringDefault;
+			next.AssignedTo.EmployeeID = source.AssignedTo != null ? source.AssignedTo.EmployeeID : NullDefault.StringDefault;
+			next.Department.Code = source.Department != null ? source.Department.Code : NullDefault.StringDefault;
 			next.ScheduledBy.EmployeeID = BusinessRules.EmployeeIdOf(this);
 			res = cse.AddReview(next);
 			return res;
-		}
-
-		/// <summary>
-		/// Adds an entry to the case event log of this review.
-		/// </summary>
-		private Result WriteLog(string text)
-		{
-			ILog log = BusinessRules.New<ILog>(this);
-			log.Review.ReviewKey = ReviewKey;
-			log.Case.CaseKey = Case.CaseKey;
-			log.Description = text;
-			return log.AddLog();
 		}
 
 		#endregion
