@@ -84,13 +84,13 @@ namespace Welririx.CDR.CodeEnforcement
 
             // Create a search operative (such as IDOperativeByCommonID)
             DBOperativeCollection searchCriteria = new DBOperativeCollection();
-            // These three terms are OR-ed and the group is negated, so the search keeps rows where
-            // the code is not non-null, not empty and not a space.
+            // These three terms are OR-ed and the group is AND-ed, so the search keeps rows where
+            // the code is null, empty or a space (no result recorded).
             DBOperativeCollection notCollection = new DBOperativeCollection();
-            notCollection.Add(new IDOperativeByCommonID("CDR.CodeEnforcement", "Review.ReviewResult.Code", ComparisonOperator.IsNotNull));
+            notCollection.Add(new IDOperativeByCommonID("CDR.CodeEnforcement", "Review.ReviewResult.Code", ComparisonOperator.IsNull));
             notCollection.Add(new IDOperativeByCommonID("CDR.CodeEnforcement", "Review.ReviewResult.Code", ComparisonOperator.Equal, ""));
             notCollection.Add(new IDOperativeByCommonID("CDR.CodeEnforcement", "Review.ReviewResult.Code", ComparisonOperator.Equal, " "));
-            searchCriteria.Add(new IDOpNestCollection(notCollection, Concatinator.Or, Concatinator.Not));
+            searchCriteria.Add(new IDOpNestCollection(notCollection, Concatinator.Or, Concatinator.And));
 
             result = PerformSearchAddingWhereOps(searchCriteria);
             return result;

@@ -201,7 +201,8 @@ namespace Welririx.UI.Web.Controls
 	}
 
 	/// <summary>
-	/// A text box; Rows above 1 makes it multi-line; DataType asks for a date or a number.
+	/// A text box; Rows above 1 makes it multi-line; DataType asks for a date or a number; with a
+	/// Method it is a lookup box whose button calls that method.
 	/// </summary>
 	public class EditBox : BoundControl, IPostingControl
 	{
@@ -246,6 +247,11 @@ namespace Welririx.UI.Web.Controls
 			else
 			{
 				writer.Write("<input type=\"text\" id=\"" + ClientID + "\" name=\"" + UniqueID + "\"" + Attr("value", Text ?? "") + state + " />");
+			}
+			if (!string.IsNullOrEmpty(Method))
+			{
+				// A lookup box: its button calls Method with the box as the source control.
+				writer.Write(" <button type=\"submit\" class=\"lookup\" id=\"" + ClientID + "_Lookup\" name=\"" + AppletHost.EventField + "\"" + Attr("value", UniqueID) + (!Enabled || ReadOnly ? " disabled=\"disabled\"" : "") + ">...</button>");
 			}
 			RenderValidation(writer);
 			writer.Write("</span>");

@@ -169,6 +169,7 @@ namespace Welririx.UI.Web
 		{
 			public readonly List<VisualApplet> Active = new List<VisualApplet>();
 			public bool WindowChanged;
+			public readonly List<object[]> Deferred = new List<object[]>();
 			public VisualApplet NextWindow;
 			public int Depth;
 		}
@@ -201,6 +202,37 @@ namespace Welririx.UI.Web
 		/// <summary>
 		/// Starts a host operation (a page request, an open from the start page); nested calls join it.
 		/// </summary>
+		/// <summary>
+		/// Queues a call of the applet's method for when the event being handled has returned;
+		/// outside a request it runs at once.
+		/// </summary>
+		internal static Result Defer(VisualApplet applet, string method, object[] args)
+		{
+			RequestState state = Current;
+			if (state == null)
+			{
+				bool found;
+				return AsResult(Invoke(applet, method, args, out found));
+			}
+			state.Deferred.Add(new object[] { applet, method, args });
+			return Result.Success;
+		}
+
+		/// <summary>
+		/// The next queued call (applet, method, arguments), taken off the queue; null when none.
+		/// </summary>
+		internal static object[] TakeDeferred()
+		{
+			RequestState state = Current;
+			if (state == null || state.Deferred.Count == 0)
+			{
+				return null;
+			}
+			object[] next = state.Deferred[0];
+			state.Deferred.RemoveAt(0);
+			return next;
+		}
+
 		internal static RequestState BeginRequest()
 		{
 			RequestState state = Current;

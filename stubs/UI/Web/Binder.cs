@@ -167,7 +167,24 @@ namespace Welririx.UI.Web
 			{
 				return false;
 			}
+			object before = pi.GetValue(owner, null);
 			pi.SetValue(owner, value, null);
+			Component sub = owner as Component;
+			if (sub != null && owner != root && ComponentMap.IsValidKey(value) && !Equals(before, value))
+			{
+				// A box bound to a sub-component's key or code picks that record, as a lookup
+				// box does: by the key, or by the code alone.
+				if (sub.Map.Key != null && sub.Map.Key.Property.Name == pi.Name)
+				{
+					sub.LoadByKey();
+				}
+				else
+				{
+					sub.Clear();
+					pi.SetValue(owner, value, null);
+					sub.Load();
+				}
+			}
 			return true;
 		}
 

@@ -43,6 +43,12 @@ namespace Welririx.UI.Web.Host
 		/// </summary>
 		public const string GridId = "gToDoList";
 
+		/// <summary>
+		/// The id of the box whose employee the list shows (the signed-in one at first); its
+		/// Reload button calls the applet's ReloadReview.
+		/// </summary>
+		public const string ReviewerId = "ebReviewer";
+
 		private Grid m_Grid;
 
 		protected internal override void HostPrepare(VisualApplet applet)
@@ -51,7 +57,22 @@ namespace Welririx.UI.Web.Host
 			Control host = (Control)Form ?? this;
 			m_Grid = new Grid();
 			m_Grid.ID = GridId;
+			// The grid is made anew on each request: it keeps the key column the applet gave it.
+			GridState kept = applet.VContext.ControlValues[GridId] as GridState;
+			if (kept != null)
+			{
+				m_Grid.KeyColumn = kept.KeyColumn;
+			}
 			host.Controls.Add(new LiteralControl("<h1 class=\"title\">To-do list</h1>"));
+			EditBox reviewer = new EditBox();
+			reviewer.ID = ReviewerId;
+			reviewer.Caption = "Reviewer";
+			host.Controls.Add(reviewer);
+			Welririx.UI.Web.Controls.Button reload = new Welririx.UI.Web.Controls.Button();
+			reload.ID = "btReload";
+			reload.Text = "Reload";
+			reload.Method = "ReloadReview";
+			host.Controls.Add(reload);
 			host.Controls.Add(m_Grid);
 			if (todo == null)
 			{
@@ -75,6 +96,10 @@ namespace Welririx.UI.Web.Host
 			if (todo == null)
 			{
 				return;
+			}
+			if (!applet.VContext.ControlValues.ContainsKey(ReviewerId))
+			{
+				applet.VContext.ControlValues[ReviewerId] = applet.CurrentUser.Employee.EmployeeID;
 			}
 			Result res = todo.SetToDoListGridId(m_Grid.ClientID);
 			res += todo.InitializeToDoListGrid(m_Grid, applet.CurrentUser, new StringDictionary());

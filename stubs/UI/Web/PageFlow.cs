@@ -83,6 +83,10 @@ namespace Welririx.UI.Web
 				}
 				ApplyCommands(page, true);
 				BindControls(page, !isPost);
+				foreach (VisualApplet a in AppletsOf(page))
+				{
+					a.PerformToWindow = true;
+				}
 				ApplyCommands(page, false);
 				ShowHeaderAndMessages(page, applet);
 			}
@@ -606,7 +610,11 @@ namespace Welririx.UI.Web
 					pane.CurrentTab = tab.ID;
 					pageApplet.HostCurrentTabs[Key(page, pane)] = tab.ID;
 				}
-				if (!string.IsNullOrEmpty(tab.Method))
+				// A tab whose content is loaded already (the first tab, loaded by InitialLoad) just
+				// becomes current when its applet has no method of that name.
+				object[] tabArgs;
+				bool loaded = tab.Controls.Count == 1 && tab.Controls[0].ID == tab.ID + "_c";
+				if (!string.IsNullOrEmpty(tab.Method) && (!loaded || AppletHost.ChooseMethod(owner.GetType(), tab.Method, new object[] { tab.ID }, out tabArgs) != null))
 				{
 					Call(owner, tab.Method, new object[] { tab.ID });
 				}
@@ -714,6 +722,11 @@ namespace Welririx.UI.Web
 			{
 				applet.OpenMessageBox(res.Description, CmdShowMessageBox.MessageBoxType.Error);
 			}
+			// Methods named by CloseModalView run after the event that closed the modal.
+			for (object[] next = AppletHost.TakeDeferred(); next != null; next = AppletHost.TakeDeferred())
+			{
+				Call((VisualApplet)next[0], (string)next[1], (object[])next[2]);
+			}
 		}
 
 		#endregion
@@ -753,7 +766,8 @@ namespace Welririx.UI.Web
 					return;
 				}
 				object value;
-				if (!string.IsNullOrEmpty(bc.Bind) && !bc.HostKeepPosted && Binder.CanResolve(owner, bc.Bind))
+				// PerformToWindow false: the controls keep the values set for them (a lookup's choice).
+				if (!string.IsNullOrEmpty(bc.Bind) && !bc.HostKeepPosted && (owner.PerformToWindow || !owner.VContext.ControlValues.ContainsKey(c.ClientID)) && Binder.CanResolve(owner, bc.Bind))
 				{
 					value = Binder.GetValue(owner, bc.Bind);
 					owner.VContext.ControlValues[c.ClientID] = value is bool ? value : (object)Binder.ToDisplay(value);

@@ -30,7 +30,7 @@ namespace Welririx.Search
 		public const string SearchControlState = "SearchControl";
 
 		/// <summary>
-		/// State value: the operatives every search adds.
+		/// State value: the operatives every search adds (unless a box fills the same common ID).
 		/// </summary>
 		public const string SearchCriteriaState = "SearchCriteria";
 
@@ -110,7 +110,13 @@ namespace Welririx.Search
 
 			DBOperativeCollection where = new DBOperativeCollection();
 			DBOperativeCollection fixedOps = GetStateValue(SearchCriteriaState) as DBOperativeCollection;
-			foreach (DBOperativeCollection coll in new DBOperativeCollection[] { fixedOps, whereOps, TypedCriteria(family) })
+			DBOperativeCollection typed = TypedCriteria(family);
+			List<string> typedIds = new List<string>();
+			foreach (DBOperative op in typed)
+			{
+				typedIds.Add(((IDOperativeByCommonID)op).CommonID);
+			}
+			foreach (DBOperativeCollection coll in new DBOperativeCollection[] { fixedOps, whereOps, typed })
 			{
 				if (coll == null)
 				{
@@ -118,8 +124,13 @@ namespace Welririx.Search
 				}
 				foreach (DBOperative op in coll)
 				{
-					where.Add(op);
 					IDOperativeByCommonID byId = op as IDOperativeByCommonID;
+					// A box the user filled replaces the fixed criterion on the same common ID.
+					if (coll == fixedOps && byId != null && typedIds.Contains(byId.CommonID))
+					{
+						continue;
+					}
+					where.Add(op);
 					if (byId != null)
 					{
 						commonIds.Add(byId.CommonID);

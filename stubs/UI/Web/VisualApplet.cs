@@ -136,7 +136,9 @@ namespace Welririx.UI.Web
 		public bool IsClean { get; set; }
 
 		/// <summary>
-		/// False stops the host from sending posted values into the bound components.
+		/// False stops the host from sending posted values into the bound components, and on the
+		/// next render the controls show the values set for them instead of the components' values;
+		/// the host sets it back to true after that render.
 		/// </summary>
 		public bool PerformToWindow { get; set; }
 
@@ -481,8 +483,9 @@ namespace Welririx.UI.Web
 
 		/// <summary>
 		/// On the applet's own modal window: back to its window, and when the first value names
-		/// a method of the applet, that method is called with the other values. Otherwise the
-		/// applet closes and the parent's callback gets the values.
+		/// a method of the applet, that method is called with the other values once the event
+		/// being handled has returned. Otherwise the applet closes and the parent's callback gets
+		/// the values.
 		/// </summary>
 		public Result CloseModalView(params object[] values)
 		{
@@ -496,8 +499,7 @@ namespace Welririx.UI.Web
 				{
 					object[] rest = new object[values.Length - 1];
 					Array.Copy(values, 1, rest, 0, rest.Length);
-					bool found;
-					res = AppletHost.AsResult(AppletHost.Invoke(this, method, rest, out found));
+					res = AppletHost.Defer(this, method, rest);
 				}
 				return res;
 			}
@@ -811,6 +813,14 @@ namespace Welririx.UI.Web
 			if (HostDecorPrefix != null && !id.StartsWith(HostDecorPrefix))
 			{
 				return HostDecorPrefix + id;
+			}
+			// No live page (a child's callback): the ClientID the control had in a loaded control.
+			foreach (object key in m_VContext.ControlValues.Keys)
+			{
+				if (key.ToString().EndsWith("_c_" + id))
+				{
+					return key.ToString();
+				}
 			}
 			return id;
 		}

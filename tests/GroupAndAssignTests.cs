@@ -1,0 +1,191 @@
+using System;
+using System.Text.RegularExpressions;
+using Xunit;
+
+namespace Welririx.CDR.CodeEnforcement.Tests
+{
+	/// <summary>
+	/// The web application hosted once for the group-result and assign tests.
+	/// </summary>
+	public class GroupAndAssignFixture : IDisposable
+	{
+		public GroupAndAssignFixture()
+		{
+			Host = new PageHost(null);
+		}
+
+		public PageHost Host { get; private set; }
+
+		public void Dispose()
+		{
+			Host.Dispose();
+		}
+	}
+
+	/// <summary>
+	/// Jobs of issues 7 (one result for several reviews) and 8 (assign several reviews), through
+	/// the start page and the real pages. Each test uses reviews whose rows the others leave alone.
+	/// </summary>
+	public class GroupAndAssignTests : IClassFixture<GroupAndAssignFixture>
+	{
+		private const string GroupPage = "/CaseReviewRecordResultGroup.aspx?applet=";
+		private readonly PageHost m_Host;
+
+		public GroupAndAssignTests(GroupAndAssignFixture fixture)
+		{
+			m_Host = fixture.Host;
+		}
+
+		private string Sql(string sql)
+		{
+			return m_Host.Runner.Scalar(sql);
+		}
+
+		private string Review(int key, string column)
+		{
+			return Sql("SELECT " + column + " FROM CASEREVIEW WHERE APCASEREVIEWKEY = " + key);
+		}
+
+		private static string Messages(PageResponse r)
+		{
+			string text = "";
+			foreach (Match m in Regex.Matches(r.Body, "<div class=\"msgbox [^\"]*\"[^>]*>(.*?)</div>"))
+			{
+				text += System.Web.HttpUtility.HtmlDecode(m.Groups[1].Value.Replace("<br />", "\n")) + "\n";
+			}
+			return text;
+		}
+
+		private Browser Open(string job, string keys)
+		{
+			Browser b = m_Host.NewBrowser();
+			b.Post("/Default.aspx", "job", job, "key", keys);
+			return b;
+		}
+
+		private Browser OpenGroup(string keys)
+		{
+			Browser b = Open("recordgroup", keys);
+			Assert.StartsWith(GroupPage, b.CurrentUrl);
+			return b;
+		}
+
+		#region Assign (issue 8)
+
+		[Fact]
+		public void AssignGivesEveryReviewTheEmployeeAndTheDepartmentAndCloses()
+		{
+			Browser b = Open("assign", "4,9");
+			Assert.StartsWith("/CaseReviewAssignTo.aspx?applet=", b.CurrentUrl);
+			PageResponse r = b.PostBack("cbAssignToEmp$on", "1", "cbAssignToEmp", "on", "ebAssignedTo", "MLEE",
+				"cbAssignToDepartment$on", "1", "cbAssignToDepartment", "on", "ebDepartment", "BLDG", "__hostevent", "btSave");
+			Assert.Equal("/Host/Message.aspx", b.CurrentUrl);
+			Assert.Contains("Reviews assigned successfully", Messages(r));
+			foreach (int key in new int[] { 4, 9 })
+			{
+				Assert.Equal("MLEE", Review(key, "ASSIGNEDTO"));
+				Assert.Equal("BLDG", Review(key, "DEPTCODE"));
+				Assert.Equal("1", Review(key, "ISASSIGNED"));
+			}
+		}
+
+		[Fact]
+		public void AssignWithNeitherBoxTickedSavesNothingAndStays()
+		{
+			Browser b = Open("assign", "5,6");
+			string url = b.CurrentUrl;
+			PageResponse r = b.PostBack("cbAssignToEmp$on", "1", "cbAssignToDepartment$on", "1",
+				"ebAssignedTo", "BJONES", "ebDepartment", "BLDG", "__hostevent", "btSave");
+			Assert.Equal(url, b.CurrentUrl);
+			Assert.DoesNotContain("msgbox", r.Body);
+			Assert.Equal("JSMITH", Review(5, "ASSIGNEDTO"));
+			Assert.Equal("CODE", Review(5, "DEPTCODE"));
+			Assert.Equal(" ", Review(6, "DEPTCODE"));
+		}
+
+		#endregion
+
+		#region Record one result for several reviews (issue 7)
+
+		[Fact]
+		public void GroupWithAKeyOfNoReviewStopsWithTheLoadFailedMessage()
+		{
+			Browser b = Open("recordgroup", "3,987");
+			Assert.Equal("/Host/Message.aspx", b.CurrentUrl);
+			Assert.Contains("Review 987 could not be loaded.", Messages(b.Last));
+		}
+
+		[Fact]
+		public void GroupSaveRecordsTheReviewsWhoseTypeAllowsTheCodeAndListsTheOthers()
+		{
+			// INFO: SITE (5, show-all group) and FINAL (7, no group) take it, INIT (4) refuses it.
+			Browser b = OpenGroup("5,7,4");
+			PageResponse r = b.PostBack("ebRevResult", "INFO", "ebActualTime", "2", "__hostevent", "nbSave");
+			Assert.Equal("/Host/Message.aspx", b.CurrentUrl);
+			Assert.Contains("do not allow result code (INFO)", Messages(r));
+			Assert.Contains("Review# 4", Messages(r));
+			Assert.Equal("INFO", Review(5, "RESULT"));
+			Assert.Equal("INFO", Review(7, "RESULT"));
+			Assert.Equal("2", Review(7, "ACTUALTIME"));
+			Assert.Equal("JSMITH", Review(7, "RESULTBY"));
+			Assert.Equal(" ", Review(4, "RESULT"));
+		}
+
+		[Fact]
+		public void GroupSaveSkipsReviewsWithoutTheGrantsAndAppliesTheAutomaticStatus()
+		{
+			// COMPLY (automatic status COMPLIED): FOLLOW (3) is granted, COMPL (6) is not.
+			Browser b = OpenGroup("3,6");
+			PageResponse r = b.PostBack("ebRevResult", "COMPLY", "__hostevent", "nbSave");
+			Assert.Equal("/Host/Message.aspx", b.CurrentUrl);
+			Assert.Contains("You do not have the rights to record results for these reviews: 6", Messages(r));
+			Assert.Equal("COMPLY", Review(3, "RESULT"));
+			Assert.Equal(" ", Review(6, "RESULT"));
+			Assert.Equal("0", Sql("SELECT COUNT(*) FROM CEVIOLATEDCODE WHERE APCASEKEY = 2 AND TRIM(STATUS) = ''"));
+		}
+
+		[Fact]
+		public void GroupRescheduleResultRecordsEachReviewWithTheReReview()
+		{
+			string before = Sql("SELECT COUNT(*) FROM CASEREVIEW WHERE APCASEKEY = 3");
+			Browser b = OpenGroup("9");
+			string groupUrl = b.CurrentUrl;
+			b.PostBack("ebRevResult", "NOACC", "__hostevent", "nbSave");
+			Assert.StartsWith("/CaseReReview.aspx?applet=", b.CurrentUrl);
+			Assert.Equal(" ", Review(9, "RESULT"));
+			b.PostBack("ebIssuedDate", "2024-05-01", "ebDueDate", "2024-05-20", "ebAssign", "BJONES", "__hostevent", "btnReReviewOk");
+			Assert.Equal(groupUrl, b.CurrentUrl);
+			Assert.Equal("NOACC", Review(9, "RESULT"));
+			Assert.Equal((int.Parse(before) + 1).ToString(), Sql("SELECT COUNT(*) FROM CASEREVIEW WHERE APCASEKEY = 3"));
+			Assert.Equal("BJONES", Sql("SELECT ASSIGNEDTO FROM CASEREVIEW WHERE APCASEKEY = 3 ORDER BY APCASEREVIEWKEY DESC LIMIT 1"));
+			// Cancel closes the window (with the updated flag set).
+			b.PostBack("__hostevent", "btCancel");
+			Assert.Equal("/Default.aspx", b.CurrentUrl);
+		}
+
+		[Fact]
+		public void GroupComplyResultWithoutAutomaticStatusAsksTheComplianceInformation()
+		{
+			// PARTIAL has no automatic status; case 4 (review 5) has an open violation.
+			Browser b = OpenGroup("5");
+			b.PostBack("ebRevResult", "PARTIAL", "__hostevent", "nbSave");
+			Assert.StartsWith("/CaseReviewComplianceInfo.aspx?applet=", b.CurrentUrl);
+			b.PostBack("EBViolationStatus", "REFERRED", "EBStatusDateTime", "2024-06-01", "__hostevent", "btnComplyOk");
+			Assert.Equal("PARTIAL", Review(5, "RESULT"));
+			Assert.Equal("REFERRED", Sql("SELECT STATUS FROM CEVIOLATEDCODE WHERE VIOLATIONKEY = 5"));
+		}
+
+		[Fact]
+		public void GroupShowsTheOpenViolationsOfTheCasesOrTheEmptyControl()
+		{
+			Browser b = OpenGroup("7");
+			Assert.Contains("PMC 605.1", b.Last.Body);
+			Assert.Single(Regex.Matches(b.Last.Body, "<tr class=\"row\""));
+			b = OpenGroup("9");
+			Assert.DoesNotContain("uccSwap_c_grdViolatedCode", b.Last.Body);
+			Assert.Contains("no open code violations", b.Last.Body);
+		}
+
+		#endregion
+	}
+}

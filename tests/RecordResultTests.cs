@@ -1,0 +1,220 @@
+using System;
+using System.Collections.Generic;
+using System.Text.RegularExpressions;
+using Welririx.Core;
+using Welririx.Core.Business;
+using Welririx.UI.Web;
+using Welririx.UI.Web.Events;
+using Xunit;
+
+namespace Welririx.CDR.CodeEnforcement.Tests
+{
+	/// <summary>
+	/// What the record-result applet handed back to its opener.
+	/// </summary>
+	[Serializable]
+	public class RecordOpenerState : Component
+	{
+		public string Closed { get; set; }
+	}
+
+	/// <summary>
+	/// Opens the record-result applet for review 8 as a child, as the viewer does, and keeps the
+	/// values it closes with.
+	/// </summary>
+	[Serializable]
+	public class RecordOpenerApplet : ChildVisualApplet
+	{
+		protected override Result SetDefaultValues()
+		{
+			Result res = base.SetDefaultValues();
+			CompList.Add(new RecordOpenerState(), "Opener");
+			return res;
+		}
+
+		public override Result InitView()
+		{
+			return OpenWindow(PagePath + "/RecordOpener.aspx", 600, 400);
+		}
+
+		public Result OpenRecord()
+		{
+			return CallChildApplet("Welririx.CDR.CodeEnforcement.CaseReviewRecordResultApplet", new EventDelegate(RecordClosed), 8);
+		}
+
+		public Result RecordClosed(params object[] values)
+		{
+			((RecordOpenerState)CompList.GetByID("Opener")).Closed = values.Length > 0 ? Convert.ToString(values[0]) + "," + values.Length : "none";
+			return Result.Success;
+		}
+	}
+
+	/// <summary>
+	/// The web application with the opener's pages.
+	/// </summary>
+	public class RecordResultFixture : IDisposable
+	{
+		public RecordResultFixture()
+		{
+			Dictionary<string, string> pages = new Dictionary<string, string>();
+			pages["RecordOpenerStart.aspx"] = "<%@ Page Language=\"C#\" Inherits=\"Welririx.CDR.CodeEnforcement.Tests.HostTestOpenPage\" %>";
+			pages["RecordOpener.aspx"] = "<%@ Page Language=\"C#\" Inherits=\"Welririx.UI.Web.Controls.Page\" %><html><head runat=\"server\"><title>t</title></head><body><form id=\"form1\" runat=\"server\">"
+				+ "<w:Label id=\"lbClosed\" runat=\"server\" Bind=\"Opener.Closed\" /><w:Button id=\"btOpen\" runat=\"server\" Method=\"OpenRecord\" /></form></body></html>";
+			Host = new PageHost(pages);
+		}
+
+		public PageHost Host { get; private set; }
+
+		public void Dispose()
+		{
+			Host.Dispose();
+		}
+	}
+
+	public class RecordResultTests : IClassFixture<RecordResultFixture>
+	{
+		private const string Result = "tpgDetails_c$ebReviewResult";
+		private const string RecordPage = "/CaseReviewRecordResult.aspx?applet=CaseReviewRecordResultApplet_";
+		private readonly PageHost m_Host;
+
+		public RecordResultTests(RecordResultFixture fixture)
+		{
+			m_Host = fixture.Host;
+		}
+
+		private Browser Open(int reviewKey)
+		{
+			Browser b = m_Host.NewBrowser();
+			b.Post("/Default.aspx", "job", "record", "key", reviewKey.ToString());
+			Assert.StartsWith(RecordPage, b.CurrentUrl);
+			return b;
+		}
+
+		private string Db(string sql)
+		{
+			return m_Host.Runner.Scalar(sql);
+		}
+
+		private static string Box(string body, string id)
+		{
+			Match m = Regex.Match(body, "<input type=\"text\" id=\"" + id + "\" name=\"[^\"]*\" value=\"([^\"]*)\"");
+			return m.Success ? System.Web.HttpUtility.HtmlDecode(m.Groups[1].Value) : null;
+		}
+
+		private static bool Disabled(string body, string id)
+		{
+			return Regex.IsMatch(body, "id=\"" + id + "\" [^>]*disabled=\"disabled\"");
+		}
+
+		#region Jobs
+
+		[Fact]
+		public void OpenWithANonNumberKeyShowsTheErrorBox()
+		{
+			Browser b = m_Host.NewBrowser();
+			PageResponse r = b.Post("/Default.aspx", "job", "record", "key", "x7");
+			Assert.Equal("/Host/Message.aspx", b.CurrentUrl);
+			Assert.Contains("<div class=\"msgbox error\"", r.Body);
+		}
+
+		[Fact]
+		public void PlainResultIsRecordedWithItsDateAndWho()
+		{
+			Browser b = Open(9);
+			Assert.Equal("CE-2024-0002", Box(b.Last.Body, "ebCaseNumber"));
+			PageResponse r = b.PostBack(Result, "PASS", "tpgDetails_c$ebActualTime", "2.5", "__hostevent", "btnAssignReview");
+			Assert.Contains("The review result was recorded.", r.Body);
+			Assert.Equal("PASS", Db("SELECT RESULT FROM CASEREVIEW WHERE APCASEREVIEWKEY = 9"));
+			Assert.Equal("JSMITH", Db("SELECT RESULTBY FROM CASEREVIEW WHERE APCASEREVIEWKEY = 9"));
+			Assert.NotNull(Db("SELECT RESULTDTTM FROM CASEREVIEW WHERE APCASEREVIEWKEY = 9"));
+			Assert.Equal("2.5", Db("SELECT ACTUALTIME FROM CASEREVIEW WHERE APCASEREVIEWKEY = 9"));
+		}
+
+		[Fact]
+		public void InvalidOrBlankCodeSavesNothing()
+		{
+			Browser b = Open(4);
+			PageResponse r = b.PostBack(Result, "INFO", "__hostevent", "btnAssignReview");
+			Assert.Contains("<span class=\"validation\" id=\"tpgDetails_c_ebReviewResult_Msg\">Invalid Review Result</span>", r.Body);
+			r = b.PostBack(Result, " ", "__hostevent", "btnSaveClose");
+			Assert.StartsWith(RecordPage, b.CurrentUrl);
+			Assert.DoesNotContain("msgbox", r.Body);
+			Assert.Equal(" ", Db("SELECT RESULT FROM CASEREVIEW WHERE APCASEREVIEWKEY = 4"));
+		}
+
+		[Fact]
+		public void RescheduleRecordsTheResultAndAddsTheAssignedReReview()
+		{
+			Browser b = Open(5);
+			string page = b.CurrentUrl;
+			b.PostBack(Result, "NOACC", "__hostevent", "btnAssignReview");
+			Assert.StartsWith("/CaseReReview.aspx?applet=", b.CurrentUrl);
+			Assert.Equal(" ", Db("SELECT RESULT FROM CASEREVIEW WHERE APCASEREVIEWKEY = 5"));
+			b.PostBack("ebIssuedDate", "2024-06-01", "ebDueDate", "2024-06-10", "ebDepartment", "CODE", "ebAssign", "BJONES", "hcComments", "Try again", "__hostevent", "btnReReviewOk");
+			Assert.Equal(page, b.CurrentUrl);
+			Assert.Equal("NOACC", Db("SELECT RESULT FROM CASEREVIEW WHERE APCASEREVIEWKEY = 5"));
+			Assert.Equal("BJONES|1|2024-06-10", Db("SELECT ASSIGNEDTO || '|' || ISASSIGNED || '|' || substr(SUSPDT, 1, 10) FROM CASEREVIEW WHERE APCASEKEY = 4 AND COMMENTS = 'Try again'"));
+		}
+
+		[Fact]
+		public void ComplyWithoutAutomaticStatusAsksForTheStatus()
+		{
+			Browser b = Open(3);
+			string page = b.CurrentUrl;
+			b.PostBack(Result, "PARTIAL", "__hostevent", "btnAssignReview");
+			Assert.StartsWith("/CaseReviewComplianceInfo.aspx?applet=", b.CurrentUrl);
+			b.PostBack("EBViolationStatus", "VOIDED", "EBStatusDateTime", "2024-07-01", "__hostevent", "btnComplyOk");
+			Assert.Equal(page, b.CurrentUrl);
+			Assert.Equal("PARTIAL", Db("SELECT RESULT FROM CASEREVIEW WHERE APCASEREVIEWKEY = 3"));
+			Assert.Equal("2", Db("SELECT COUNT(*) FROM CEVIOLATEDCODE WHERE APCASEKEY = 2 AND STATUS = 'VOIDED' AND STATUSDTTM LIKE '2024-07-01%'"));
+			Assert.Equal("COMPLIED", Db("SELECT STATUS FROM CEVIOLATEDCODE WHERE VIOLATIONKEY = 4"));
+		}
+
+		[Fact]
+		public void ComplyWithAutomaticStatusSetsItAtOnce()
+		{
+			Browser b = Open(7);
+			PageResponse r = b.PostBack(Result, "COMPLY", "__hostevent", "btnAssignReview");
+			Assert.StartsWith(RecordPage, b.CurrentUrl);
+			Assert.Contains("The review result was recorded.", r.Body);
+			Assert.Equal("COMPLY", Db("SELECT RESULT FROM CASEREVIEW WHERE APCASEREVIEWKEY = 7"));
+			Assert.Equal("COMPLIED", Db("SELECT STATUS FROM CEVIOLATEDCODE WHERE VIOLATIONKEY = 6"));
+		}
+
+		[Fact]
+		public void CancelAndSaveAndCloseTellTheOpenerWhetherAnythingChanged()
+		{
+			Browser b = m_Host.NewBrowser();
+			b.Get("/RecordOpenerStart.aspx?moniker=Welririx.CDR.CodeEnforcement.Tests.RecordOpenerApplet");
+			string opener = b.CurrentUrl;
+			b.PostBack("__hostevent", "btOpen");
+			Assert.StartsWith(RecordPage, b.CurrentUrl);
+			PageResponse r = b.PostBack("__hostevent", "btnCancel");
+			Assert.Equal(opener, b.CurrentUrl);
+			Assert.Contains(">False,2</span>", r.Body);
+
+			b.PostBack("__hostevent", "btOpen");
+			r = b.PostBack(Result, "PASS", "__hostevent", "btnSaveClose");
+			Assert.Equal(opener, b.CurrentUrl);
+			Assert.Contains(">True,2</span>", r.Body);
+			Assert.Equal("PASS", Db("SELECT RESULT FROM CASEREVIEW WHERE APCASEREVIEWKEY = 8"));
+		}
+
+		[Fact]
+		public void NextAndPreviousMoveAndReapplyAccess()
+		{
+			Browser b = Open(5);
+			Assert.False(Disabled(b.Last.Body, "btnSaveClose"));
+			PageResponse r = b.PostBack("__hostevent", "button2");
+			Assert.Equal("6", Box(r.Body, "ebReviewNo"));
+			// COMPL grants only the view paths: no saving.
+			Assert.True(Disabled(r.Body, "btnSaveClose"));
+			Assert.True(Disabled(r.Body, "btnAssignReview"));
+			r = b.PostBack("__hostevent", "button1");
+			Assert.Equal("5", Box(r.Body, "ebReviewNo"));
+			Assert.False(Disabled(r.Body, "btnSaveClose"));
+		}
+
+		#endregion
+	}
+}
