@@ -136,6 +136,8 @@ namespace Welririx.CDR.CodeEnforcement
                     // An explicit cast; a key that is not a boxed int throws, and the exception
                     // goes to the error box.
                     reviewDetailType.ReviewType.ReviewTypeKey = (int)key;
+                    // Loaded so that InitialLoad can list the types of its case type.
+                    reviewDetailType.ReviewType.LoadByKey();
                 }
 
                 rsltBool = OpenModalWindow(PageUrl, 625, 296, POPUPTITLE);

@@ -355,8 +355,6 @@ namespace Welririx.CDR.CodeEnforcement
                     // case nothing is recorded and res1 is still Success.
                     if (review.ReviewResult.Code.Length > 0 && review.ReviewResult.Code.CompareTo(" ") != 0)
                     {
-                        // The posted code alone carries no action or automatic status; load them.
-                        review.ReviewResult.LoadByKey();
 
                         // A Reschedule result records nothing here. Recording waits for the
                         // CaseReReview modal, which ends in OnReReviewOkay, and M_SVCURRENTPAGE is

@@ -186,6 +186,41 @@ namespace Welririx.CDR.CodeEnforcement.Tests
 			Assert.Contains("no open code violations", b.Last.Body);
 		}
 
+		[Fact]
+		public void GroupUpdatesTheStatusOfTheSelectedViolations()
+		{
+			Browser b = OpenGroup("7");
+			string groupUrl = b.CurrentUrl;
+			PageResponse r = b.PostBack("uccSwap_c$grdViolatedCode$on", "1", "__hostevent", "btUpdateStatus");
+			Assert.Contains("Select at least one row in the list first.", r.Body);
+			b.PostBack("uccSwap_c$grdViolatedCode$on", "1", "uccSwap_c$grdViolatedCode$sel", "0", "__hostevent", "btUpdateStatus");
+			Assert.StartsWith("/CaseUpdateCodeViolationStatus.aspx?applet=", b.CurrentUrl);
+			r = b.PostBack("ebStatusCode", "VOIDED", "ebStatusDateTime", "2024-06-01", "hcComments", "Rewired.", "__hostevent", "btOk");
+			Assert.Equal(groupUrl, b.CurrentUrl);
+			Assert.Equal("VOIDED", Sql("SELECT STATUS FROM CEVIOLATEDCODE WHERE VIOLATIONKEY = 6"));
+			Assert.Equal("Rewired.", Sql("SELECT COMMENTS FROM CEVIOLATEDCODE WHERE VIOLATIONKEY = 6"));
+			// The grid is read again: the violation is no longer open.
+			Assert.DoesNotContain("PMC 605.1", r.Body);
+		}
+
+		[Fact]
+		public void GroupLookupFillsTheResultCodeAndCancelCloses()
+		{
+			Browser b = OpenGroup("5");
+			string groupUrl = b.CurrentUrl;
+			b.PostBack("ebRevResult", "PA%", "__hostevent", "ebRevResult");
+			Assert.StartsWith("/CaseReviewResultCodePopup.aspx?applet=", b.CurrentUrl);
+			PageResponse r = b.Last;
+			Match row = Regex.Match(r.Body, "<tr class=\"row\" data-key=\"PARTIAL\"><td class=\"sel\"><input type=\"radio\" name=\"([^\"]*)\" value=\"(\\d+)\"");
+			Assert.True(row.Success, r.Body);
+			string grid = row.Groups[1].Value.Replace("$sel", "");
+			r = b.PostBack(grid + "$on", "1", grid + "$sel", row.Groups[2].Value, "__hostevent", "btSelect");
+			Assert.Equal(groupUrl, b.CurrentUrl);
+			Assert.Contains("id=\"ebRevResult\" name=\"ebRevResult\" value=\"PARTIAL\"", r.Body);
+			b.PostBack("__hostevent", "btCancel");
+			Assert.Equal("/Default.aspx", b.CurrentUrl);
+		}
+
 		#endregion
 	}
 }

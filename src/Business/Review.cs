@@ -109,6 +109,59 @@ namespace Welririx.CDR.CodeEnforcement
 
 		#endregion
 
+		#region Lists the viewers' grids show
+
+		/// <summary>The case's details, read again from the database.</summary>
+		public ICaseDetailCollection CurrentCaseDetails
+		{
+			get { return Reloaded(Case.Details); }
+		}
+
+		/// <summary>The review's details, read again from the database.</summary>
+		public IReviewDetailCollection CurrentReviewDetails
+		{
+			get { return Reloaded(ReviewDetails); }
+		}
+
+		/// <summary>The reviews of the review's case, read again from the database.</summary>
+		public IReviewCollection CurrentCaseReviews
+		{
+			get { return Reloaded(Case.Reviews); }
+		}
+
+		/// <summary>The code violations of the review's case, read again from the database.</summary>
+		public IViolatedCodeCollection CurrentCaseCodeViolations
+		{
+			get { return Reloaded(Case.CodeViolations); }
+		}
+
+		/// <summary>The code violations recorded on this review, read again from the database.</summary>
+		public IReviewCodeViolationCollection CurrentReviewCodeViolations
+		{
+			get { return Reloaded(ReviewCodeViolations); }
+		}
+
+		/// <summary>The review's log entries, read again from the database.</summary>
+		public ILogCollection CurrentLog
+		{
+			get { return Reloaded(Log); }
+		}
+
+		/// <summary>
+		/// Empties the collection and loads it again by its parent key.
+		/// </summary>
+		private static T Reloaded<T>(T collection) where T : class, IComponentCollection
+		{
+			if (collection != null)
+			{
+				collection.Clear();
+				collection.Load();
+			}
+			return collection;
+		}
+
+		#endregion
+
 		#region Assigning
 
 		/// <summary>

@@ -118,10 +118,61 @@ namespace Welririx.UI.Web.Controls
 
 	/// <summary>
 	/// A page showing one record with Next, Previous and Edit (buttons whose Method is
-	/// InfoNextButtonClicked, InfoPreviousButtonClicked, InfoEditButtonClicked).
+	/// InfoNextButtonClicked, InfoPreviousButtonClicked, InfoEditButtonClicked). A page with an
+	/// Edit button shows the record read-only until the applet is in edit mode; a saved record
+	/// (CmdUpdateRecordSuccess) leaves edit mode.
 	/// </summary>
 	public class InfoViewerPage : Page
 	{
+		protected override void OnPreRender(EventArgs e)
+		{
+			base.OnPreRender(e);
+			InfoViewerApplet viewer = HostApplet as InfoViewerApplet;
+			if (viewer == null || HostRedirectUrl != null)
+			{
+				return;
+			}
+			if (HostRecordSaved)
+			{
+				viewer.ClearStateValue(InfoViewerApplet.EditModeState);
+			}
+			List<BoundControl> boxes = new List<BoundControl>();
+			bool hasEdit = false;
+			CollectBoxes(this, viewer, boxes, ref hasEdit);
+			if (!hasEdit || viewer.InEditMode)
+			{
+				return;
+			}
+			foreach (BoundControl box in boxes)
+			{
+				EditBox eb = box as EditBox;
+				if (eb != null)
+				{
+					eb.ReadOnly = true;
+				}
+				else
+				{
+					box.Enabled = false;
+				}
+			}
+		}
+
+		private static void CollectBoxes(Control root, VisualApplet viewer, List<BoundControl> boxes, ref bool hasEdit)
+		{
+			foreach (Control c in root.Controls)
+			{
+				Button b = c as Button;
+				if (b != null && b.Method == "InfoEditButtonClicked")
+				{
+					hasEdit = true;
+				}
+				if (c is IPostingControl && c is BoundControl && PageFlow.OwnerOf(c) == viewer)
+				{
+					boxes.Add((BoundControl)c);
+				}
+				CollectBoxes(c, viewer, boxes, ref hasEdit);
+			}
+		}
 	}
 
 	/// <summary>
@@ -352,6 +403,12 @@ namespace Welririx.UI.Web.Controls
 
 		protected override void Render(HtmlTextWriter writer)
 		{
+			if (!string.IsNullOrEmpty(Method))
+			{
+				// A label with a Method is a link: a click calls that method.
+				writer.Write("<button type=\"submit\" class=\"textbutton\" id=\"" + ClientID + "\" name=\"" + AppletHost.EventField + "\"" + Attr("value", UniqueID) + ">" + HttpUtility.HtmlEncode(Text ?? ID) + "</button>");
+				return;
+			}
 			writer.Write("<span class=\"label\" id=\"" + ClientID + "\">");
 			RenderCaption(writer);
 			writer.Write(HttpUtility.HtmlEncode(Text ?? ""));

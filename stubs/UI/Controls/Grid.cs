@@ -87,20 +87,37 @@ namespace Welririx.UI.Web.Controls
 		/// </summary>
 		public bool MultiSelect { get; set; }
 
-		/// <summary>
-		/// True when the grid offers a row for new entries.
-		/// </summary>
-		public bool CanAdd { get; set; }
+		private bool? m_CanAdd;
+		private bool? m_CanEdit;
+		private bool? m_CanDelete;
 
 		/// <summary>
-		/// True when the cells can be edited.
+		/// True when the grid offers a row for new entries. Unset in markup and code, the grid
+		/// state's value holds (an applet may set the rights there, and they last across requests).
 		/// </summary>
-		public bool CanEdit { get; set; }
+		public bool CanAdd
+		{
+			get { return m_CanAdd ?? State.CanAdd; }
+			set { m_CanAdd = value; }
+		}
 
 		/// <summary>
-		/// True when rows can be marked for deletion.
+		/// True when the cells can be edited (unset: the grid state's value).
 		/// </summary>
-		public bool CanDelete { get; set; }
+		public bool CanEdit
+		{
+			get { return m_CanEdit ?? State.CanEdit; }
+			set { m_CanEdit = value; }
+		}
+
+		/// <summary>
+		/// True when rows can be marked for deletion (unset: the grid state's value).
+		/// </summary>
+		public bool CanDelete
+		{
+			get { return m_CanDelete ?? State.CanDelete; }
+			set { m_CanDelete = value; }
+		}
 
 		public int AddAccessID { get; set; }
 		public int EditAccessID { get; set; }
@@ -175,6 +192,7 @@ namespace Welririx.UI.Web.Controls
 			gs.CanAdd = CanAdd;
 			gs.CanEdit = CanEdit;
 			gs.CanDelete = CanDelete;
+			m_CanAdd = m_CanEdit = m_CanDelete = null;
 			if (m_Columns.Count > 0)
 			{
 				gs.SetColumns(m_Columns);
@@ -340,6 +358,12 @@ namespace Welririx.UI.Web.Controls
 		private readonly GridRowCollection m_UpdatedRows = new GridRowCollection();
 		private readonly ArrayList m_DeletedKeys = new ArrayList();
 		private readonly GridCommandInfo m_GridCommand = new GridCommandInfo();
+		private readonly Dictionary<string, object> m_EditorCells = new Dictionary<string, object>();
+
+		/// <summary>
+		/// The row id of the editor record: the row being edited, here the first selected row.
+		/// </summary>
+		public const string EditorRecordId = "_EDITOR_RECORD_";
 
 		public GridState(string id)
 		{
@@ -549,6 +573,15 @@ namespace Welririx.UI.Web.Controls
 					}
 				}
 			}
+			// Cells set on the editor record by code stay on it until the next post.
+			foreach (KeyValuePair<string, object> e in m_EditorCells)
+			{
+				GridStateColumn col = m_Columns.Find(c => c.ID == e.Key);
+				if (col != null && m_SelectedRows.Count > 0)
+				{
+					SetCellValue(m_SelectedRows[0].Id, col, e.Value);
+				}
+			}
 			NeedsRefresh = false;
 			return res;
 		}
@@ -584,6 +617,7 @@ namespace Welririx.UI.Web.Controls
 			m_UpdatedRows.Clear();
 			m_DeletedKeys.Clear();
 			m_SelectedRows.Clear();
+			m_EditorCells.Clear();
 			foreach (int i in Indexes(form.GetValues(uid + "$sel")))
 			{
 				m_SelectedRows.Add(m_Rows[i]);
@@ -693,10 +727,16 @@ namespace Welririx.UI.Web.Controls
 		}
 
 		/// <summary>
-		/// Sets a cell of the row with the id (the editor row is "_EDITOR_RECORD_").
+		/// Sets a cell of the row with the id; the editor record ("_EDITOR_RECORD_") is the first
+		/// selected row, and its cell stays set when the rows are read again before the next post.
 		/// </summary>
 		public Result SetCellValue(string rowId, GridStateColumn column, object value)
 		{
+			if (rowId == EditorRecordId && column != null && m_SelectedRows.Count > 0)
+			{
+				m_EditorCells[column.ID] = value;
+				rowId = m_SelectedRows[0].Id;
+			}
 			GridRow row = m_Rows.Find(rowId);
 			if (row == null)
 			{

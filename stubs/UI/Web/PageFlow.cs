@@ -60,6 +60,7 @@ namespace Welririx.UI.Web
 				}
 				else
 				{
+					SeedCheckBoxes(page);
 					Guard(applet, delegate { return applet.HostInitialLoad(); });
 					page.HostFirstLoad(applet);
 					contained.AddRange(EnsureContained(page));
@@ -387,6 +388,11 @@ namespace Welririx.UI.Web
 			if (res.IsSuccess)
 			{
 				tab.Visible = true;
+				WebPage page = tab.Page as WebPage;
+				if (page != null && page.HostApplet != null)
+				{
+					page.HostApplet.HostTabVisibility[Key(page, tab)] = true;
+				}
 				res += SetCurrentTab(applet, pane.ClientID, tab.ID);
 				res += Guard(applet, delegate { return applet.HostInitialLoad(tab.ID); });
 			}
@@ -461,6 +467,12 @@ namespace Welririx.UI.Web
 				if (pane != null && applet.HostCurrentTabs.TryGetValue(Key(page, pane), out tab))
 				{
 					pane.CurrentTab = tab;
+				}
+				// A tab hidden or shown by CmdShowTab stays so on later requests.
+				bool visible;
+				if (c is TabPage && applet.HostTabVisibility.TryGetValue(Key(page, c), out visible))
+				{
+					c.Visible = visible;
 				}
 			});
 		}
@@ -563,10 +575,56 @@ namespace Welririx.UI.Web
 				{
 					pageApplet.VContext.ControlValues[c.ClientID] = value;
 				}
+				PostEditorRecord(owner, c.ClientID, value as GridState);
 				BoundControl bc = c as BoundControl;
 				if (bc != null && !string.IsNullOrEmpty(bc.Bind) && owner.PerformToWindow && Binder.CanResolve(owner, bc.Bind))
 				{
 					bc.HostKeepPosted = !Binder.SetValue(owner, bc.Bind, value);
+				}
+			});
+		}
+
+		/// <summary>
+		/// Posts the editor record of a grid (its first selected row) cell by cell, as text under
+		/// "gridClientID!column", the column named by its bind (or its id when it has none).
+		/// </summary>
+		private static void PostEditorRecord(VisualApplet owner, string gridId, GridState gs)
+		{
+			if (gs == null)
+			{
+				return;
+			}
+			foreach (object key in new ArrayList(owner.VContext.ControlValues.Keys))
+			{
+				if (key.ToString().StartsWith(gridId + "!"))
+				{
+					owner.VContext.ControlValues.Remove(key);
+				}
+			}
+			if (gs.SelectedRows.Count == 0)
+			{
+				return;
+			}
+			foreach (GridState.GridCell cell in gs.SelectedRows[0].Cells)
+			{
+				string name = string.IsNullOrEmpty(cell.Column.Bind) ? cell.Column.ID : cell.Column.Bind;
+				owner.VContext.ControlValues[gridId + "!" + name] = Binder.ToDisplay(cell.Value);
+			}
+		}
+
+		/// <summary>
+		/// Before the first load, an unbound check box that has no value yet takes the one of its
+		/// markup, so the applet reads a tick it did not set as the page shows it.
+		/// </summary>
+		private static void SeedCheckBoxes(WebPage page)
+		{
+			Walk(page, delegate(Control c)
+			{
+				Welririx.UI.Web.Controls.CheckBox cb = c as Welririx.UI.Web.Controls.CheckBox;
+				VisualApplet owner = cb == null || cb.ID == null || !string.IsNullOrEmpty(cb.Bind) ? null : OwnerOf(cb);
+				if (owner != null && !owner.VContext.ControlValues.ContainsKey(cb.ClientID))
+				{
+					owner.VContext.ControlValues[cb.ClientID] = cb.Checked;
 				}
 			});
 		}
@@ -820,7 +878,8 @@ namespace Welririx.UI.Web
 		}
 
 		/// <summary>
-		/// Shows a value set by SetControlValue in the live control.
+		/// Shows a value set by SetControlValue in the live control; a bound control keeps showing
+		/// it in this render instead of its bound property (the next post writes it there).
 		/// </summary>
 		public static void SetShownValue(VisualApplet applet, string id, object value)
 		{
@@ -828,6 +887,11 @@ namespace Welririx.UI.Web
 			if (c != null && !(value is GridState))
 			{
 				Show(c, value);
+				BoundControl bc = c as BoundControl;
+				if (bc != null)
+				{
+					bc.HostKeepPosted = true;
+				}
 			}
 		}
 
@@ -881,6 +945,7 @@ namespace Welririx.UI.Web
 				if (tab != null)
 				{
 					tab.Visible = showTab.Visible;
+					page.HostApplet.HostTabVisibility[Key(page, tab)] = showTab.Visible;
 				}
 				return;
 			}

@@ -29,6 +29,7 @@ namespace Welririx.UI.Web
 		private readonly List<string> m_ModalUrls = new List<string>();
 		private readonly Dictionary<string, string> m_Contents = new Dictionary<string, string>();
 		private readonly Dictionary<string, string> m_CurrentTabs = new Dictionary<string, string>();
+		private readonly Dictionary<string, bool> m_TabVisibility = new Dictionary<string, bool>();
 		private readonly Dictionary<string, string> m_Contained = new Dictionary<string, string>();
 		private readonly List<Command> m_PendingCommands = new List<Command>();
 		[NonSerialized]
@@ -191,6 +192,14 @@ namespace Welririx.UI.Web
 		}
 
 		/// <summary>
+		/// Tabs shown or hidden by CmdShowTab, by "page|tab ClientID"; kept for later requests.
+		/// </summary>
+		internal Dictionary<string, bool> HostTabVisibility
+		{
+			get { return m_TabVisibility; }
+		}
+
+		/// <summary>
 		/// Contained applet ids by "page|container ClientID".
 		/// </summary>
 		internal Dictionary<string, string> HostContained
@@ -256,9 +265,13 @@ namespace Welririx.UI.Web
 			return InitialLoad(id);
 		}
 
+		/// <summary>
+		/// A grid's Delete button: the two-argument DeleteGridRows, with the grid's component id.
+		/// </summary>
 		internal Result HostDeleteGridRows(GridState gs)
 		{
-			return DeleteGridRows(gs);
+			string compId = gs == null || string.IsNullOrEmpty(gs.Bind) ? null : gs.Bind.Split('.')[0];
+			return DeleteGridRows(gs, compId);
 		}
 
 		internal string HostPageUrl
@@ -888,8 +901,9 @@ namespace Welririx.UI.Web
 		/// </summary>
 		protected virtual Result DeleteGridRows(GridState gs)
 		{
-			string compId = gs == null || string.IsNullOrEmpty(gs.Bind) ? null : gs.Bind.Split('.')[0];
-			return DeleteGridRows(gs, compId);
+			// Does the work itself: an applet whose two-argument override calls this one would
+			// otherwise be called back without end.
+			return DeleteBoundRows(gs);
 		}
 
 		/// <summary>
@@ -897,6 +911,14 @@ namespace Welririx.UI.Web
 		/// grid is read again.
 		/// </summary>
 		protected virtual Result DeleteGridRows(GridState gs, string componentId)
+		{
+			return DeleteBoundRows(gs);
+		}
+
+		/// <summary>
+		/// Deletes the components of the grid's deleted keys from its bound collection.
+		/// </summary>
+		private Result DeleteBoundRows(GridState gs)
 		{
 			Result res = Result.Success;
 			if (gs == null)
@@ -1031,10 +1053,25 @@ namespace Welririx.UI.Web
 		}
 
 		/// <summary>
-		/// Edit was clicked.
+		/// State value set while the record is in edit mode.
+		/// </summary>
+		public const string EditModeState = "InfoViewerEditMode";
+
+		/// <summary>
+		/// True while the record is in edit mode (after Edit, until it is saved or another
+		/// record is shown).
+		/// </summary>
+		public bool InEditMode
+		{
+			get { return GetStateValue(EditModeState) != null; }
+		}
+
+		/// <summary>
+		/// Edit was clicked: the record goes to edit mode.
 		/// </summary>
 		public virtual Result InfoEditButtonClicked(string editID)
 		{
+			SaveStateValue(EditModeState, true);
 			return Result.Success;
 		}
 
@@ -1047,6 +1084,7 @@ namespace Welririx.UI.Web
 			{
 				SaveStateValue(InitValState, val);
 			}
+			ClearStateValue(EditModeState);
 			return Result.Success;
 		}
 
@@ -1059,6 +1097,7 @@ namespace Welririx.UI.Web
 			{
 				SaveStateValue(InitValState, val);
 			}
+			ClearStateValue(EditModeState);
 			return Result.Success;
 		}
 
