@@ -455,31 +455,30 @@ namespace Welririx.CDR.CodeEnforcement
 
 
         /// <summary>
-        /// Refreshes a given instance of CaseInspectionCodeViolation component.
+        /// Refreshes the review kept in CompList, whose code violations the grid shows.
         /// </summary>
         /// <returns></returns>
         private Result RefreshComplist()
         {
             Result rsltRefreshComplist = Result.Success;
 
-            // The component stored under the review ID is read here as IViolatedCode.
-            IViolatedCode vioCode = (IViolatedCode)CompList.GetByID(m_CaseReview);
+            IReview vioCode = (IReview)CompList.GetByID(m_CaseReview);
 
             if(vioCode != null)
             { 
             
                 // Keys of 1 or less are treated as unset and nothing is reloaded.
-                if(vioCode.CaseInspectionCodeViolationKey > 1 )
+                if(vioCode.ReviewKey > 1 )
                 {
 
                     // The key is saved before Clear, which resets it, and then restored so
                     // LoadByKey can find the record.
-                    int vioKey = vioCode.CaseInspectionCodeViolationKey;
+                    int vioKey = vioCode.ReviewKey;
 
                     rsltRefreshComplist += vioCode.Clear();
                     if(rsltRefreshComplist.IsSuccess)
                     {
-                        vioCode.CaseInspectionCodeViolationKey = vioKey;
+                        vioCode.ReviewKey = vioKey;
                         rsltRefreshComplist += vioCode.LoadByKey();
                     }
                 }
