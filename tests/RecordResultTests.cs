@@ -106,6 +106,15 @@ namespace Welririx.CDR.CodeEnforcement.Tests
 			return Regex.IsMatch(body, "id=\"" + id + "\" [^>]*disabled=\"disabled\"");
 		}
 
+		/// <summary>
+		/// Posts the fields that open a popup, then selects the row of the popup's grid.
+		/// </summary>
+		private static PageResponse Pick(Browser b, string grid, int row, string select, params string[] open)
+		{
+			b.PostBack(open);
+			return b.PostBack(grid + "$on", "1", grid + "$sel", row.ToString(), "__hostevent", select);
+		}
+
 		#region Jobs
 
 		[Fact]
@@ -171,12 +180,15 @@ namespace Welririx.CDR.CodeEnforcement.Tests
 		}
 
 		[Fact]
-		public void ComplyWithAutomaticStatusSetsItAtOnce()
+		public void ComplyWithAutomaticStatusSetsItAtOnceAndReloadsTheOpenCodeViolationGrid()
 		{
 			Browser b = Open(7);
+			b.PostBack("__hostevent", "tpgCodeViolations");
 			PageResponse r = b.PostBack(Result, "COMPLY", "__hostevent", "btnAssignReview");
 			Assert.StartsWith(RecordPage, b.CurrentUrl);
 			Assert.Contains("The review result was recorded.", r.Body);
+			Assert.DoesNotContain("msgbox error", r.Body);
+			Assert.Contains("gReviewCodeViolations$r0c2\" value=\"COMPLIED\"", r.Body);
 			Assert.Equal("COMPLY", Db("SELECT RESULT FROM CASEREVIEW WHERE APCASEREVIEWKEY = 7"));
 			Assert.Equal("COMPLIED", Db("SELECT STATUS FROM CEVIOLATEDCODE WHERE VIOLATIONKEY = 6"));
 		}
@@ -198,6 +210,57 @@ namespace Welririx.CDR.CodeEnforcement.Tests
 			Assert.Equal(opener, b.CurrentUrl);
 			Assert.Contains(">True,2</span>", r.Body);
 			Assert.Equal("PASS", Db("SELECT RESULT FROM CASEREVIEW WHERE APCASEREVIEWKEY = 8"));
+		}
+
+		[Fact]
+		public void ResultCodeLookupFillsTheResultBox()
+		{
+			Browser b = Open(4);
+			string page = b.CurrentUrl;
+			PageResponse r = Pick(b, "gReviewResult", 1, "btSelect", Result, "P%", "__hostevent", Result);
+			Assert.Equal(page, b.CurrentUrl);
+			Assert.Equal("PASS", Box(r.Body, "tpgDetails_c_ebReviewResult"));
+		}
+
+		[Fact]
+		public void DetailsAreAddedOnceThroughThePopupsAndDeletedOnlyWithTheGrant()
+		{
+			const string C = "tpgCaseDetailsPage", R = "tpgReviewDetailsPage";
+			Browser b = Open(9);
+			b.PostBack("__hostevent", C);
+			b.PostBack("__hostevent", R);
+			for (int i = 0; i < 2; i++)
+			{
+				Pick(b, "CaseDetailTypeGrid", 0, "btSelect", "__hostevent", C + "_c$btAddCaseDetail");
+				Pick(b, "ReviewDetailTypeGrid", 0, "NavBarSelectButton", "__hostevent", R + "_c$btAddReviewDetail");
+			}
+			Assert.Equal(2, Regex.Matches(b.Last.Body, "<tr class=\"row\"").Count);
+			Assert.Equal("2|4", Db("SELECT (SELECT CASEDETAILTYPEKEY FROM CECASEDETAIL WHERE APCASEKEY = 3) || '|' || APCASEREVDTLTYPEKEY FROM CEREVIEWDETAIL WHERE APCASEREVIEWKEY = 9"));
+			b.PostBack(R + "_c$gridReviewDetails$on", "1", R + "_c$gridReviewDetails$del", "0", "__hostevent", R + "_c$gridReviewDetails|delete");
+			Assert.Equal("0", Db("SELECT COUNT(*) FROM CEREVIEWDETAIL WHERE APCASEREVIEWKEY = 9"));
+
+			// Zoning's district may not be deleted.
+			b = Open(5);
+			b.PostBack("__hostevent", C);
+			PageResponse r = b.PostBack(C + "_c$gridCaseDetails$on", "1", C + "_c$gridCaseDetails$del", "0", "__hostevent", C + "_c$gridCaseDetails|delete");
+			Assert.Contains("User does not have access to delete Zoning district case details.", r.Body);
+			Assert.Equal("1", Db("SELECT COUNT(*) FROM CECASEDETAIL WHERE CASEDETAILKEY = 4"));
+		}
+
+		[Fact]
+		public void UpdateStatusChangesTheSelectedViolationsOrAsksForARow()
+		{
+			const string V = "tpgCodeViolations_c$gViolatedCode", L = "tpgCodeViolations_c$lblUpdateStatus";
+			Browser b = Open(5);
+			string page = b.CurrentUrl;
+			b.PostBack("__hostevent", "tpgCodeViolations");
+			Assert.Contains("Select at least one row in the list first.", b.PostBack(V + "$on", "1", "__hostevent", L).Body);
+			b.PostBack(V + "$on", "1", V + "$sel", "0", "__hostevent", L);
+			Assert.StartsWith("/CaseUpdateCodeViolationStatus.aspx?applet=", b.CurrentUrl);
+			PageResponse r = b.PostBack("ebStatusCode", "REFERRED", "ebStatusDateTime", "2024-06-01", "hcComments", "Sent on.", "__hostevent", "btOk");
+			Assert.Equal(page, b.CurrentUrl);
+			Assert.Equal("REFERRED|Sent on.", Db("SELECT STATUS || '|' || COMMENTS FROM CEVIOLATEDCODE WHERE VIOLATIONKEY = 5"));
+			Assert.Contains("<td>REFERRED</td>", r.Body);
 		}
 
 		[Fact]

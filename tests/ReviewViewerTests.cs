@@ -230,9 +230,37 @@ namespace Welririx.CDR.CodeEnforcement.Tests
 			Assert.Equal("1", Db("SELECT COUNT(*) FROM CECASEDETAIL WHERE CASEDETAILKEY = 4"));
 		}
 
+		[Fact]
+		public void ReviewDetailIsAddedOnceThroughThePopup()
+		{
+			Browser b = Open(4);
+			Click(b, "tpgReviewDetailsPage");
+			for (int i = 0; i < 2; i++)
+			{
+				Click(b, "tpgReviewDetailsPage_c$btAddReviewDetail");
+				Click(b, "NavBarSelectButton", "ReviewDetailTypeGrid$on", "1", "ReviewDetailTypeGrid$sel", "2");
+				Assert.StartsWith("/CaseReviewViewer.aspx?applet=", b.CurrentUrl);
+			}
+			Assert.Equal("2", Db("SELECT group_concat(APCASEREVDTLTYPEKEY) FROM CEREVIEWDETAIL WHERE APCASEREVIEWKEY = 4"));
+			Assert.Single(Regex.Matches(b.Last.Body, "<tr class=\"row\""));
+		}
+
 		#endregion
 
 		#region Record results and other viewers
+
+		[Fact]
+		public void SavedResultReloadsTheReviewAndTheHistory()
+		{
+			Browser b = Open(9);
+			string viewer = b.CurrentUrl;
+			Click(b, "tabHistory");
+			Click(b, "mcCaseRecordResults");
+			Click(b, "btnSaveClose", "tpgDetails_c$ebReviewResult", "PASS");
+			Assert.Equal(viewer, b.CurrentUrl);
+			Assert.Contains("<td>9</td><td>FOLLOW</td><td>1</td><td>PASS</td>", b.Last.Body);
+			Assert.Contains("value=\"PASS\"", Tag(Click(b, "tabPage4"), "tabPage4_c_ebResult"));
+		}
 
 		[Fact]
 		public void HistoryLinkOpensRecordResultsForOneOrSeveralReviews()

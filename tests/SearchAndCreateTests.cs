@@ -134,6 +134,19 @@ namespace Welririx.CDR.CodeEnforcement.Tests
 		}
 
 		[Fact]
+		public void SavedResultRunsTheSearchAgainAndClearsTheSelection()
+		{
+			Browser b = Open("search", "", "/Host/Search.aspx?applet=CaseReviewRecordResultSearchApplet_");
+			string url = b.CurrentUrl;
+			Search(b, "", "", "button2", G + "$sel", Rows(b.Last.Body).IndexOf("3").ToString());
+			PageResponse r = b.PostBack("tpgDetails_c$ebReviewResult", "PASS", "__hostevent", "btnSaveClose");
+			Assert.Equal(url, b.CurrentUrl);
+			Assert.DoesNotContain("msgbox", r.Body);
+			Assert.DoesNotContain("3", Rows(r.Body));
+			Assert.DoesNotContain("checked", r.Body);
+		}
+
+		[Fact]
 		public void SearchLookupsAreOutsideTheModule()
 		{
 			Browser b = Open("search", "", "/Host/Search.aspx?applet=CaseReviewRecordResultSearchApplet_");

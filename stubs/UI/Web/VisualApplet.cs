@@ -692,7 +692,8 @@ namespace Welririx.UI.Web
 		}
 
 		/// <summary>
-		/// The value of the first control whose id contains the text.
+		/// The value of the first control whose id contains the text. A grid's editor-record cells
+		/// ("gridClientID!column") are not controls: only a text naming one ("!") finds them.
 		/// </summary>
 		public object GetControlValueContaining(string part)
 		{
@@ -706,7 +707,8 @@ namespace Welririx.UI.Web
 			}
 			foreach (DictionaryEntry e in m_VContext.ControlValues)
 			{
-				if (e.Key.ToString().Contains(part))
+				string key = e.Key.ToString();
+				if (key.Contains(part) && (key.IndexOf('!') < 0 || part.IndexOf('!') >= 0))
 				{
 					return e.Value;
 				}
