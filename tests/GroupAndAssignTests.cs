@@ -1,49 +1,25 @@
-using System;
 using System.Text.RegularExpressions;
 using Xunit;
 
 namespace Welririx.CDR.CodeEnforcement.Tests
 {
 	/// <summary>
-	/// The web application hosted once for the group-result and assign tests.
-	/// </summary>
-	public class GroupAndAssignFixture : IDisposable
-	{
-		public GroupAndAssignFixture()
-		{
-			Host = new PageHost(null);
-		}
-
-		public PageHost Host { get; private set; }
-
-		public void Dispose()
-		{
-			Host.Dispose();
-		}
-	}
-
-	/// <summary>
 	/// Jobs of issues 7 (one result for several reviews) and 8 (assign several reviews), through
 	/// the start page and the real pages. Each test uses reviews whose rows the others leave alone.
 	/// </summary>
-	public class GroupAndAssignTests : IClassFixture<GroupAndAssignFixture>
+	public class GroupAndAssignTests : IClassFixture<PageHostFixture>
 	{
 		private const string GroupPage = "/CaseReviewRecordResultGroup.aspx?applet=";
 		private readonly PageHost m_Host;
 
-		public GroupAndAssignTests(GroupAndAssignFixture fixture)
+		public GroupAndAssignTests(PageHostFixture fixture)
 		{
 			m_Host = fixture.Host;
 		}
 
-		private string Sql(string sql)
-		{
-			return m_Host.Runner.Scalar(sql);
-		}
-
 		private string Review(int key, string column)
 		{
-			return Sql("SELECT " + column + " FROM CASEREVIEW WHERE APCASEREVIEWKEY = " + key);
+			return m_Host.Sql("SELECT " + column + " FROM CASEREVIEW WHERE APCASEREVIEWKEY = " + key);
 		}
 
 		private static string Messages(PageResponse r)
@@ -56,18 +32,9 @@ namespace Welririx.CDR.CodeEnforcement.Tests
 			return text;
 		}
 
-		private Browser Open(string job, string keys)
-		{
-			Browser b = m_Host.NewBrowser();
-			b.Post("/Default.aspx", "job", job, "key", keys);
-			return b;
-		}
-
 		private Browser OpenGroup(string keys)
 		{
-			Browser b = Open("recordgroup", keys);
-			Assert.StartsWith(GroupPage, b.CurrentUrl);
-			return b;
+			return m_Host.Open("recordgroup", keys, GroupPage);
 		}
 
 		#region Assign (issue 8)
@@ -75,7 +42,7 @@ namespace Welririx.CDR.CodeEnforcement.Tests
 		[Fact]
 		public void AssignGivesEveryReviewTheEmployeeAndTheDepartmentAndCloses()
 		{
-			Browser b = Open("assign", "4,9");
+			Browser b = m_Host.Open("assign", "4,9", null);
 			Assert.StartsWith("/CaseReviewAssignTo.aspx?applet=", b.CurrentUrl);
 			PageResponse r = b.PostBack("cbAssignToEmp$on", "1", "cbAssignToEmp", "on", "ebAssignedTo", "MLEE",
 				"cbAssignToDepartment$on", "1", "cbAssignToDepartment", "on", "ebDepartment", "BLDG", "__hostevent", "btSave");
@@ -92,7 +59,7 @@ namespace Welririx.CDR.CodeEnforcement.Tests
 		[Fact]
 		public void AssignWithNeitherBoxTickedSavesNothingAndStays()
 		{
-			Browser b = Open("assign", "5,6");
+			Browser b = m_Host.Open("assign", "5,6", null);
 			string url = b.CurrentUrl;
 			PageResponse r = b.PostBack("cbAssignToEmp$on", "1", "cbAssignToDepartment$on", "1",
 				"ebAssignedTo", "BJONES", "ebDepartment", "BLDG", "__hostevent", "btSave");
@@ -110,7 +77,7 @@ namespace Welririx.CDR.CodeEnforcement.Tests
 		[Fact]
 		public void GroupWithAKeyOfNoReviewStopsWithTheLoadFailedMessage()
 		{
-			Browser b = Open("recordgroup", "3,987");
+			Browser b = m_Host.Open("recordgroup", "3,987", null);
 			Assert.Equal("/Host/Message.aspx", b.CurrentUrl);
 			Assert.Contains("Review 987 could not be loaded.", Messages(b.Last));
 		}
@@ -141,13 +108,13 @@ namespace Welririx.CDR.CodeEnforcement.Tests
 			Assert.Contains("You do not have the rights to record results for these reviews: 6", Messages(r));
 			Assert.Equal("COMPLY", Review(3, "RESULT"));
 			Assert.Equal(" ", Review(6, "RESULT"));
-			Assert.Equal("0", Sql("SELECT COUNT(*) FROM CEVIOLATEDCODE WHERE APCASEKEY = 2 AND TRIM(STATUS) = ''"));
+			Assert.Equal("0", m_Host.Sql("SELECT COUNT(*) FROM CEVIOLATEDCODE WHERE APCASEKEY = 2 AND TRIM(STATUS) = ''"));
 		}
 
 		[Fact]
 		public void GroupRescheduleResultRecordsEachReviewWithTheReReview()
 		{
-			string before = Sql("SELECT COUNT(*) FROM CASEREVIEW WHERE APCASEKEY = 3");
+			string before = m_Host.Sql("SELECT COUNT(*) FROM CASEREVIEW WHERE APCASEKEY = 3");
 			Browser b = OpenGroup("9");
 			string groupUrl = b.CurrentUrl;
 			b.PostBack("ebRevResult", "NOACC", "__hostevent", "nbSave");
@@ -156,8 +123,8 @@ namespace Welririx.CDR.CodeEnforcement.Tests
 			b.PostBack("ebIssuedDate", "2024-05-01", "ebDueDate", "2024-05-20", "ebAssign", "BJONES", "__hostevent", "btnReReviewOk");
 			Assert.Equal(groupUrl, b.CurrentUrl);
 			Assert.Equal("NOACC", Review(9, "RESULT"));
-			Assert.Equal((int.Parse(before) + 1).ToString(), Sql("SELECT COUNT(*) FROM CASEREVIEW WHERE APCASEKEY = 3"));
-			Assert.Equal("BJONES", Sql("SELECT ASSIGNEDTO FROM CASEREVIEW WHERE APCASEKEY = 3 ORDER BY APCASEREVIEWKEY DESC LIMIT 1"));
+			Assert.Equal((int.Parse(before) + 1).ToString(), m_Host.Sql("SELECT COUNT(*) FROM CASEREVIEW WHERE APCASEKEY = 3"));
+			Assert.Equal("BJONES", m_Host.Sql("SELECT ASSIGNEDTO FROM CASEREVIEW WHERE APCASEKEY = 3 ORDER BY APCASEREVIEWKEY DESC LIMIT 1"));
 			// Cancel closes the window (with the updated flag set).
 			b.PostBack("__hostevent", "btCancel");
 			Assert.Equal("/Default.aspx", b.CurrentUrl);
@@ -172,7 +139,7 @@ namespace Welririx.CDR.CodeEnforcement.Tests
 			Assert.StartsWith("/CaseReviewComplianceInfo.aspx?applet=", b.CurrentUrl);
 			b.PostBack("EBViolationStatus", "REFERRED", "EBStatusDateTime", "2024-06-01", "__hostevent", "btnComplyOk");
 			Assert.Equal("PARTIAL", Review(5, "RESULT"));
-			Assert.Equal("REFERRED", Sql("SELECT STATUS FROM CEVIOLATEDCODE WHERE VIOLATIONKEY = 5"));
+			Assert.Equal("REFERRED", m_Host.Sql("SELECT STATUS FROM CEVIOLATEDCODE WHERE VIOLATIONKEY = 5"));
 		}
 
 		[Fact]
@@ -197,8 +164,8 @@ namespace Welririx.CDR.CodeEnforcement.Tests
 			Assert.StartsWith("/CaseUpdateCodeViolationStatus.aspx?applet=", b.CurrentUrl);
 			r = b.PostBack("ebStatusCode", "VOIDED", "ebStatusDateTime", "2024-06-01", "hcComments", "Rewired.", "__hostevent", "btOk");
 			Assert.Equal(groupUrl, b.CurrentUrl);
-			Assert.Equal("VOIDED", Sql("SELECT STATUS FROM CEVIOLATEDCODE WHERE VIOLATIONKEY = 6"));
-			Assert.Equal("Rewired.", Sql("SELECT COMMENTS FROM CEVIOLATEDCODE WHERE VIOLATIONKEY = 6"));
+			Assert.Equal("VOIDED", m_Host.Sql("SELECT STATUS FROM CEVIOLATEDCODE WHERE VIOLATIONKEY = 6"));
+			Assert.Equal("Rewired.", m_Host.Sql("SELECT COMMENTS FROM CEVIOLATEDCODE WHERE VIOLATIONKEY = 6"));
 			// The grid is read again: the violation is no longer open.
 			Assert.DoesNotContain("PMC 605.1", r.Body);
 		}

@@ -8,6 +8,7 @@ using Welririx.Core.Business;
 using Welririx.UI.Web;
 using Welririx.UI.Web.Events;
 using Xunit;
+using static Welririx.CDR.CodeEnforcement.Tests.Markup;
 
 namespace Welririx.CDR.CodeEnforcement.Tests
 {
@@ -169,12 +170,17 @@ namespace Welririx.CDR.CodeEnforcement.Tests
 	/// <summary>
 	/// The web application hosted once for the host tests, with the test pages added.
 	/// </summary>
-	public class HostFixture : IDisposable
+	public class HostFixture : PageHostFixture
 	{
 		private const string Head = "<!DOCTYPE html><html><head runat=\"server\"><title>t</title></head><body><form id=\"form1\" runat=\"server\">";
 		private const string Foot = "</form></body></html>";
 
 		public HostFixture()
+			: base(Pages())
+		{
+		}
+
+		private static Dictionary<string, string> Pages()
 		{
 			Dictionary<string, string> pages = new Dictionary<string, string>();
 			pages["HostTestOpen.aspx"] = "<%@ Page Language=\"C#\" Inherits=\"Welririx.CDR.CodeEnforcement.Tests.HostTestOpenPage\" %>";
@@ -191,14 +197,7 @@ namespace Welririx.CDR.CodeEnforcement.Tests
 				+ "<w:Button id=\"btDone\" runat=\"server\" Method=\"Done\" />" + Foot;
 			pages["HostTestModal.aspx"] = "<%@ Page Language=\"C#\" Inherits=\"Welririx.UI.Web.Controls.Page\" %>" + Head
 				+ "<w:Button id=\"btModalOk\" runat=\"server\" Method=\"ModalOk\" />" + Foot;
-			Host = new PageHost(pages);
-		}
-
-		public PageHost Host { get; private set; }
-
-		public void Dispose()
-		{
-			Host.Dispose();
+			return pages;
 		}
 	}
 
@@ -210,18 +209,6 @@ namespace Welririx.CDR.CodeEnforcement.Tests
 		public HostTests(HostFixture fixture)
 		{
 			m_Host = fixture.Host;
-		}
-
-		private static string Span(string body, string id)
-		{
-			Match m = Regex.Match(body, "<span class=\"label\" id=\"" + id + "\">([^<]*)</span>");
-			return m.Success ? System.Web.HttpUtility.HtmlDecode(m.Groups[1].Value) : null;
-		}
-
-		private static string BoxValue(string body, string id)
-		{
-			Match m = Regex.Match(body, "<input type=\"text\" id=\"" + id + "\" name=\"[^\"]*\" value=\"([^\"]*)\"");
-			return m.Success ? System.Web.HttpUtility.HtmlDecode(m.Groups[1].Value) : null;
 		}
 
 		private Browser OpenParent()
@@ -243,7 +230,7 @@ namespace Welririx.CDR.CodeEnforcement.Tests
 			Assert.Equal(200, r.Status);
 			// The label is bound to the same property and is filled from the component.
 			Assert.Equal("Hello", Span(r.Body, "lbName"));
-			Assert.Equal("42", BoxValue(r.Body, "ebCount"));
+			Assert.Equal("42", Box(r.Body, "ebCount"));
 			// A later request still shows the component's value.
 			r = b.Get(b.CurrentUrl);
 			Assert.Equal("Hello", Span(r.Body, "lbName"));
@@ -330,7 +317,7 @@ namespace Welririx.CDR.CodeEnforcement.Tests
 			PageResponse r = b.Post("/Default.aspx", "job", "detaillog", "key", "987654");
 			Assert.StartsWith("/CaseReviewDetailLog.aspx?applet=CaseReviewDetailLogApplet_", b.CurrentUrl);
 			Assert.Equal(200, r.Status);
-			Assert.Equal("", BoxValue(r.Body, "ebDescription"));
+			Assert.Equal("", Box(r.Body, "ebDescription"));
 			Assert.Contains("<div class=\"norows\">No rows.</div>", r.Body);
 			Assert.DoesNotContain("msgbox", r.Body);
 		}
@@ -338,17 +325,17 @@ namespace Welririx.CDR.CodeEnforcement.Tests
 		[Fact]
 		public void DetailLogShowsTheDetailAndItsLogRows()
 		{
-			string key = m_Host.Runner.Scalar("SELECT REVIEWDETAILKEY FROM CEREVIEWDETAILLOG GROUP BY REVIEWDETAILKEY ORDER BY COUNT(*) DESC, REVIEWDETAILKEY LIMIT 1");
+			string key = m_Host.Sql("SELECT REVIEWDETAILKEY FROM CEREVIEWDETAILLOG GROUP BY REVIEWDETAILKEY ORDER BY COUNT(*) DESC, REVIEWDETAILKEY LIMIT 1");
 			Assert.True(key != null, "The seed has no review detail with log entries.");
-			string description = m_Host.Runner.Scalar("SELECT t.DESCRIPTION FROM CEREVIEWDETAIL d JOIN CEREVIEWDETAILTYPE t ON t.APCASEREVDTLTYPEKEY = d.APCASEREVDTLTYPEKEY WHERE d.REVIEWDETAILKEY = " + key);
-			int count = int.Parse(m_Host.Runner.Scalar("SELECT COUNT(*) FROM CEREVIEWDETAILLOG WHERE REVIEWDETAILKEY = " + key));
-			string firstLog = m_Host.Runner.Scalar("SELECT DESCRIPTION FROM CEREVIEWDETAILLOG WHERE REVIEWDETAILKEY = " + key + " ORDER BY DETAILLOGKEY LIMIT 1");
+			string description = m_Host.Sql("SELECT t.DESCRIPTION FROM CEREVIEWDETAIL d JOIN CEREVIEWDETAILTYPE t ON t.APCASEREVDTLTYPEKEY = d.APCASEREVDTLTYPEKEY WHERE d.REVIEWDETAILKEY = " + key);
+			int count = int.Parse(m_Host.Sql("SELECT COUNT(*) FROM CEREVIEWDETAILLOG WHERE REVIEWDETAILKEY = " + key));
+			string firstLog = m_Host.Sql("SELECT DESCRIPTION FROM CEREVIEWDETAILLOG WHERE REVIEWDETAILKEY = " + key + " ORDER BY DETAILLOGKEY LIMIT 1");
 
 			Browser b = m_Host.NewBrowser();
 			PageResponse r = b.Post("/Default.aspx", "job", "detaillog", "key", key);
 			Assert.StartsWith("/CaseReviewDetailLog.aspx?applet=CaseReviewDetailLogApplet_", b.CurrentUrl);
 			Assert.DoesNotContain("msgbox", r.Body);
-			Assert.Equal(description, BoxValue(r.Body, "ebDescription"));
+			Assert.Equal(description, Box(r.Body, "ebDescription"));
 			Assert.Equal(count, Regex.Matches(r.Body, "<tr class=\"row\"").Count);
 			Assert.Contains(System.Web.HttpUtility.HtmlEncode(firstLog), r.Body);
 

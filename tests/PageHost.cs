@@ -5,6 +5,7 @@ using System.Text;
 using System.Text.RegularExpressions;
 using System.Web;
 using System.Web.Hosting;
+using Xunit;
 
 namespace Welririx.CDR.CodeEnforcement.Tests
 {
@@ -219,6 +220,29 @@ namespace Welririx.CDR.CodeEnforcement.Tests
 			return new Browser(this);
 		}
 
+		/// <summary>
+		/// A new browser that asks the start page for the job with the key(s); when page is given,
+		/// the job must have opened a page whose URL starts with it.
+		/// </summary>
+		public Browser Open(string job, string key, string page)
+		{
+			Browser b = NewBrowser();
+			b.Post("/Default.aspx", "job", job, "key", key);
+			if (page != null)
+			{
+				Assert.StartsWith(page, b.CurrentUrl);
+			}
+			return b;
+		}
+
+		/// <summary>
+		/// The first value of a query on the application's database, as text.
+		/// </summary>
+		public string Sql(string sql)
+		{
+			return m_Runner.Scalar(sql);
+		}
+
 		private static string FindSrc()
 		{
 			string dir = AppDomain.CurrentDomain.BaseDirectory;
@@ -268,6 +292,53 @@ namespace Welririx.CDR.CodeEnforcement.Tests
 			catch (UnauthorizedAccessException)
 			{
 			}
+		}
+	}
+
+	/// <summary>
+	/// The web application hosted once for a test class; a derived fixture adds its test pages.
+	/// </summary>
+	public class PageHostFixture : IDisposable
+	{
+		public PageHostFixture()
+			: this(null)
+		{
+		}
+
+		protected PageHostFixture(IDictionary<string, string> extraPages)
+		{
+			Host = new PageHost(extraPages);
+		}
+
+		public PageHost Host { get; private set; }
+
+		public void Dispose()
+		{
+			Host.Dispose();
+		}
+	}
+
+	/// <summary>
+	/// Values read from a rendered page.
+	/// </summary>
+	public static class Markup
+	{
+		/// <summary>
+		/// The text of the label with the id, or null.
+		/// </summary>
+		public static string Span(string body, string id)
+		{
+			Match m = Regex.Match(body, "<span class=\"label\" id=\"" + id + "\">([^<]*)</span>");
+			return m.Success ? HttpUtility.HtmlDecode(m.Groups[1].Value) : null;
+		}
+
+		/// <summary>
+		/// The value of the text box with the id, or null.
+		/// </summary>
+		public static string Box(string body, string id)
+		{
+			Match m = Regex.Match(body, "<input type=\"text\" id=\"" + id + "\" name=\"[^\"]*\" value=\"([^\"]*)\"");
+			return m.Success ? HttpUtility.HtmlDecode(m.Groups[1].Value) : null;
 		}
 	}
 

@@ -92,9 +92,14 @@ namespace Welririx.CDR.CodeEnforcement.Tests
 		}
 	}
 
-	public class PopupFixture : IDisposable
+	public class PopupFixture : PageHostFixture
 	{
 		public PopupFixture()
+			: base(Pages())
+		{
+		}
+
+		private static Dictionary<string, string> Pages()
 		{
 			Dictionary<string, string> pages = new Dictionary<string, string>();
 			pages["PopupTestOpen.aspx"] = "<%@ Page Language=\"C#\" Inherits=\"Welririx.CDR.CodeEnforcement.Tests.PopupTestOpenPage\" %>";
@@ -104,14 +109,7 @@ namespace Welririx.CDR.CodeEnforcement.Tests
 				+ "<w:Label id=\"lbResult\" runat=\"server\" Bind=\"Thing.Result\" />" + bt + "Codes\" Method=\"Codes\" />" + bt + "Group\" Method=\"GroupCodes\" />"
 				+ bt + "Details\" Method=\"Details\" />" + bt + "Blank\" Method=\"Blank\" />" + ucc + "CaseReviewLogGridApplet\" id=\"uccLog\" />"
 				+ ucc + "CaseReviewCodeViolationGridApplet\" id=\"uccViol\" /><w:UserControlContainer id=\"uccBlank\" runat=\"server\" /></form></body></html>";
-			Host = new PageHost(pages);
-		}
-
-		public PageHost Host { get; private set; }
-
-		public void Dispose()
-		{
-			Host.Dispose();
+			return pages;
 		}
 	}
 
@@ -154,7 +152,7 @@ namespace Welririx.CDR.CodeEnforcement.Tests
 
 		private int Count(string sql)
 		{
-			return int.Parse(m_Host.Runner.Scalar(sql));
+			return int.Parse(m_Host.Sql(sql));
 		}
 
 		[Fact]

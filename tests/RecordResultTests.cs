@@ -6,6 +6,7 @@ using Welririx.Core.Business;
 using Welririx.UI.Web;
 using Welririx.UI.Web.Events;
 using Xunit;
+using static Welririx.CDR.CodeEnforcement.Tests.Markup;
 
 namespace Welririx.CDR.CodeEnforcement.Tests
 {
@@ -52,22 +53,20 @@ namespace Welririx.CDR.CodeEnforcement.Tests
 	/// <summary>
 	/// The web application with the opener's pages.
 	/// </summary>
-	public class RecordResultFixture : IDisposable
+	public class RecordResultFixture : PageHostFixture
 	{
 		public RecordResultFixture()
+			: base(Pages())
+		{
+		}
+
+		private static Dictionary<string, string> Pages()
 		{
 			Dictionary<string, string> pages = new Dictionary<string, string>();
 			pages["RecordOpenerStart.aspx"] = "<%@ Page Language=\"C#\" Inherits=\"Welririx.CDR.CodeEnforcement.Tests.HostTestOpenPage\" %>";
 			pages["RecordOpener.aspx"] = "<%@ Page Language=\"C#\" Inherits=\"Welririx.UI.Web.Controls.Page\" %><html><head runat=\"server\"><title>t</title></head><body><form id=\"form1\" runat=\"server\">"
 				+ "<w:Label id=\"lbClosed\" runat=\"server\" Bind=\"Opener.Closed\" /><w:Button id=\"btOpen\" runat=\"server\" Method=\"OpenRecord\" /></form></body></html>";
-			Host = new PageHost(pages);
-		}
-
-		public PageHost Host { get; private set; }
-
-		public void Dispose()
-		{
-			Host.Dispose();
+			return pages;
 		}
 	}
 
@@ -84,21 +83,7 @@ namespace Welririx.CDR.CodeEnforcement.Tests
 
 		private Browser Open(int reviewKey)
 		{
-			Browser b = m_Host.NewBrowser();
-			b.Post("/Default.aspx", "job", "record", "key", reviewKey.ToString());
-			Assert.StartsWith(RecordPage, b.CurrentUrl);
-			return b;
-		}
-
-		private string Db(string sql)
-		{
-			return m_Host.Runner.Scalar(sql);
-		}
-
-		private static string Box(string body, string id)
-		{
-			Match m = Regex.Match(body, "<input type=\"text\" id=\"" + id + "\" name=\"[^\"]*\" value=\"([^\"]*)\"");
-			return m.Success ? System.Web.HttpUtility.HtmlDecode(m.Groups[1].Value) : null;
+			return m_Host.Open("record", reviewKey.ToString(), RecordPage);
 		}
 
 		private static bool Disabled(string body, string id)
@@ -133,10 +118,10 @@ namespace Welririx.CDR.CodeEnforcement.Tests
 			Assert.Equal("CE-2024-0002", Box(b.Last.Body, "ebCaseNumber"));
 			PageResponse r = b.PostBack(Result, "PASS", "tpgDetails_c$ebActualTime", "2.5", "__hostevent", "btnAssignReview");
 			Assert.Contains("The review result was recorded.", r.Body);
-			Assert.Equal("PASS", Db("SELECT RESULT FROM CASEREVIEW WHERE APCASEREVIEWKEY = 9"));
-			Assert.Equal("JSMITH", Db("SELECT RESULTBY FROM CASEREVIEW WHERE APCASEREVIEWKEY = 9"));
-			Assert.NotNull(Db("SELECT RESULTDTTM FROM CASEREVIEW WHERE APCASEREVIEWKEY = 9"));
-			Assert.Equal("2.5", Db("SELECT ACTUALTIME FROM CASEREVIEW WHERE APCASEREVIEWKEY = 9"));
+			Assert.Equal("PASS", m_Host.Sql("SELECT RESULT FROM CASEREVIEW WHERE APCASEREVIEWKEY = 9"));
+			Assert.Equal("JSMITH", m_Host.Sql("SELECT RESULTBY FROM CASEREVIEW WHERE APCASEREVIEWKEY = 9"));
+			Assert.NotNull(m_Host.Sql("SELECT RESULTDTTM FROM CASEREVIEW WHERE APCASEREVIEWKEY = 9"));
+			Assert.Equal("2.5", m_Host.Sql("SELECT ACTUALTIME FROM CASEREVIEW WHERE APCASEREVIEWKEY = 9"));
 		}
 
 		[Fact]
@@ -148,7 +133,7 @@ namespace Welririx.CDR.CodeEnforcement.Tests
 			r = b.PostBack(Result, " ", "__hostevent", "btnSaveClose");
 			Assert.StartsWith(RecordPage, b.CurrentUrl);
 			Assert.DoesNotContain("msgbox", r.Body);
-			Assert.Equal(" ", Db("SELECT RESULT FROM CASEREVIEW WHERE APCASEREVIEWKEY = 4"));
+			Assert.Equal(" ", m_Host.Sql("SELECT RESULT FROM CASEREVIEW WHERE APCASEREVIEWKEY = 4"));
 		}
 
 		[Fact]
@@ -158,11 +143,11 @@ namespace Welririx.CDR.CodeEnforcement.Tests
 			string page = b.CurrentUrl;
 			b.PostBack(Result, "NOACC", "__hostevent", "btnAssignReview");
 			Assert.StartsWith("/CaseReReview.aspx?applet=", b.CurrentUrl);
-			Assert.Equal(" ", Db("SELECT RESULT FROM CASEREVIEW WHERE APCASEREVIEWKEY = 5"));
+			Assert.Equal(" ", m_Host.Sql("SELECT RESULT FROM CASEREVIEW WHERE APCASEREVIEWKEY = 5"));
 			b.PostBack("ebIssuedDate", "2024-06-01", "ebDueDate", "2024-06-10", "ebDepartment", "CODE", "ebAssign", "BJONES", "hcComments", "Try again", "__hostevent", "btnReReviewOk");
 			Assert.Equal(page, b.CurrentUrl);
-			Assert.Equal("NOACC", Db("SELECT RESULT FROM CASEREVIEW WHERE APCASEREVIEWKEY = 5"));
-			Assert.Equal("BJONES|1|2024-06-10", Db("SELECT ASSIGNEDTO || '|' || ISASSIGNED || '|' || substr(SUSPDT, 1, 10) FROM CASEREVIEW WHERE APCASEKEY = 4 AND COMMENTS = 'Try again'"));
+			Assert.Equal("NOACC", m_Host.Sql("SELECT RESULT FROM CASEREVIEW WHERE APCASEREVIEWKEY = 5"));
+			Assert.Equal("BJONES|1|2024-06-10", m_Host.Sql("SELECT ASSIGNEDTO || '|' || ISASSIGNED || '|' || substr(SUSPDT, 1, 10) FROM CASEREVIEW WHERE APCASEKEY = 4 AND COMMENTS = 'Try again'"));
 		}
 
 		[Fact]
@@ -174,9 +159,9 @@ namespace Welririx.CDR.CodeEnforcement.Tests
 			Assert.StartsWith("/CaseReviewComplianceInfo.aspx?applet=", b.CurrentUrl);
 			b.PostBack("EBViolationStatus", "VOIDED", "EBStatusDateTime", "2024-07-01", "__hostevent", "btnComplyOk");
 			Assert.Equal(page, b.CurrentUrl);
-			Assert.Equal("PARTIAL", Db("SELECT RESULT FROM CASEREVIEW WHERE APCASEREVIEWKEY = 3"));
-			Assert.Equal("2", Db("SELECT COUNT(*) FROM CEVIOLATEDCODE WHERE APCASEKEY = 2 AND STATUS = 'VOIDED' AND STATUSDTTM LIKE '2024-07-01%'"));
-			Assert.Equal("COMPLIED", Db("SELECT STATUS FROM CEVIOLATEDCODE WHERE VIOLATIONKEY = 4"));
+			Assert.Equal("PARTIAL", m_Host.Sql("SELECT RESULT FROM CASEREVIEW WHERE APCASEREVIEWKEY = 3"));
+			Assert.Equal("2", m_Host.Sql("SELECT COUNT(*) FROM CEVIOLATEDCODE WHERE APCASEKEY = 2 AND STATUS = 'VOIDED' AND STATUSDTTM LIKE '2024-07-01%'"));
+			Assert.Equal("COMPLIED", m_Host.Sql("SELECT STATUS FROM CEVIOLATEDCODE WHERE VIOLATIONKEY = 4"));
 		}
 
 		[Fact]
@@ -189,8 +174,8 @@ namespace Welririx.CDR.CodeEnforcement.Tests
 			Assert.Contains("The review result was recorded.", r.Body);
 			Assert.DoesNotContain("msgbox error", r.Body);
 			Assert.Contains("gReviewCodeViolations$r0c2\" value=\"COMPLIED\"", r.Body);
-			Assert.Equal("COMPLY", Db("SELECT RESULT FROM CASEREVIEW WHERE APCASEREVIEWKEY = 7"));
-			Assert.Equal("COMPLIED", Db("SELECT STATUS FROM CEVIOLATEDCODE WHERE VIOLATIONKEY = 6"));
+			Assert.Equal("COMPLY", m_Host.Sql("SELECT RESULT FROM CASEREVIEW WHERE APCASEREVIEWKEY = 7"));
+			Assert.Equal("COMPLIED", m_Host.Sql("SELECT STATUS FROM CEVIOLATEDCODE WHERE VIOLATIONKEY = 6"));
 		}
 
 		[Fact]
@@ -209,7 +194,7 @@ namespace Welririx.CDR.CodeEnforcement.Tests
 			r = b.PostBack(Result, "PASS", "__hostevent", "btnSaveClose");
 			Assert.Equal(opener, b.CurrentUrl);
 			Assert.Contains(">True,2</span>", r.Body);
-			Assert.Equal("PASS", Db("SELECT RESULT FROM CASEREVIEW WHERE APCASEREVIEWKEY = 8"));
+			Assert.Equal("PASS", m_Host.Sql("SELECT RESULT FROM CASEREVIEW WHERE APCASEREVIEWKEY = 8"));
 		}
 
 		[Fact]
@@ -235,16 +220,16 @@ namespace Welririx.CDR.CodeEnforcement.Tests
 				Pick(b, "ReviewDetailTypeGrid", 0, "NavBarSelectButton", "__hostevent", R + "_c$btAddReviewDetail");
 			}
 			Assert.Equal(2, Regex.Matches(b.Last.Body, "<tr class=\"row\"").Count);
-			Assert.Equal("2|4", Db("SELECT (SELECT CASEDETAILTYPEKEY FROM CECASEDETAIL WHERE APCASEKEY = 3) || '|' || APCASEREVDTLTYPEKEY FROM CEREVIEWDETAIL WHERE APCASEREVIEWKEY = 9"));
+			Assert.Equal("2|4", m_Host.Sql("SELECT (SELECT CASEDETAILTYPEKEY FROM CECASEDETAIL WHERE APCASEKEY = 3) || '|' || APCASEREVDTLTYPEKEY FROM CEREVIEWDETAIL WHERE APCASEREVIEWKEY = 9"));
 			b.PostBack(R + "_c$gridReviewDetails$on", "1", R + "_c$gridReviewDetails$del", "0", "__hostevent", R + "_c$gridReviewDetails|delete");
-			Assert.Equal("0", Db("SELECT COUNT(*) FROM CEREVIEWDETAIL WHERE APCASEREVIEWKEY = 9"));
+			Assert.Equal("0", m_Host.Sql("SELECT COUNT(*) FROM CEREVIEWDETAIL WHERE APCASEREVIEWKEY = 9"));
 
 			// Zoning's district may not be deleted.
 			b = Open(5);
 			b.PostBack("__hostevent", C);
 			PageResponse r = b.PostBack(C + "_c$gridCaseDetails$on", "1", C + "_c$gridCaseDetails$del", "0", "__hostevent", C + "_c$gridCaseDetails|delete");
 			Assert.Contains("User does not have access to delete Zoning district case details.", r.Body);
-			Assert.Equal("1", Db("SELECT COUNT(*) FROM CECASEDETAIL WHERE CASEDETAILKEY = 4"));
+			Assert.Equal("1", m_Host.Sql("SELECT COUNT(*) FROM CECASEDETAIL WHERE CASEDETAILKEY = 4"));
 		}
 
 		[Fact]
@@ -259,7 +244,7 @@ namespace Welririx.CDR.CodeEnforcement.Tests
 			Assert.StartsWith("/CaseUpdateCodeViolationStatus.aspx?applet=", b.CurrentUrl);
 			PageResponse r = b.PostBack("ebStatusCode", "REFERRED", "ebStatusDateTime", "2024-06-01", "hcComments", "Sent on.", "__hostevent", "btOk");
 			Assert.Equal(page, b.CurrentUrl);
-			Assert.Equal("REFERRED|Sent on.", Db("SELECT STATUS || '|' || COMMENTS FROM CEVIOLATEDCODE WHERE VIOLATIONKEY = 5"));
+			Assert.Equal("REFERRED|Sent on.", m_Host.Sql("SELECT STATUS || '|' || COMMENTS FROM CEVIOLATEDCODE WHERE VIOLATIONKEY = 5"));
 			Assert.Contains("<td>REFERRED</td>", r.Body);
 		}
 

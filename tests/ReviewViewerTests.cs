@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using System.Text.RegularExpressions;
 using Xunit;
@@ -6,42 +5,21 @@ using Xunit;
 namespace Welririx.CDR.CodeEnforcement.Tests
 {
 	/// <summary>
-	/// The web application hosted once for the review viewer tests.
-	/// </summary>
-	public class ReviewViewerFixture : IDisposable
-	{
-		public ReviewViewerFixture()
-		{
-			Host = new PageHost(null);
-		}
-
-		public PageHost Host { get; private set; }
-
-		public void Dispose()
-		{
-			Host.Dispose();
-		}
-	}
-
-	/// <summary>
 	/// The review viewer's jobs, each opened from the start page's viewer entry. Each test works
 	/// on its own reviews and cases, so the order they run in does not matter.
 	/// </summary>
-	public class ReviewViewerTests : IClassFixture<ReviewViewerFixture>
+	public class ReviewViewerTests : IClassFixture<PageHostFixture>
 	{
 		private readonly PageHost m_Host;
 
-		public ReviewViewerTests(ReviewViewerFixture fixture)
+		public ReviewViewerTests(PageHostFixture fixture)
 		{
 			m_Host = fixture.Host;
 		}
 
 		private Browser Open(int reviewKey)
 		{
-			Browser b = m_Host.NewBrowser();
-			b.Post("/Default.aspx", "job", "viewer", "key", reviewKey.ToString());
-			Assert.StartsWith("/CaseReviewViewer.aspx?applet=CaseReviewViewerApplet_", b.CurrentUrl);
-			return b;
+			return m_Host.Open("viewer", reviewKey.ToString(), "/CaseReviewViewer.aspx?applet=CaseReviewViewerApplet_");
 		}
 
 		/// <summary>
@@ -64,11 +42,6 @@ namespace Welririx.CDR.CodeEnforcement.Tests
 		{
 			Match m = Regex.Match(r.Body, "<(input|textarea|button)[^>]* id=\"" + id + "\"[^>]*>");
 			return m.Success ? m.Value : null;
-		}
-
-		private string Db(string sql)
-		{
-			return m_Host.Runner.Scalar(sql);
 		}
 
 		#region Opening, access and constraints
@@ -157,8 +130,8 @@ namespace Welririx.CDR.CodeEnforcement.Tests
 
 			r = Click(b, "btSave", "tabPage1_c$hcReviewComments", "Repairs checked.", "tabPage1_c$ebDueDate", "2024-03-09");
 			Assert.True(Shown(r, "RecordSaved"));
-			Assert.Equal("Repairs checked.", Db("SELECT COMMENTS FROM CASEREVIEW WHERE APCASEREVIEWKEY = 3"));
-			Assert.StartsWith("2024-03-09", Db("SELECT SUSPDT FROM CASEREVIEW WHERE APCASEREVIEWKEY = 3"));
+			Assert.Equal("Repairs checked.", m_Host.Sql("SELECT COMMENTS FROM CASEREVIEW WHERE APCASEREVIEWKEY = 3"));
+			Assert.StartsWith("2024-03-09", m_Host.Sql("SELECT SUSPDT FROM CASEREVIEW WHERE APCASEREVIEWKEY = 3"));
 			Assert.Contains("disabled", Tag(r, "tabPage1_c_hcReviewComments"));
 
 			r = Click(Open(6), "btEdit");
@@ -184,10 +157,10 @@ namespace Welririx.CDR.CodeEnforcement.Tests
 			Assert.StartsWith("/CaseUpdateCodeViolationStatus.aspx?applet=", b.CurrentUrl);
 			r = Click(b, "btOk", "ebStatusCode", "COMPLIED", "ebStatusDateTime", "2024-06-01", "hcComments", "Repaired.");
 			Assert.StartsWith("/CaseReviewViewer.aspx?applet=", b.CurrentUrl);
-			Assert.Equal("2", Db("SELECT COUNT(*) FROM CEVIOLATEDCODE WHERE APCASEKEY = 2 AND STATUS = 'COMPLIED' AND STATUSDTTM LIKE '2024-06-01%'"));
-			Assert.Equal("North wall.<br><br>Repaired.", Db("SELECT COMMENTS FROM CEVIOLATEDCODE WHERE VIOLATIONKEY = 2"));
-			Assert.Equal("Repaired.", Db("SELECT COMMENTS FROM CEVIOLATEDCODE WHERE VIOLATIONKEY = 3"));
-			Assert.Equal("4", Db("SELECT PROCESSSTATEKEY FROM CECASE WHERE APCASEKEY = 2"));
+			Assert.Equal("2", m_Host.Sql("SELECT COUNT(*) FROM CEVIOLATEDCODE WHERE APCASEKEY = 2 AND STATUS = 'COMPLIED' AND STATUSDTTM LIKE '2024-06-01%'"));
+			Assert.Equal("North wall.<br><br>Repaired.", m_Host.Sql("SELECT COMMENTS FROM CEVIOLATEDCODE WHERE VIOLATIONKEY = 2"));
+			Assert.Equal("Repaired.", m_Host.Sql("SELECT COMMENTS FROM CEVIOLATEDCODE WHERE VIOLATIONKEY = 3"));
+			Assert.Equal("4", m_Host.Sql("SELECT PROCESSSTATEKEY FROM CECASE WHERE APCASEKEY = 2"));
 			Assert.Equal(3, Regex.Matches(r.Body, "<td>COMPLIED</td>").Count);
 		}
 
@@ -208,7 +181,7 @@ namespace Welririx.CDR.CodeEnforcement.Tests
 				Click(b, "btSelect", "CaseDetailTypeGrid$on", "1", "CaseDetailTypeGrid$sel", "0");
 				Assert.StartsWith("/CaseReviewViewer.aspx?applet=", b.CurrentUrl);
 			}
-			Assert.Equal("1", Db("SELECT COUNT(*) FROM CECASEDETAIL WHERE APCASEKEY = 3"));
+			Assert.Equal("1", m_Host.Sql("SELECT COUNT(*) FROM CECASEDETAIL WHERE APCASEKEY = 3"));
 			Assert.Single(Regex.Matches(b.Last.Body, "<tr class=\"row\""));
 		}
 
@@ -219,7 +192,7 @@ namespace Welririx.CDR.CodeEnforcement.Tests
 			Browser b = Open(3);
 			PageResponse r = Click(b, "tpgCaseDetailsPage");
 			r = Click(b, "tpgCaseDetailsPage_c$gridCaseDetails|delete", "tpgCaseDetailsPage_c$gridCaseDetails$on", "1", "tpgCaseDetailsPage_c$gridCaseDetails$del", "1");
-			Assert.Equal("0", Db("SELECT COUNT(*) FROM CECASEDETAIL WHERE CASEDETAILKEY = 3"));
+			Assert.Equal("0", m_Host.Sql("SELECT COUNT(*) FROM CECASEDETAIL WHERE CASEDETAILKEY = 3"));
 			Assert.Single(Regex.Matches(r.Body, "<tr class=\"row\""));
 
 			// Zoning's district may not.
@@ -227,7 +200,7 @@ namespace Welririx.CDR.CodeEnforcement.Tests
 			Click(b, "tpgCaseDetailsPage");
 			r = Click(b, "tpgCaseDetailsPage_c$gridCaseDetails|delete", "tpgCaseDetailsPage_c$gridCaseDetails$on", "1", "tpgCaseDetailsPage_c$gridCaseDetails$del", "0");
 			Assert.Contains("User does not have access to delete Zoning district case details.", r.Body);
-			Assert.Equal("1", Db("SELECT COUNT(*) FROM CECASEDETAIL WHERE CASEDETAILKEY = 4"));
+			Assert.Equal("1", m_Host.Sql("SELECT COUNT(*) FROM CECASEDETAIL WHERE CASEDETAILKEY = 4"));
 		}
 
 		[Fact]
@@ -241,7 +214,7 @@ namespace Welririx.CDR.CodeEnforcement.Tests
 				Click(b, "NavBarSelectButton", "ReviewDetailTypeGrid$on", "1", "ReviewDetailTypeGrid$sel", "2");
 				Assert.StartsWith("/CaseReviewViewer.aspx?applet=", b.CurrentUrl);
 			}
-			Assert.Equal("2", Db("SELECT group_concat(APCASEREVDTLTYPEKEY) FROM CEREVIEWDETAIL WHERE APCASEREVIEWKEY = 4"));
+			Assert.Equal("2", m_Host.Sql("SELECT group_concat(APCASEREVDTLTYPEKEY) FROM CEREVIEWDETAIL WHERE APCASEREVIEWKEY = 4"));
 			Assert.Single(Regex.Matches(b.Last.Body, "<tr class=\"row\""));
 		}
 

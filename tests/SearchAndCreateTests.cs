@@ -20,20 +20,11 @@ namespace Welririx.CDR.CodeEnforcement.Tests
 		}
 	}
 
-	public class SearchAndCreateFixture : IDisposable
+	public class SearchAndCreateFixture : PageHostFixture
 	{
 		public SearchAndCreateFixture()
+			: base(new Dictionary<string, string> { { "SearchFromCase.aspx", "<%@ Page Language=\"C#\" Inherits=\"Welririx.CDR.CodeEnforcement.Tests.SearchFromCaseOpenPage\" %>" } })
 		{
-			Dictionary<string, string> pages = new Dictionary<string, string>();
-			pages["SearchFromCase.aspx"] = "<%@ Page Language=\"C#\" Inherits=\"Welririx.CDR.CodeEnforcement.Tests.SearchFromCaseOpenPage\" %>";
-			Host = new PageHost(pages);
-		}
-
-		public PageHost Host { get; private set; }
-
-		public void Dispose()
-		{
-			Host.Dispose();
 		}
 	}
 
@@ -60,11 +51,6 @@ namespace Welririx.CDR.CodeEnforcement.Tests
 			return keys;
 		}
 
-		private string Sql(string sql)
-		{
-			return m_Host.Runner.Scalar(sql);
-		}
-
 		private static PageResponse Search(Browser b, string reviewer, string caseNo, string button, params string[] more)
 		{
 			List<string> f = new List<string> { G + "$on", "1", "uccCriteria_c$ebReviewer", reviewer, "uccCriteria_c$ebCaseNumber", caseNo,
@@ -84,20 +70,12 @@ namespace Welririx.CDR.CodeEnforcement.Tests
 			return b.PostBack(f.ToArray());
 		}
 
-		private Browser Open(string job, string key, string page)
-		{
-			Browser b = m_Host.NewBrowser();
-			b.Post("/Default.aspx", "job", job, "key", key);
-			Assert.StartsWith(page, b.CurrentUrl);
-			return b;
-		}
-
 		#region Issue 9: the review search
 
 		[Fact]
 		public void SearchOpensWithDefaultsAndFindsTypedReviewsWithoutResult()
 		{
-			Browser b = Open("search", "", "/Host/Search.aspx?applet=CaseReviewRecordResultSearchApplet_");
+			Browser b = m_Host.Open("search", "", "/Host/Search.aspx?applet=CaseReviewRecordResultSearchApplet_");
 			List<string> rows = Rows(b.Last.Body);
 			Assert.Contains("6", rows);
 			Assert.Contains("7", rows);
@@ -120,7 +98,7 @@ namespace Welririx.CDR.CodeEnforcement.Tests
 		[Fact]
 		public void RecordResultsOpensOneOrGroupOrSaysNoneSelected()
 		{
-			Browser b = Open("search", "", "/Host/Search.aspx?applet=CaseReviewRecordResultSearchApplet_");
+			Browser b = m_Host.Open("search", "", "/Host/Search.aspx?applet=CaseReviewRecordResultSearchApplet_");
 			string url = b.CurrentUrl;
 			Assert.Contains("No reviews are selected in the grid.", Search(b, "", "", "button2").Body);
 			List<string> rows = Rows(b.Last.Body);
@@ -136,7 +114,7 @@ namespace Welririx.CDR.CodeEnforcement.Tests
 		[Fact]
 		public void SavedResultRunsTheSearchAgainAndClearsTheSelection()
 		{
-			Browser b = Open("search", "", "/Host/Search.aspx?applet=CaseReviewRecordResultSearchApplet_");
+			Browser b = m_Host.Open("search", "", "/Host/Search.aspx?applet=CaseReviewRecordResultSearchApplet_");
 			string url = b.CurrentUrl;
 			Search(b, "", "", "button2", G + "$sel", Rows(b.Last.Body).IndexOf("3").ToString());
 			PageResponse r = b.PostBack("tpgDetails_c$ebReviewResult", "PASS", "__hostevent", "btnSaveClose");
@@ -149,7 +127,7 @@ namespace Welririx.CDR.CodeEnforcement.Tests
 		[Fact]
 		public void SearchLookupsAreOutsideTheModule()
 		{
-			Browser b = Open("search", "", "/Host/Search.aspx?applet=CaseReviewRecordResultSearchApplet_");
+			Browser b = m_Host.Open("search", "", "/Host/Search.aspx?applet=CaseReviewRecordResultSearchApplet_");
 			Assert.Contains("Welririx.CDR.CodeEnforcement.CodeEnforcementPopupApplet(True) is not part of this module.", Search(b, "", "", "button4").Body);
 			Assert.Contains("Welririx.CDR.ApplicationGroupPopupApplet(True, CodeEnforcement, &quot;&quot;) is not part of this module.", Search(b, "", "", "button3").Body);
 		}
@@ -161,7 +139,7 @@ namespace Welririx.CDR.CodeEnforcement.Tests
 		[Fact]
 		public void ToDoListShowsOwnOpenReviewsAndAnotherReviewersOnReload()
 		{
-			Browser b = Open("todo", "", "/Host/ToDo.aspx?applet=CaseReviewCheckToDoListApplet_");
+			Browser b = m_Host.Open("todo", "", "/Host/ToDo.aspx?applet=CaseReviewCheckToDoListApplet_");
 			List<string> rows = Rows(b.Last.Body);
 			Assert.Contains("6", rows);
 			// 7 is on an expired case, 2 has a result, 4 is someone else's.
@@ -189,22 +167,22 @@ namespace Welririx.CDR.CodeEnforcement.Tests
 		[Fact]
 		public void CreateFromACaseAddsTheReviewAndClosesWithTheStatusMessage()
 		{
-			string before = Sql("SELECT COUNT(*) FROM CASEREVIEW WHERE APCASEKEY = 4 AND REVIEWTYPEKEY = 5");
-			Browser b = Open("create", "CE-2024-0003", "/CreateCaseReview.aspx?applet=CreateCaseReviewApplet_");
+			string before = m_Host.Sql("SELECT COUNT(*) FROM CASEREVIEW WHERE APCASEKEY = 4 AND REVIEWTYPEKEY = 5");
+			Browser b = m_Host.Open("create", "CE-2024-0003", "/CreateCaseReview.aspx?applet=CreateCaseReviewApplet_");
 			Assert.Contains("value=\"CE-2024-0003\" disabled=\"disabled\"", b.Last.Body);
 			PageResponse r = Create(b, null, "SITE", "", "");
-			string key = Sql("SELECT MAX(APCASEREVIEWKEY) FROM CASEREVIEW");
+			string key = m_Host.Sql("SELECT MAX(APCASEREVIEWKEY) FROM CASEREVIEW");
 			Assert.Equal("/Host/Message.aspx", b.CurrentUrl);
 			Assert.Contains(HttpUtility.HtmlEncode("Welririx.CDR.CodeEnforcement.CodeEnforcementStatusApplet(True, True, 4, \"Successfully created Review #\", \"" + key + "\""), r.Body);
-			Assert.Equal((int.Parse(before) + 1).ToString(), Sql("SELECT COUNT(*) FROM CASEREVIEW WHERE APCASEKEY = 4 AND REVIEWTYPEKEY = 5"));
-			Assert.Equal("JSMITH", Sql("SELECT SCHEDULEDBY FROM CASEREVIEW WHERE APCASEREVIEWKEY = " + key));
+			Assert.Equal((int.Parse(before) + 1).ToString(), m_Host.Sql("SELECT COUNT(*) FROM CASEREVIEW WHERE APCASEKEY = 4 AND REVIEWTYPEKEY = 5"));
+			Assert.Equal("JSMITH", m_Host.Sql("SELECT SCHEDULEDBY FROM CASEREVIEW WHERE APCASEREVIEWKEY = " + key));
 		}
 
 		[Fact]
 		public void CreateRefusesWhatTheChecksRefuseAndSavesNothing()
 		{
-			string count = Sql("SELECT COUNT(*) FROM CASEREVIEW");
-			Browser b = Open("create", "", "/CreateCaseReview.aspx?applet=CreateCaseReviewApplet_");
+			string count = m_Host.Sql("SELECT COUNT(*) FROM CASEREVIEW");
+			Browser b = m_Host.Open("create", "", "/CreateCaseReview.aspx?applet=CreateCaseReviewApplet_");
 			Assert.Contains("The actual time cannot be negative.", Create(b, "CE-2024-0001", "INIT", "", "-1").Body);
 			PageResponse r = Create(b, "CE-2024-0001", "INIT", "INFO", "");
 			Assert.Contains("This result code is not allowed for this review type.", r.Body);
@@ -213,39 +191,39 @@ namespace Welririx.CDR.CodeEnforcement.Tests
 			Assert.Contains("You do not have the rights to create reviews of this type for this case status.", Create(b, "CE-2024-0003", "COMPL", "", "").Body);
 			Assert.Contains("You do not have the rights to record results for this review type or case status.", Create(b, "CE-2024-0003", "PATROL", "PASS", "").Body);
 			Assert.StartsWith("/CreateCaseReview.aspx?applet=", b.CurrentUrl);
-			Assert.Equal(count, Sql("SELECT COUNT(*) FROM CASEREVIEW"));
+			Assert.Equal(count, m_Host.Sql("SELECT COUNT(*) FROM CASEREVIEW"));
 		}
 
 		[Fact]
 		public void CreateWithAResultRecordsItAndMovesTheCase()
 		{
-			string state = Sql("SELECT PROCESSSTATEKEY FROM CECASE WHERE APCASEKEY = 3");
-			Browser b = Open("create", "", "/CreateCaseReview.aspx?applet=CreateCaseReviewApplet_");
+			string state = m_Host.Sql("SELECT PROCESSSTATEKEY FROM CECASE WHERE APCASEKEY = 3");
+			Browser b = m_Host.Open("create", "", "/CreateCaseReview.aspx?applet=CreateCaseReviewApplet_");
 			Create(b, "CE-2024-0002", "INIT", "PASS", "");
 			Assert.Equal("/Host/Message.aspx", b.CurrentUrl);
-			string key = Sql("SELECT MAX(APCASEREVIEWKEY) FROM CASEREVIEW");
-			Assert.Equal("PASS|JSMITH|3", Sql("SELECT RESULT || '|' || RESULTBY || '|' || APCASEKEY FROM CASEREVIEW WHERE APCASEREVIEWKEY = " + key));
-			Assert.Equal((int.Parse(state) + 1).ToString(), Sql("SELECT PROCESSSTATEKEY FROM CECASE WHERE APCASEKEY = 3"));
+			string key = m_Host.Sql("SELECT MAX(APCASEREVIEWKEY) FROM CASEREVIEW");
+			Assert.Equal("PASS|JSMITH|3", m_Host.Sql("SELECT RESULT || '|' || RESULTBY || '|' || APCASEKEY FROM CASEREVIEW WHERE APCASEREVIEWKEY = " + key));
+			Assert.Equal((int.Parse(state) + 1).ToString(), m_Host.Sql("SELECT PROCESSSTATEKEY FROM CECASE WHERE APCASEKEY = 3"));
 		}
 
 		[Fact]
 		public void CreateWithAReReviewResultSavesThroughTheReReviewModal()
 		{
-			Browser b = Open("create", "CE-2024-0001", "/CreateCaseReview.aspx?applet=CreateCaseReviewApplet_");
+			Browser b = m_Host.Open("create", "CE-2024-0001", "/CreateCaseReview.aspx?applet=CreateCaseReviewApplet_");
 			string id = b.AppletId;
 			Create(b, null, "INIT", "VIOL", "");
 			Assert.Equal("/CaseReReview.aspx?applet=" + id, b.CurrentUrl);
 			b.PostBack("ebIssuedDate", "", "ebDueDate", "2030-01-15", "ebDepartment", "", "ebAssign", "MLEE", "hcComments", "Come back.", "__hostevent", "btnReReviewOk");
 			Assert.Equal("/Host/Message.aspx", b.CurrentUrl);
-			string key = Sql("SELECT MAX(APCASEREVIEWKEY) FROM CASEREVIEW WHERE APCASEKEY = 2 AND RESULT = 'VIOL'");
+			string key = m_Host.Sql("SELECT MAX(APCASEREVIEWKEY) FROM CASEREVIEW WHERE APCASEKEY = 2 AND RESULT = 'VIOL'");
 			Assert.Contains("&quot;" + key + "&quot;", b.Last.Body);
-			Assert.Equal("1", Sql("SELECT COUNT(*) FROM CASEREVIEW WHERE APCASEKEY = 2 AND ASSIGNEDTO = 'MLEE' AND RESULT = ' ' AND APCASEREVIEWKEY > " + key));
+			Assert.Equal("1", m_Host.Sql("SELECT COUNT(*) FROM CASEREVIEW WHERE APCASEKEY = 2 AND ASSIGNEDTO = 'MLEE' AND RESULT = ' ' AND APCASEREVIEWKEY > " + key));
 		}
 
 		[Fact]
 		public void CreateLookups()
 		{
-			Browser b = Open("create", "CE-2024-0001", "/CreateCaseReview.aspx?applet=CreateCaseReviewApplet_");
+			Browser b = m_Host.Open("create", "CE-2024-0001", "/CreateCaseReview.aspx?applet=CreateCaseReviewApplet_");
 			Assert.Contains("Welririx.CDR.CodeEnforcement.CodeEnforcementPopupApplet(True) is not part of this module.", b.PostBack("__hostevent", "btCaseLookup").Body);
 			Assert.Contains("Welririx.CDR.CodeEnforcement.CaseReviewTypePopupApplet(True, ", b.PostBack("ebReviewType", "IN%", "__hostevent", "btReviewTypeLookup").Body);
 			b.PostBack("ebReviewResult", "P", "__hostevent", "btResultLookup");

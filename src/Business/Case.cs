@@ -278,14 +278,6 @@ namespace Welririx.CDR.CodeEnforcement
 	}
 
 	/// <summary>
-	/// Case types, loaded by operatives.
-	/// </summary>
-	[Serializable]
-	public class CaseTypeCollection : ComponentCollection<ICaseType>, ICaseTypeCollection
-	{
-	}
-
-	/// <summary>
 	/// A case status code.
 	/// </summary>
 	[Serializable]

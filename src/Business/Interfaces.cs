@@ -59,7 +59,6 @@ namespace Welririx.CDR.CodeEnforcement
 
 	public interface IReviewCollection : IComponentCollection
 	{
-		int Case { get; set; }
 	}
 
 	/// <summary>
@@ -77,7 +76,6 @@ namespace Welririx.CDR.CodeEnforcement
 	{
 		int CaseKey { get; set; }
 		string CaseNumber { get; set; }
-		string CaseName { get; set; }
 		ICaseType CaseType { get; set; }
 		IProcessState ProcessState { get; set; }
 		IAddress Address { get; set; }
@@ -86,7 +84,6 @@ namespace Welririx.CDR.CodeEnforcement
 		IAsset Asset { get; set; }
 		double LinearFromFeet { get; set; }
 		double LinearToFeet { get; set; }
-		DateTime OpenDateTime { get; set; }
 		DateTime ExpireDateTime { get; set; }
 		ICaseDetailCollection Details { get; }
 		IReviewCollection Reviews { get; }
@@ -96,21 +93,15 @@ namespace Welririx.CDR.CodeEnforcement
 		Result ProcessNextState();
 	}
 
-	public interface ICaseTypeCollection : IComponentCollection
-	{
-	}
-
 	public interface ICaseType : IComponent
 	{
 		int CaseTypeKey { get; set; }
 		string CaseType { get; set; }
-		string Description { get; set; }
 	}
 
 	public interface ICaseInfoStatus : IComponent
 	{
 		string Code { get; set; }
-		string Description { get; set; }
 	}
 
 	/// <summary>
@@ -119,9 +110,6 @@ namespace Welririx.CDR.CodeEnforcement
 	public interface IProcessState : IComponent
 	{
 		int ProcessStateKey { get; set; }
-		int CaseType { get; set; }
-		string Name { get; set; }
-		int Sequence { get; set; }
 	}
 
 	public interface IReviewType : IComponent
@@ -130,7 +118,6 @@ namespace Welririx.CDR.CodeEnforcement
 		string Code { get; set; }
 		string Description { get; set; }
 		ICaseType CaseType { get; set; }
-		IProcessState AddOnProcessState { get; set; }
 		Result ValidateReviewType();
 	}
 
@@ -141,7 +128,6 @@ namespace Welririx.CDR.CodeEnforcement
 	public interface IViolationStatus : IComponent
 	{
 		string Code { get; set; }
-		string Description { get; set; }
 	}
 
 	public interface IReviewResult : IComponent
@@ -150,9 +136,6 @@ namespace Welririx.CDR.CodeEnforcement
 		string Description { get; set; }
 		CaseReviewResultAction ResultAction { get; set; }
 		IViolationStatus AutoComplianceCodeViolationStatus { get; set; }
-		IEventHandler AddFollowUpReviewFormula { get; set; }
-		DateTime EffectiveDate { get; set; }
-		DateTime ExpireDate { get; set; }
 	}
 
 	public interface IReviewResultCollection : IComponentCollection
@@ -164,8 +147,6 @@ namespace Welririx.CDR.CodeEnforcement
 		int FilterGroupKey { get; set; }
 		string Name { get; set; }
 		bool ShowAllCode { get; set; }
-		CDRFilterCodeGroupType GroupType { get; set; }
-		IFilterGroupReviewTypeLinkCollection ReviewTypeLinks { get; }
 	}
 
 	public interface IFilterGroupCollection : IComponentCollection
@@ -177,20 +158,14 @@ namespace Welririx.CDR.CodeEnforcement
 	/// </summary>
 	public interface IFilterGroupReviewTypeLink : IComponent
 	{
-		int LinkKey { get; set; }
-		int FilterGroup { get; set; }
-		int ReviewType { get; set; }
 	}
 
 	public interface IFilterGroupReviewTypeLinkCollection : IComponentCollection
 	{
-		int FilterGroup { get; set; }
 	}
 
 	public interface IReviewResultGroupLink : IComponent
 	{
-		int LinkKey { get; set; }
-		IFilterGroup FilterGroup { get; set; }
 		IReviewResult ReviewResult { get; set; }
 	}
 
@@ -201,7 +176,6 @@ namespace Welririx.CDR.CodeEnforcement
 	public interface IAccessItem : IComponent
 	{
 		int AccessId { get; set; }
-		string Path { get; set; }
 	}
 
 	public interface IReviewDetailType : IComponent
@@ -209,11 +183,7 @@ namespace Welririx.CDR.CodeEnforcement
 		int ReviewDetailTypeKey { get; set; }
 		IReviewType ReviewType { get; set; }
 		string Description { get; set; }
-		string ClassName { get; set; }
-		string PagePath { get; set; }
-		int DisplayOrder { get; set; }
 		IAccessItem AccessItem { get; set; }
-		IEventHandler AddOnConditionFormula { get; set; }
 	}
 
 	public interface IReviewDetail : IComponent
@@ -221,14 +191,11 @@ namespace Welririx.CDR.CodeEnforcement
 		int ReviewDetailKey { get; set; }
 		IReviewDetailType ReviewDetailType { get; set; }
 		IReview Review { get; set; }
-		string Value { get; set; }
-		DateTime CreatedDateTime { get; set; }
 		Result AddReviewDetail();
 	}
 
 	public interface IReviewDetailCollection : IComponentCollection
 	{
-		int Review { get; set; }
 	}
 
 	/// <summary>
@@ -236,11 +203,6 @@ namespace Welririx.CDR.CodeEnforcement
 	/// </summary>
 	public interface IReviewDetailLog : IComponent
 	{
-		int ReviewDetailLogKey { get; set; }
-		int ReviewDetail { get; set; }
-		DateTime LogDateTime { get; set; }
-		IEmployee Employee { get; set; }
-		string Description { get; set; }
 	}
 
 	public interface IReviewDetailLogCollection : IComponentCollection
@@ -251,9 +213,7 @@ namespace Welririx.CDR.CodeEnforcement
 	public interface ICaseDetailType : IComponent
 	{
 		int CaseDetailTypeKey { get; set; }
-		ICaseType CaseType { get; set; }
 		string Description { get; set; }
-		string ClassName { get; set; }
 		IAccessItem AccessItem { get; set; }
 	}
 
@@ -262,14 +222,11 @@ namespace Welririx.CDR.CodeEnforcement
 		int CaseDetailKey { get; set; }
 		ICaseDetailType CaseDetailType { get; set; }
 		ICase Case { get; set; }
-		string Value { get; set; }
-		DateTime CreatedDateTime { get; set; }
 		Result AddCaseDetail();
 	}
 
 	public interface ICaseDetailCollection : IComponentCollection
 	{
-		int Case { get; set; }
 	}
 
 	/// <summary>
@@ -277,25 +234,16 @@ namespace Welririx.CDR.CodeEnforcement
 	/// </summary>
 	public interface IReviewAttachment : IComponent
 	{
-		int ReviewAttachmentKey { get; set; }
-		int Review { get; set; }
-		string FileName { get; set; }
-		string Description { get; set; }
-		DateTime AttachedDateTime { get; set; }
 	}
 
 	public interface IReviewAttachmentCollection : IComponentCollection
 	{
-		int Review { get; set; }
 	}
 
 	public interface IViolatedCode : IComponent
 	{
 		int CaseInspectionCodeViolationKey { get; set; }
 		ICase Case { get; set; }
-		int ReviewKey { get; set; }
-		string Code { get; set; }
-		string Description { get; set; }
 		IViolationStatus ViolationStatus { get; set; }
 		DateTime ViolationDateTime { get; set; }
 		DateTime StatusDateTime { get; set; }
@@ -314,9 +262,6 @@ namespace Welririx.CDR.CodeEnforcement
 
 	public interface IConstraint : IComponent
 	{
-		int ConstraintKey { get; set; }
-		CDRConstraintControlEnum ConstraintControlType { get; set; }
-		IProcessState Milestone { get; set; }
 		CDRConstraintsEnum Setting { get; set; }
 	}
 
@@ -325,10 +270,7 @@ namespace Welririx.CDR.CodeEnforcement
 		int CaseEventLogKey { get; set; }
 		IReview Review { get; set; }
 		ICase Case { get; set; }
-		DateTime LogDateTime { get; set; }
-		IEmployee Employee { get; set; }
 		string Description { get; set; }
-		DateTime LastModifiedDateTime { get; set; }
 		Result AddLog();
 		Result UpdateLog();
 	}

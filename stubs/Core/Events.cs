@@ -29,7 +29,6 @@ namespace Welririx.Core
 	/// </summary>
 	public interface IEventHandlerCollection : IComponentCollection
 	{
-		int Event { get; set; }
 	}
 
 	[Serializable]

@@ -70,9 +70,7 @@ namespace Welririx.Core
 		}
 
 		public long Code { get { return m_Code; } }
-		public ResultSeverity Severity { get { return m_Severity; } }
 		public string Description { get { return m_Description; } }
-		public Exception Exception { get { return m_Exception; } }
 		public bool HasFailed { get { return m_Severity >= ResultSeverity.Error; } }
 		public bool IsSuccess { get { return !HasFailed; } }
 		public bool IsNoDataFound { get { return m_NoDataFound; } }

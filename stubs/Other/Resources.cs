@@ -10,13 +10,11 @@ namespace Welririx.Resources
 	public interface IEmployee : IComponent
 	{
 		string EmployeeID { get; set; }
-		string Name { get; set; }
 	}
 
 	public interface IDepartment : IComponent
 	{
 		string Code { get; set; }
-		string Description { get; set; }
 	}
 
 	[Serializable]
@@ -47,7 +45,6 @@ namespace Welririx.Property
 	public interface IAddress : IComponent
 	{
 		int AddressKey { get; set; }
-		string FullAddress { get; set; }
 		Result GetSearchParams(string family, string commonId, DBOperativeCollection selectOps, object criteria, object extra, bool compact, bool withKey);
 		Result AddTablesToSchema(SchemaLoader loader, string family, string commonId, ref CDBSchema schema);
 	}
@@ -55,13 +52,11 @@ namespace Welririx.Property
 	public interface IParcel : IComponent
 	{
 		int ParcelKey { get; set; }
-		string ParcelNumber { get; set; }
 	}
 
 	public interface IProperty : IComponent
 	{
 		int PropertyKey { get; set; }
-		string PropertyID { get; set; }
 	}
 
 	[Serializable]
@@ -121,7 +116,6 @@ namespace Welririx.AssetManagement
 	public interface IAsset : IComponent
 	{
 		int AssetKey { get; set; }
-		string AssetID { get; set; }
 	}
 
 	[Serializable]

@@ -992,10 +992,6 @@ namespace Welririx.Core.Business
 		private readonly List<KeyValuePair<string, IComponent>> m_Items = new List<KeyValuePair<string, IComponent>>();
 		private readonly object m_User;
 
-		public ComponentList()
-		{
-		}
-
 		public ComponentList(object user)
 		{
 			m_User = user;
@@ -1051,17 +1047,6 @@ namespace Welririx.Core.Business
 		public T GetById<T>(string id) where T : class
 		{
 			return GetByID(id) as T;
-		}
-
-		/// <summary>
-		/// The ids in the order the components were added.
-		/// </summary>
-		public IEnumerable<string> Ids
-		{
-			get
-			{
-				foreach (KeyValuePair<string, IComponent> p in m_Items) yield return p.Key;
-			}
 		}
 
 		public Result Clear()

@@ -15,7 +15,6 @@ namespace Welririx.Core.Business
 	{
 		public PropertyInfo Property;
 		public string Column;
-		public bool IsKey;
 		public bool IsIdentity;
 		public bool IsSubComponent;
 		public bool IsCollection;
@@ -145,7 +144,7 @@ namespace Welririx.Core.Business
 				}
 				else if (col != null)
 				{
-					MappedProperty m = new MappedProperty { Property = p, Column = col.Name, IsKey = col.Key, IsIdentity = col.Identity };
+					MappedProperty m = new MappedProperty { Property = p, Column = col.Name, IsIdentity = col.Identity };
 					Scalars.Add(m);
 					m_ByName[p.Name] = m;
 					if (col.Key && Key == null)
@@ -302,14 +301,6 @@ namespace Welririx.Core.Business
 				return double.TryParse(Convert.ToString(value, CultureInfo.InvariantCulture), NumberStyles.Any, CultureInfo.InvariantCulture, out d) ? d : 0.0;
 			}
 			return Convert.ChangeType(value, target, CultureInfo.InvariantCulture);
-		}
-
-		/// <summary>
-		/// A scalar property's value as the database stores it (see DBProvider.ToDb).
-		/// </summary>
-		public static object ToDb(object value)
-		{
-			return DBProvider.ToDb(value);
 		}
 	}
 }

@@ -140,11 +140,6 @@ namespace Welririx.Core.Data
 			}
 		}
 
-		public long LastInsertId()
-		{
-			return Convert.ToInt64(Scalar("SELECT last_insert_rowid()"));
-		}
-
 		/// <summary>
 		/// Starts a transaction, or joins the one already open.
 		/// </summary>

@@ -138,11 +138,6 @@ namespace Welririx.Core.Data
 			get { return m_Items.Count; }
 		}
 
-		public DBOperative this[int index]
-		{
-			get { return m_Items[index]; }
-		}
-
 		public void Add(DBOperative operative)
 		{
 			m_Items.Add(operative);

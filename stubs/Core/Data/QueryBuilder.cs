@@ -255,14 +255,9 @@ namespace Welririx.Core.Data
 		/// </summary>
 		public void AddSelect(DBOperativeCollection ops)
 		{
-			if (ops == null) return;
-			foreach (DBOperative op in ops)
+			foreach (IDOperativeByCommonID c in CommonIds(ops))
 			{
-				IDOperativeByCommonID c = op as IDOperativeByCommonID;
-				if (c != null)
-				{
-					AddSelect(c.Family, c.CommonID);
-				}
+				AddSelect(c.Family, c.CommonID);
 			}
 		}
 
@@ -272,14 +267,9 @@ namespace Welririx.Core.Data
 		/// </summary>
 		public void AddTables(DBOperativeCollection ops)
 		{
-			if (ops == null) return;
-			foreach (DBOperative op in ops)
+			foreach (IDOperativeByCommonID c in CommonIds(ops))
 			{
-				IDOperativeByCommonID c = op as IDOperativeByCommonID;
-				if (c != null)
-				{
-					AddTable(c.Family, c.CommonID);
-				}
+				AddTable(c.Family, c.CommonID);
 			}
 		}
 
@@ -288,13 +278,24 @@ namespace Welririx.Core.Data
 		/// </summary>
 		public void AddOrder(DBOperativeCollection ops)
 		{
-			if (ops == null) return;
+			foreach (IDOperativeByCommonID c in CommonIds(ops))
+			{
+				m_Order.Add(Resolve(c.Family, c.CommonID).Sql);
+			}
+		}
+
+		/// <summary>
+		/// The common-ID operatives of a list (none for null); tables named directly are left out.
+		/// </summary>
+		private static IEnumerable<IDOperativeByCommonID> CommonIds(DBOperativeCollection ops)
+		{
+			if (ops == null) yield break;
 			foreach (DBOperative op in ops)
 			{
 				IDOperativeByCommonID c = op as IDOperativeByCommonID;
 				if (c != null)
 				{
-					m_Order.Add(Resolve(c.Family, c.CommonID).Sql);
+					yield return c;
 				}
 			}
 		}

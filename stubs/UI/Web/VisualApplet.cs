@@ -230,11 +230,6 @@ namespace Welririx.UI.Web
 			get { return m_ModalUrls.Count > 0 ? m_ModalUrls[m_ModalUrls.Count - 1] : m_MainUrl; }
 		}
 
-		internal int HostModalCount
-		{
-			get { return m_ModalUrls.Count; }
-		}
-
 		internal Result HostSetDefaultValues()
 		{
 			return SetDefaultValues();
@@ -1143,11 +1138,6 @@ namespace Welririx.UI.Web
 		/// Sets the grid's columns and rows for the user.
 		/// </summary>
 		Result InitializeToDoListGrid(Grid grid, IAccessUser user, System.Collections.Specialized.StringDictionary parameters);
-
-		/// <summary>
-		/// Reloads the grid state for the user.
-		/// </summary>
-		Result UpdateToDoListGrid(string gridId, GridState gstate, IAccessUser user, System.Collections.Specialized.StringDictionary parameters);
 
 		/// <summary>
 		/// Adds the actions the to-do page offers; each names a method that gets the grid id.

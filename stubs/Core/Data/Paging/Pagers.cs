@@ -14,11 +14,6 @@ namespace Welririx.Core.Data.Paging
 		public DataTablePager()
 		{
 		}
-
-		public DataTablePager(DataTable source)
-		{
-			Merge(source);
-		}
 	}
 
 	/// <summary>
