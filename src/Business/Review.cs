@@ -141,6 +141,12 @@ namespace Welririx.CDR.CodeEnforcement
 			get { return Reloaded(ReviewCodeViolations); }
 		}
 
+		/// <summary>The review's attachments, read again from the database.</summary>
+		public IReviewAttachmentCollection CurrentReviewAttachments
+		{
+			get { return Reloaded(ReviewAttachments); }
+		}
+
 		/// <summary>The review's log entries, read again from the database.</summary>
 		public ILogCollection CurrentLog
 		{

@@ -640,6 +640,11 @@ namespace Welririx.UI.Web.Controls
 		/// </summary>
 		public bool CanDelete { get; set; }
 
+		/// <summary>
+		/// The attachments the Bind path gives, each shown by its FileName and Description.
+		/// </summary>
+		public System.Collections.IEnumerable Items { get; set; }
+
 		private bool m_Refreshed;
 
 		/// <summary>
@@ -653,15 +658,19 @@ namespace Welririx.UI.Web.Controls
 		protected override void Render(HtmlTextWriter writer)
 		{
 			writer.Write("<fieldset class=\"attachments\" id=\"" + ClientID + "\"><legend>Attachments</legend>");
-			if (m_Refreshed && !CanView)
+			if (ViewAccessId == -1 || (m_Refreshed && !CanView))
 			{
 				writer.Write("<span class=\"noaccess\">No access to attachments.</span>");
 			}
 			else
 			{
-				writer.Write("<span>No attachments.</span>");
-				writer.Write(" <button type=\"button\" disabled=\"disabled\">Add</button>");
-				writer.Write(" <button type=\"button\" disabled=\"disabled\">Delete</button>");
+				System.Text.StringBuilder list = new System.Text.StringBuilder();
+				foreach (object item in Items ?? new object[0])
+				{
+					list.Append("<li>" + HttpUtility.HtmlEncode(Binder.ToDisplay(Binder.GetItemValue(item, "FileName")))
+						+ " - " + HttpUtility.HtmlEncode(Binder.ToDisplay(Binder.GetItemValue(item, "Description"))) + "</li>");
+				}
+				writer.Write(list.Length > 0 ? "<ul>" + list + "</ul>" : "<span>No attachments.</span>");
 			}
 			writer.Write("</fieldset>");
 		}

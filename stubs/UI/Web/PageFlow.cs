@@ -818,6 +818,15 @@ namespace Welririx.UI.Web
 					}
 					return;
 				}
+				AttachmentsCtl attachments = c as AttachmentsCtl;
+				if (attachments != null)
+				{
+					if (!string.IsNullOrEmpty(attachments.Bind) && Binder.CanResolve(owner, attachments.Bind))
+					{
+						attachments.Items = Binder.GetValue(owner, attachments.Bind) as IEnumerable;
+					}
+					return;
+				}
 				BoundControl bc = c as BoundControl;
 				if (bc == null)
 				{
