@@ -53,6 +53,7 @@
 	<form method="post" action="Default.aspx" id="jobSearch">
 		<input type="hidden" name="job" value="search" />
 		<fieldset><legend>Search reviews to record</legend>
+			<label for="searchCase">Case key (optional)</label> <input type="text" id="searchCase" name="key" />
 			<button type="submit">Open</button>
 		</fieldset>
 	</form>

@@ -74,7 +74,7 @@ namespace Welririx.CDR.CodeEnforcement
 				case "create":
 					return key.Length == 0 ? AppletHost.OpenFromStart(CreateMoniker) : AppletHost.OpenFromStart(CreateMoniker, key);
 				case "search":
-					return AppletHost.OpenFromStart(SearchMoniker);
+					return key.Length == 0 ? AppletHost.OpenFromStart(SearchMoniker) : AppletHost.OpenFromStart(SearchMoniker, IntOrText(key));
 				case "todo":
 					return AppletHost.OpenFromStart(ToDoMoniker);
 				case "detaillog":

@@ -2,41 +2,16 @@ using System;
 using System.Collections.Generic;
 using System.Text.RegularExpressions;
 using System.Web;
-using Welririx.UI.Web;
 using Xunit;
 
 namespace Welririx.CDR.CodeEnforcement.Tests
 {
-	/// <summary>
-	/// Opens the search from a case: ?case= is the case key.
-	/// </summary>
-	public class SearchFromCaseOpenPage : System.Web.UI.Page
-	{
-		protected override void OnLoad(EventArgs e)
-		{
-			base.OnLoad(e);
-			Response.Redirect(AppletHost.OpenFromStart("Welririx.CDR.CodeEnforcement.CaseReviewRecordResultSearchApplet", int.Parse(Request.QueryString["case"])), false);
-			Context.ApplicationInstance.CompleteRequest();
-		}
-	}
-
-	public class SearchAndCreateFixture : PageHostFixture
-	{
-		public SearchAndCreateFixture()
-			: base(new Dictionary<string, string> { { "SearchFromCase.aspx", "<%@ Page Language=\"C#\" Inherits=\"Welririx.CDR.CodeEnforcement.Tests.SearchFromCaseOpenPage\" %>" } })
-		{
-		}
-	}
-
-	/// <summary>
-	/// Issue 9 (review search, to-do list) and issue 10 (create a case review), through the pages.
-	/// </summary>
-	public class SearchAndCreateTests : IClassFixture<SearchAndCreateFixture>
+	public class SearchAndCreateTests : IClassFixture<PageHostFixture>
 	{
 		private const string G = "uccCriteria_c$gCaseReviews";
 		private readonly PageHost m_Host;
 
-		public SearchAndCreateTests(SearchAndCreateFixture fixture)
+		public SearchAndCreateTests(PageHostFixture fixture)
 		{
 			m_Host = fixture.Host;
 		}
@@ -91,7 +66,7 @@ namespace Welririx.CDR.CodeEnforcement.Tests
 			Assert.DoesNotContain("2", rows);
 
 			// From a case: limited to that case.
-			b.Get("/SearchFromCase.aspx?case=4");
+			b = m_Host.Open("search", "4", "/Host/Search.aspx?applet=CaseReviewRecordResultSearchApplet_");
 			Assert.Equal(new List<string> { "5", "6" }, Rows(b.Last.Body));
 		}
 
