@@ -136,7 +136,7 @@ namespace Welririx.UI.Web.Host
 
 	/// <summary>
 	/// The search page of a SearchApplet: its criteria control (which holds the result grid, else
-	/// the page's own grid) and a Search button calling PerformSearch.
+	/// the page's own grid) and, when the control has none, a Search button calling PerformSearch.
 	/// </summary>
 	public class SearchPage : WebPage
 	{
@@ -152,20 +152,23 @@ namespace Welririx.UI.Web.Host
 			UserControlContainer criteria = new UserControlContainer();
 			criteria.ID = "uccCriteria";
 			host.Controls.Add(criteria);
-			NavigationBar bar = new NavigationBar();
-			bar.ID = "nbSearch";
-			Welririx.UI.Web.Controls.Button search = new Welririx.UI.Web.Controls.Button();
-			search.ID = "btSearch";
-			search.Text = "Search";
-			search.Method = "PerformSearch";
-			bar.Controls.Add(search);
-			host.Controls.Add(bar);
 			string url = applet.GetStateValue(SearchApplet.SearchControlState) as string;
 			Grid grid = null;
 			if (!string.IsNullOrEmpty(url))
 			{
 				PageFlow.LoadInto(applet, criteria, url);
 				grid = FirstGrid(criteria);
+			}
+			if (!HasSearchButton(criteria))
+			{
+				NavigationBar bar = new NavigationBar();
+				bar.ID = "nbSearch";
+				Welririx.UI.Web.Controls.Button search = new Welririx.UI.Web.Controls.Button();
+				search.ID = "btSearch";
+				search.Text = "Search";
+				search.Method = "PerformSearch";
+				bar.Controls.Add(search);
+				host.Controls.Add(bar);
 			}
 			if (grid == null)
 			{
@@ -190,6 +193,19 @@ namespace Welririx.UI.Web.Host
 					applet.OpenMessageBox(res.Description, CmdShowMessageBox.MessageBoxType.Error);
 				}
 			}
+		}
+
+		private static bool HasSearchButton(Control root)
+		{
+			foreach (Control c in root.Controls)
+			{
+				Welririx.UI.Web.Controls.Button b = c as Welririx.UI.Web.Controls.Button;
+				if ((b != null && b.Method == "PerformSearch") || HasSearchButton(c))
+				{
+					return true;
+				}
+			}
+			return false;
 		}
 
 		private static Grid FirstGrid(Control root)
