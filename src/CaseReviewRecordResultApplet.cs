@@ -306,7 +306,7 @@ namespace Welririx.CDR.CodeEnforcement
                 review.ProcessCollectionsRecursively = true;
                 result = review.LoadByKey();
 
-                if (result.IsSuccess)
+                if (result.IsSuccess && !result.IsNoDataFound)
                 {
                     // Keys of 1 or below are treated as no real case, so the case is not loaded
                     // for them.
@@ -322,7 +322,7 @@ namespace Welririx.CDR.CodeEnforcement
                 }
                 else
                 {
-                    // A failed load is turned into an exception so it reaches the error box below
+                    // A failed or empty load is turned into an exception so it reaches the error box below
                     // instead of silently opening an empty window.
                     throw new Exception(result.Description);
                 }

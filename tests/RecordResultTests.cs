@@ -103,10 +103,10 @@ namespace Welririx.CDR.CodeEnforcement.Tests
 		#region Jobs
 
 		[Fact]
-		public void OpenWithANonNumberKeyShowsTheErrorBox()
+		public void OpenWithAKeyWithNoReviewShowsTheErrorBox()
 		{
 			Browser b = m_Host.NewBrowser();
-			PageResponse r = b.Post("/Default.aspx", "job", "record", "key", "x7");
+			PageResponse r = b.Post("/Default.aspx", "job", "record", "key", "999");
 			Assert.Equal("/Host/Message.aspx", b.CurrentUrl);
 			Assert.Contains("<div class=\"msgbox error\"", r.Body);
 		}
