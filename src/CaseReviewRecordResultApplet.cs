@@ -322,8 +322,8 @@ namespace Welririx.CDR.CodeEnforcement
                 }
                 else
                 {
-                    // A failed or empty load is turned into an exception so it reaches the error box below
-                    // instead of silently opening an empty window.
+                    // A failed or empty load is turned into an exception so it reaches the error box
+                    // below instead of silently opening an empty window.
                     throw new Exception(result.Description);
                 }
             }

@@ -65,10 +65,6 @@ namespace Welririx.CDR.CodeEnforcement
 		[Column("LINEARTO")]
 		public double LinearToFeet { get; set; }
 
-		/// <summary>When the case was opened.</summary>
-		[Column("OPENDTTM")]
-		public DateTime OpenDateTime { get; set; }
-
 		/// <summary>When the case expires.</summary>
 		[Column("EXPDTTM")]
 		public DateTime ExpireDateTime { get; set; }

@@ -289,10 +289,6 @@ namespace Welririx.CDR.CodeEnforcement
 		/// <summary>What the file is.</summary>
 		[Column("DESCRIPTION")]
 		public string Description { get; set; } = NullDefault.StringDefault;
-
-		/// <summary>When it was attached.</summary>
-		[Column("ATTACHDTTM")]
-		public DateTime AttachedDateTime { get; set; }
 	}
 
 	/// <summary>
