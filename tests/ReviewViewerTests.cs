@@ -201,6 +201,12 @@ namespace Welririx.CDR.CodeEnforcement.Tests
 			r = Click(b, "tpgCaseDetailsPage_c$gridCaseDetails|delete", "tpgCaseDetailsPage_c$gridCaseDetails$on", "1", "tpgCaseDetailsPage_c$gridCaseDetails$del", "0");
 			Assert.Contains("User does not have access to delete Zoning district case details.", r.Body);
 			Assert.Equal("1", m_Host.Sql("SELECT COUNT(*) FROM CECASEDETAIL WHERE CASEDETAILKEY = 4"));
+
+			// Without the area's Delete grant (Zoning's COMPL) the grid offers no deleting.
+			Assert.Contains("gridCaseDetails|delete", r.Body);
+			r = Click(Open(6), "tpgCaseDetailsPage");
+			Assert.Contains("tpgCaseDetailsPage_c_gridCaseDetails_Outer", r.Body);
+			Assert.DoesNotContain("gridCaseDetails|delete", r.Body);
 		}
 
 		[Fact]

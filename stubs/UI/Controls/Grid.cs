@@ -119,10 +119,14 @@ namespace Welririx.UI.Web.Controls
 			set { m_CanDelete = value; }
 		}
 
-		public int AddAccessID { get; set; }
-		public int EditAccessID { get; set; }
-		public int DeleteAccessID { get; set; }
-		public int ViewAccessID { get; set; }
+		/// <summary>
+		/// Access set by the applet, kept in the grid state: -1 denies adding, editing, deleting or
+		/// viewing the rows.
+		/// </summary>
+		public int AddAccessID { get { return State.AddAccessID; } set { State.AddAccessID = value; } }
+		public int EditAccessID { get { return State.EditAccessID; } set { State.EditAccessID = value; } }
+		public int DeleteAccessID { get { return State.DeleteAccessID; } set { State.DeleteAccessID = value; } }
+		public int ViewAccessID { get { return State.ViewAccessID; } set { State.ViewAccessID = value; } }
 
 		/// <summary>
 		/// The applet method a row's Open button calls with the row's key.
@@ -189,9 +193,10 @@ namespace Welririx.UI.Web.Controls
 			gs.ID = ClientID;
 			gs.Bind = Bind;
 			gs.KeyColumn = KeyColumn;
-			gs.CanAdd = CanAdd;
-			gs.CanEdit = CanEdit;
-			gs.CanDelete = CanDelete;
+			gs.SortColumn = SortColumn ?? gs.SortColumn;
+			gs.CanAdd = CanAdd && gs.AddAccessID != -1;
+			gs.CanEdit = CanEdit && gs.EditAccessID != -1;
+			gs.CanDelete = CanDelete && gs.DeleteAccessID != -1;
 			m_CanAdd = m_CanEdit = m_CanDelete = null;
 			if (m_Columns.Count > 0)
 			{
@@ -246,6 +251,10 @@ namespace Welririx.UI.Web.Controls
 		{
 			SyncState();
 			GridState gs = State;
+			if (gs.ViewAccessID == -1)
+			{
+				return;
+			}
 			string uid = UniqueID;
 			writer.Write("<div class=\"grid\" id=\"" + ClientID + "_Outer\">");
 			writer.Write("<input type=\"hidden\" name=\"" + uid + "$on\" value=\"1\" />");
@@ -384,6 +393,15 @@ namespace Welririx.UI.Web.Controls
 		/// The column whose value is a row's key.
 		/// </summary>
 		public string KeyColumn { get; set; }
+
+		/// <summary>
+		/// The table column AddData orders the rows by.
+		/// </summary>
+		public string SortColumn { get; set; }
+		public int AddAccessID { get; set; }
+		public int EditAccessID { get; set; }
+		public int DeleteAccessID { get; set; }
+		public int ViewAccessID { get; set; }
 		public bool CanAdd { get; set; }
 		public bool CanEdit { get; set; }
 		public bool CanDelete { get; set; }
@@ -479,7 +497,8 @@ namespace Welririx.UI.Web.Controls
 				}
 			}
 			m_Rows.Clear();
-			foreach (DataRow r in table.Rows)
+			bool sorted = SortColumn != null && table.Columns.Contains(SortColumn);
+			foreach (DataRow r in sorted ? table.Select("", "[" + SortColumn + "]") : table.Select())
 			{
 				GridRow row = new GridRow();
 				row.Id = m_Rows.Count.ToString();

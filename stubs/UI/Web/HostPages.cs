@@ -117,19 +117,7 @@ namespace Welririx.UI.Web.Host
 			}
 			string method = eventValue.Substring(5);
 			applet.VContext.SourceID = m_Grid.ClientID;
-			try
-			{
-				bool found;
-				AppletHost.Invoke(applet, method, new object[] { m_Grid.ClientID }, out found);
-				if (!found)
-				{
-					applet.OpenMessageBox("The applet has no method " + method + ".", CmdShowMessageBox.MessageBoxType.Error);
-				}
-			}
-			catch (System.Reflection.TargetInvocationException e)
-			{
-				applet.OpenErrorBox(e.InnerException ?? e);
-			}
+			PageFlow.Call(applet, method, new object[] { m_Grid.ClientID });
 			return true;
 		}
 	}

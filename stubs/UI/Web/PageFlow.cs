@@ -54,9 +54,10 @@ namespace Welririx.UI.Web
 				List<VisualApplet> contained = EnsureContained(page);
 				if (isPost)
 				{
+					FirstLoadNew(contained);
 					PostValues(page);
 					RunEvent(page, page.Request.Form[AppletHost.EventField]);
-					FirstLoadNew(page, EnsureContained(page));
+					FirstLoadNew(EnsureContained(page));
 				}
 				else
 				{
@@ -64,12 +65,8 @@ namespace Welririx.UI.Web
 					Guard(applet, delegate { return applet.HostInitialLoad(); });
 					page.HostFirstLoad(applet);
 					contained.AddRange(EnsureContained(page));
-					foreach (VisualApplet c in contained)
-					{
-						VisualApplet child = c;
-						Guard(child, delegate { return child.HostInitialLoad(); });
-					}
-					FirstLoadNew(page, EnsureContained(page));
+					FirstLoadNew(contained);
+					FirstLoadNew(EnsureContained(page));
 				}
 				if (state.WindowChanged)
 				{
@@ -120,8 +117,6 @@ namespace Welririx.UI.Web
 		{
 			AppletHost.Activate(applet);
 			applet.VContext.Page = page;
-			applet.VContext.InstanceId = applet.AppletID;
-			applet.VContext.AppletID = applet.AppletID;
 			applet.VContext.SourceID = null;
 		}
 
@@ -425,39 +420,35 @@ namespace Welririx.UI.Web
 		private static void RestoreContents(WebPage page)
 		{
 			VisualApplet applet = page.HostApplet;
+			// Each pass loads every container still missing its content; content loaded in one pass
+			// may hold containers of its own for the next.
 			for (int pass = 0; pass < 10; pass++)
 			{
-				bool loaded = false;
+				List<Control> missing = new List<Control>();
 				Walk(page, delegate(Control c)
 				{
-					if (loaded || c.ID == null)
+					if (c.ID != null && applet.HostContents.ContainsKey(Key(page, c))
+						&& !(c.Controls.Count == 1 && c.Controls[0].ID == c.ID + "_c"))
 					{
-						return;
-					}
-					string url;
-					if (applet.HostContents.TryGetValue(Key(page, c), out url))
-					{
-						bool present = c.Controls.Count == 1 && c.Controls[0].ID == c.ID + "_c";
-						if (!present)
-						{
-							VisualApplet owner = OwnerOf(c);
-							UserControlContainer ucc = c as UserControlContainer;
-							string containedId;
-							if (ucc != null && applet.HostContained.TryGetValue(Key(page, c), out containedId))
-							{
-								owner = AppletHost.Find(containedId) ?? owner;
-							}
-							if (LoadInto(owner, c, url).HasFailed)
-							{
-								applet.HostContents.Remove(Key(page, c));
-							}
-							loaded = true;
-						}
+						missing.Add(c);
 					}
 				});
-				if (!loaded)
+				if (missing.Count == 0)
 				{
 					break;
+				}
+				foreach (Control c in missing)
+				{
+					VisualApplet owner = OwnerOf(c);
+					string containedId;
+					if (c is UserControlContainer && applet.HostContained.TryGetValue(Key(page, c), out containedId))
+					{
+						owner = AppletHost.Find(containedId) ?? owner;
+					}
+					if (LoadInto(owner, c, applet.HostContents[Key(page, c)]).HasFailed)
+					{
+						applet.HostContents.Remove(Key(page, c));
+					}
 				}
 			}
 			Walk(page, delegate(Control c)
@@ -499,6 +490,11 @@ namespace Welririx.UI.Web
 				string key = Key(page, ucc);
 				string id;
 				VisualApplet child = applet.HostContained.TryGetValue(key, out id) ? AppletHost.Find(id) : null;
+				if (id == "")
+				{
+					// Its moniker was already found to be outside the module.
+					continue;
+				}
 				if (child != null)
 				{
 					if (child.VContext.Page != page)
@@ -537,7 +533,7 @@ namespace Welririx.UI.Web
 			return arr != null && arr.Length == 1 ? arr[0] : key;
 		}
 
-		private static void FirstLoadNew(WebPage page, List<VisualApplet> created)
+		private static void FirstLoadNew(List<VisualApplet> created)
 		{
 			foreach (VisualApplet c in created)
 			{
@@ -762,7 +758,7 @@ namespace Welririx.UI.Web
 			return int.TryParse(s, out i) ? i : -1;
 		}
 
-		private static void Call(VisualApplet applet, string method, object[] args)
+		internal static void Call(VisualApplet applet, string method, object[] args)
 		{
 			AppletHost.Activate(applet);
 			int before = AppletHost.PeekMessages().Count;
@@ -922,7 +918,7 @@ namespace Welririx.UI.Web
 					if (container != null)
 					{
 						LoadInto(OwnerOf(container), container, swap.Url);
-						FirstLoadNew(page, EnsureContained(page));
+						FirstLoadNew(EnsureContained(page));
 					}
 					continue;
 				}
