@@ -92,7 +92,7 @@ namespace Welririx.CDR.CodeEnforcement
 			sqlBuilder.AddSelectColumn("CDR.CodeEnforcement", "CaseDetailType.CaseDetailTypeKey");
 			sqlBuilder.AddSelectColumn("CDR.CodeEnforcement", "CaseDetailType.Description");
 			sqlBuilder.AddSelectColumn("CDR.CodeEnforcement", "CaseDetailType.ClassName");
-			sqlBuilder.AddSelectColumn("CDR.CodeEnforcement", "CaseDetailType.AccessItem.AccessId");
+			sqlBuilder.AddSelectColumn("CDR.CodeEnforcement", "CaseDetailType.AccessItem");
 			sqlBuilder.AddOrderBy("CDR.CodeEnforcement", "CaseDetailType.Description");
 
 			DataSetPager dsPager;
@@ -109,7 +109,7 @@ namespace Welririx.CDR.CodeEnforcement
 					foreach (DataRow row in new ArrayList(rows.Rows))
 					{
 						string accPath = "";
-						int accessId = Converter.CastToInt(row[rows.Columns.Count - 1]);
+						int accessId = Converter.CastToInt(row["ACCESSID"]);
 
 						if (accessId <= 1 || !CurrentUser.GetAccPath(accessId, ref accPath).IsSuccess
 							|| !CurrentUser.HaveAccRight(accPath.Substring(0, Math.Max(accPath.LastIndexOf("/"), 0)) + "/Add"))

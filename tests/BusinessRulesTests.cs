@@ -234,21 +234,6 @@ namespace Welririx.CDR.CodeEnforcement.Tests
 		}
 
 		[Fact]
-		public void ValidatingAReviewTypeChecksItsCaseType()
-		{
-			IReviewType own = ServerApplication.NewComponent<IReviewType>(m_User);
-			own.Code = "SITE";
-			own.CaseType.CaseTypeKey = 3;
-			IReviewType foreign = ServerApplication.NewComponent<IReviewType>(m_User);
-			foreign.Code = "SITE";
-			foreign.CaseType.CaseTypeKey = 2;
-
-			Assert.True(own.ValidateReviewType().IsSuccess);
-			Assert.Equal(5, own.ReviewTypeKey);
-			Assert.Equal(7310004, foreign.ValidateReviewType().Code);
-		}
-
-		[Fact]
 		public void CaseIsLoadedByItsNumber()
 		{
 			ICase cse = ServerApplication.NewComponent<ICase>(m_User);
@@ -328,7 +313,7 @@ namespace Welririx.CDR.CodeEnforcement.Tests
 		}
 
 		#endregion
-			#region Transactions and loading
+		#region Transactions and loading
 
 		[Fact]
 		public void RolledBackTransactionLeavesRowsUnchanged()

@@ -19,7 +19,6 @@ namespace Welririx.CDR.CodeEnforcement.Tests
 		public string Location;
 		public string SetCookie;
 		public string Body;
-		public string Path;
 	}
 
 	/// <summary>
@@ -44,7 +43,6 @@ namespace Welririx.CDR.CodeEnforcement.Tests
 			res.Location = wr.Location;
 			res.SetCookie = wr.SetCookie;
 			res.Body = output.ToString();
-			res.Path = page;
 			return res;
 		}
 
@@ -200,11 +198,6 @@ namespace Welririx.CDR.CodeEnforcement.Tests
 				}
 			}
 			m_Runner = (PageRunner)ApplicationHost.CreateApplicationHost(typeof(PageRunner), "/", m_Root);
-		}
-
-		public string Root
-		{
-			get { return m_Root; }
 		}
 
 		public PageRunner Runner

@@ -145,11 +145,6 @@ namespace Welririx.CDR.CodeEnforcement.Tests
 			return keys;
 		}
 
-		private static string Label(string body)
-		{
-			return Regex.Match(body, "<span class=\"label\" id=\"lbResult\">([^<]*)</span>").Groups[1].Value;
-		}
-
 		private int Count(string sql)
 		{
 			return int.Parse(m_Host.Sql(sql));
@@ -171,7 +166,7 @@ namespace Welririx.CDR.CodeEnforcement.Tests
 			int row = Keys(r.Body, "gReviewResult").IndexOf("PASS");
 			r = b.PostBack("gReviewResult$on", "1", "gReviewResult$sel", row.ToString(), Ev, "btSelect");
 			Assert.StartsWith("/PopupTestHost.aspx", b.CurrentUrl);
-			Assert.Equal("PASS", Label(r.Body));
+			Assert.Equal("PASS", Markup.Span(r.Body, "lbResult"));
 		}
 
 		[Fact]
@@ -222,7 +217,7 @@ namespace Welririx.CDR.CodeEnforcement.Tests
 			r = b.PostBack("ReviewDetailTypeGrid$on", "1", Ev, "ReviewDetailTypeGrid|row|1");
 			Assert.Contains("value=\"NavBarSelectButton\">Select", r.Body);
 			r = b.PostBack("ReviewDetailTypeGrid$on", "1", "ReviewDetailTypeGrid$sel", "1", Ev, "NavBarSelectButton");
-			Assert.Equal("Welririx.CDR.CodeEnforcement,InspectionReportDetail,40", Label(r.Body));
+			Assert.Equal("Welririx.CDR.CodeEnforcement,InspectionReportDetail,40", Markup.Span(r.Body, "lbResult"));
 			// COMPL's detail type is left out: the user may not add it.
 			Assert.Equal(new List<string> { "6" }, Keys(Open(6).PostBack(Ev, "btDetails").Body, "ReviewDetailTypeGrid"));
 		}

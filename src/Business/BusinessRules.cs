@@ -66,11 +66,7 @@ namespace Welririx.CDR.CodeEnforcement
 		/// </summary>
 		public static string EmployeeIdOf(IComponent component)
 		{
-			IAccessUser user = component != null && component.UserInfo != null ? component.UserInfo.User : null;
-			if (user == null)
-			{
-				user = AccessUser.Local;
-			}
+			IAccessUser user = (IAccessUser)UserOf(component);
 			return user.Employee != null ? user.Employee.EmployeeID : NullDefault.StringDefault;
 		}
 

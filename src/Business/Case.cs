@@ -134,7 +134,6 @@ namespace Welririx.CDR.CodeEnforcement
 			{
 				return BusinessRules.Fail(BusinessRules.NoCase, "The case " + CaseNumber + " was not found.");
 			}
-			int caseTypeKey = Converter.CastToInt(GetProvider().Scalar("SELECT CASETYPEKEY FROM CECASE WHERE APCASEKEY = @p0", CaseKey));
 
 			// The review type: by key, or by code within the case's case type.
 			IReviewType type = review.ReviewType;
@@ -142,14 +141,11 @@ namespace Welririx.CDR.CodeEnforcement
 			{
 				return BusinessRules.Fail(BusinessRules.InvalidReviewType, "The review has no review type.");
 			}
-			if (type.ReviewTypeKey <= 1)
+			type.CaseType.CaseTypeKey = CaseType.CaseTypeKey;
+			Result resType = type.ValidateReviewType();
+			if (resType.HasFailed)
 			{
-				type.CaseType.CaseTypeKey = caseTypeKey;
-			}
-			Result resType = type.Load();
-			if (resType.HasFailed || resType.IsNoDataFound || type.ReviewTypeKey <= 1 || type.CaseType.CaseTypeKey != caseTypeKey)
-			{
-				return BusinessRules.Fail(BusinessRules.InvalidReviewType, "The review type " + type.Code + " is not a review type of the case's case type.");
+				return resType;
 			}
 
 			DateTime now = ServerApplication.GetDateNow();

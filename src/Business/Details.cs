@@ -187,7 +187,7 @@ namespace Welririx.CDR.CodeEnforcement
 
 		/// <summary>
 		/// Adds the detail to its review: review and type must be given and the type not yet on
-		/// the review. The addition is written to the detail's log.
+		/// the review.
 		/// </summary>
 		public Result AddReviewDetail()
 		{

@@ -10,11 +10,8 @@ namespace Welririx.Core
 	public enum ResultSeverity
 	{
 		Success,
-		Info,
 		Debug,
-		Warning,
-		Error,
-		Stop
+		Error
 	}
 
 	/// <summary>
@@ -27,7 +24,6 @@ namespace Welririx.Core
 		private readonly ResultSeverity m_Severity;
 		private readonly string m_Description;
 		private readonly bool m_NoDataFound;
-		private readonly Exception m_Exception;
 
 		/// <summary>
 		/// A plain success.
@@ -42,30 +38,29 @@ namespace Welririx.Core
 		/// </summary>
 		public static Result NoDataFound
 		{
-			get { return new Result(0, ResultSeverity.Success, "No data found.", null, true); }
+			get { return new Result(0, ResultSeverity.Success, "No data found.", true); }
 		}
 
 		public Result(long code, ResultSeverity severity, string description)
-			: this(code, severity, description, null, false)
+			: this(code, severity, description, false)
 		{
 		}
 
 		public Result(long code, ResultSeverity severity, string description, Exception exception)
-			: this(code, severity, description, exception, false)
+			: this(code, severity, description, false)
 		{
 		}
 
 		public Result(object source, long code, ResultSeverity severity, string description)
-			: this(code, severity, description, null, false)
+			: this(code, severity, description, false)
 		{
 		}
 
-		private Result(long code, ResultSeverity severity, string description, Exception exception, bool noData)
+		private Result(long code, ResultSeverity severity, string description, bool noData)
 		{
 			m_Code = code;
 			m_Severity = severity;
 			m_Description = description ?? "";
-			m_Exception = exception;
 			m_NoDataFound = noData;
 		}
 
@@ -83,7 +78,7 @@ namespace Welririx.Core
 			if (a == null) return b;
 			if (b == null) return a;
 			Result worst = b.m_Severity > a.m_Severity ? b : a;
-			return new Result(worst.m_Code, worst.m_Severity, worst.m_Description, worst.m_Exception, a.m_NoDataFound || b.m_NoDataFound);
+			return new Result(worst.m_Code, worst.m_Severity, worst.m_Description, a.m_NoDataFound || b.m_NoDataFound);
 		}
 
 		public override string ToString()

@@ -25,7 +25,6 @@ namespace Welririx.Core.Business
 
 		private UserInfo m_UserInfo = new UserInfo();
 		private bool m_IsLoaded;
-		private bool m_SettingUser;
 		private object m_PrimaryKey;
 		private Component m_Owner;
 		private string m_OwnerParentProperty;
@@ -111,8 +110,8 @@ namespace Welririx.Core.Business
 		}
 
 		/// <summary>
-		/// Sets the user from an IAccessUser or a UserInfo, here and in every sub-component,
-		/// collection and collection item.
+		/// Sets the user from an IAccessUser or a UserInfo, here and in every sub-component and
+		/// collection.
 		/// </summary>
 		public virtual void SetUser(object user)
 		{
@@ -124,28 +123,16 @@ namespace Welririx.Core.Business
 			{
 				m_UserInfo = ((IAccessUser)user).UserInfo;
 			}
-			if (m_SettingUser)
+			foreach (Component member in Members())
 			{
-				return;
-			}
-			m_SettingUser = true;
-			try
-			{
-				foreach (Component member in Members())
-				{
-					member.SetUser(user);
-				}
-			}
-			finally
-			{
-				m_SettingUser = false;
+				member.SetUser(user);
 			}
 		}
 
 		/// <summary>
-		/// The sub-components and collections this component holds (collections add their items).
+		/// The sub-components and collections this component holds.
 		/// </summary>
-		protected virtual IEnumerable<Component> Members()
+		private IEnumerable<Component> Members()
 		{
 			ComponentMap map = Map;
 			foreach (PropertyInfo p in map.SubComponentProperties)
@@ -768,22 +755,6 @@ namespace Welririx.Core.Business
 		}
 
 		/// <summary>
-		/// The items, then what base adds.
-		/// </summary>
-		protected override IEnumerable<Component> Members()
-		{
-			foreach (Component c in base.Members())
-			{
-				yield return c;
-			}
-			foreach (T item in m_Items)
-			{
-				Component c = item as Component;
-				if (c != null) yield return c;
-			}
-		}
-
-		/// <summary>
 		/// Same as Load().
 		/// </summary>
 		public override Result LoadByKey()
@@ -801,7 +772,6 @@ namespace Welririx.Core.Business
 			Result res = Result.Success;
 			TakeOwnerKey();
 			ComponentMap map = Map;
-			DBOperativeCollection where = new DBOperativeCollection();
 			List<MappedProperty> used = new List<MappedProperty>();
 			foreach (MappedProperty p in map.ParentKeys)
 			{
@@ -944,17 +914,7 @@ namespace Welririx.Core.Business
 					return DataFailure("Cannot make an item of " + cls.FullName + ".", null);
 				}
 				item.ProcessCollectionsRecursively = ProcessCollectionsRecursively;
-				Component comp = item as Component;
-				Result itemRes;
-				if (comp != null)
-				{
-					itemRes = comp.Fill(row);
-				}
-				else
-				{
-					item.PrimaryKey = row[ComponentMap.For(cls).Key.Column];
-					itemRes = item.LoadByKey();
-				}
+				Result itemRes = ((Component)(object)item).Fill(row);
 				if (itemRes.HasFailed)
 				{
 					res += itemRes;

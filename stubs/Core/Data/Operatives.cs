@@ -85,12 +85,7 @@ namespace Welririx.Core.Data
 	{
 		public IDOperative(string family, string table)
 		{
-			Family = family;
-			Table = table;
 		}
-
-		public string Family { get; private set; }
-		public string Table { get; private set; }
 	}
 
 	/// <summary>
@@ -185,8 +180,9 @@ namespace Welririx.Core.Data
 			}
 			string path = PathOf(bin.Left);
 			object value = Expression.Lambda(bin.Right).Compile().DynamicInvoke();
-			string family = component.Namespace.StartsWith("Welririx.") ? component.Namespace.Substring(9) : component.Namespace;
-			string name = component.IsInterface && component.Name.StartsWith("I") ? component.Name.Substring(1) : component.Name;
+			string moniker = ServerApplication.MonikerOf(component);
+			string family = Moniker.GetFamilyName(moniker);
+			string name = Moniker.GetCompName(moniker);
 			ComparisonOperator op;
 			switch (bin.NodeType)
 			{

@@ -40,11 +40,8 @@ namespace Welririx.Core.Data
 	/// </summary>
 	public class SchemaLoader
 	{
-		private readonly DBProvider m_Provider;
-
 		public SchemaLoader(DBProvider provider)
 		{
-			m_Provider = provider;
 		}
 
 		/// <summary>

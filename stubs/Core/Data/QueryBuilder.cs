@@ -263,7 +263,7 @@ namespace Welririx.Core.Data
 
 		/// <summary>
 		/// Joins what the "first" list of a collection load names: common IDs join their tables;
-		/// a table named directly must be the root's (any other adds nothing).
+		/// a table named directly adds nothing.
 		/// </summary>
 		public void AddTables(DBOperativeCollection ops)
 		{
@@ -349,11 +349,6 @@ namespace Welririx.Core.Data
 			if (free != null)
 			{
 				return free.Sql == null ? "" : free.Sql.Trim();
-			}
-			IDOperative table = op as IDOperative;
-			if (table != null)
-			{
-				return "";
 			}
 			IDOperativeByCommonID c = op as IDOperativeByCommonID;
 			if (c == null)

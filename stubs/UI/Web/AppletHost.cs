@@ -339,7 +339,7 @@ namespace Welririx.UI.Web
 			{
 				return "\"" + value + "\"";
 			}
-			if (value is IEnumerable && !(value is string))
+			if (value is IEnumerable)
 			{
 				List<string> parts = new List<string>();
 				foreach (object o in (IEnumerable)value)

@@ -31,7 +31,6 @@ namespace Welririx.UI.Web
 		private readonly Dictionary<string, string> m_CurrentTabs = new Dictionary<string, string>();
 		private readonly Dictionary<string, bool> m_TabVisibility = new Dictionary<string, bool>();
 		private readonly Dictionary<string, string> m_Contained = new Dictionary<string, string>();
-		private readonly List<Command> m_PendingCommands = new List<Command>();
 		[NonSerialized]
 		private Welririx.UI.Web.Controls.Page m_DetachedPage;
 
@@ -212,8 +211,7 @@ namespace Welririx.UI.Web
 		/// </summary>
 		internal List<Command> HostTakePendingCommands()
 		{
-			List<Command> list = new List<Command>(m_PendingCommands);
-			m_PendingCommands.Clear();
+			List<Command> list = new List<Command>();
 			if (m_DetachedPage != null)
 			{
 				list.AddRange(m_DetachedPage.Commands);
@@ -501,7 +499,7 @@ namespace Welririx.UI.Web
 			if (m_ModalUrls.Count > 0)
 			{
 				m_ModalUrls.RemoveAt(m_ModalUrls.Count - 1);
-				AppletHost.SetNextWindow(AppletHost.WindowOwner(this) == this ? this : AppletHost.WindowOwner(this));
+				AppletHost.SetNextWindow(AppletHost.WindowOwner(this));
 				string method = values != null && values.Length > 0 ? values[0] as string : null;
 				if (method != null)
 				{
