@@ -32,6 +32,14 @@ namespace Welririx.CDR.CodeEnforcement.Tests
 			return null;
 		}
 
+		/// <summary>
+		/// The web application's AppDomain, for PageHost to unload.
+		/// </summary>
+		public AppDomain Domain
+		{
+			get { return AppDomain.CurrentDomain; }
+		}
+
 		public PageResponse Process(string method, string page, string query, string body, string cookie)
 		{
 			StringWriter output = new StringWriter();
@@ -275,6 +283,9 @@ namespace Welririx.CDR.CodeEnforcement.Tests
 
 		public void Dispose()
 		{
+			// Unloaded here, before its files go: ASP.NET would see them deleted and unload the
+			// application in the background while the next host starts, which can hang Mono.
+			AppDomain.Unload(m_Runner.Domain);
 			try
 			{
 				Directory.Delete(m_Root, true);
