@@ -74,7 +74,10 @@ namespace Welririx.CDR.CodeEnforcement
 				case "create":
 					return key.Length == 0 ? AppletHost.OpenFromStart(CreateMoniker) : AppletHost.OpenFromStart(CreateMoniker, key);
 				case "search":
-					return key.Length == 0 ? AppletHost.OpenFromStart(SearchMoniker) : AppletHost.OpenFromStart(SearchMoniker, IntOrText(key));
+				{
+					List<int> keys = key.Length == 0 ? new List<int>() : ParseKeys(key);
+					return keys == null ? null : keys.Count == 0 ? AppletHost.OpenFromStart(SearchMoniker) : AppletHost.OpenFromStart(SearchMoniker, keys[0]);
+				}
 				case "todo":
 					return AppletHost.OpenFromStart(ToDoMoniker);
 				case "detaillog":
@@ -94,7 +97,7 @@ namespace Welririx.CDR.CodeEnforcement
 		}
 
 		/// <summary>
-		/// Comma-separated review keys as ints; null (with a message) when one is not a number or
+		/// Comma-separated keys as ints; null (with a message) when one is not a number or
 		/// none is given.
 		/// </summary>
 		private static List<int> ParseKeys(string text)
@@ -105,7 +108,7 @@ namespace Welririx.CDR.CodeEnforcement
 				int n;
 				if (!int.TryParse(part, out n))
 				{
-					AppletHost.AddMessage("The review key \"" + part + "\" is not a number.", CmdShowMessageBox.MessageBoxType.Error);
+					AppletHost.AddMessage("The key \"" + part + "\" is not a number.", CmdShowMessageBox.MessageBoxType.Error);
 					return null;
 				}
 				keys.Add(n);

@@ -125,6 +125,8 @@ namespace Welririx.CDR.CodeEnforcement.Tests
 			Assert.Equal("NOACC", Review(9, "RESULT"));
 			Assert.Equal((int.Parse(before) + 1).ToString(), m_Host.Sql("SELECT COUNT(*) FROM CASEREVIEW WHERE APCASEKEY = 3"));
 			Assert.Equal("BJONES", m_Host.Sql("SELECT ASSIGNEDTO FROM CASEREVIEW WHERE APCASEKEY = 3 ORDER BY APCASEREVIEWKEY DESC LIMIT 1"));
+			// The re-review OK's SaveReview disabled Save on the group page.
+			Assert.Contains("disabled", Regex.Match(b.Last.Body, "<[^>]* id=\"nbSave\"[^>]*>").Value);
 			// Cancel closes the window (with the updated flag set).
 			b.PostBack("__hostevent", "btCancel");
 			Assert.Equal("/Default.aspx", b.CurrentUrl);

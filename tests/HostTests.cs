@@ -295,6 +295,15 @@ namespace Welririx.CDR.CodeEnforcement.Tests
 			Assert.Empty(AppletHost.ChooseMethod(typeof(HostTestHiding), "InitView", new object[0], out callArgs).GetParameters());
 		}
 
+		[Fact]
+		public void StartPageShowsTheAnswerOfAnAppletThatOpensNoWindowAndRefusesANonNumberCaseKey()
+		{
+			PageResponse r = m_Host.Open("viewer", "99", "/Host/Message.aspx").Last;
+			Assert.Contains("No data found.", r.Body);
+			r = m_Host.Open("search", "abc", "/Default.aspx").Last;
+			Assert.Contains("is not a number", r.Body);
+		}
+
 		#endregion
 
 		#region The first job: a review detail's log

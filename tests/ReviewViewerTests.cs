@@ -67,15 +67,16 @@ namespace Welririx.CDR.CodeEnforcement.Tests
 			Assert.False(Shown(b.Last, "tabPage1_Tab"));
 			Assert.True(Shown(b.Last, "tabPage4_Tab"));
 			Assert.False(Shown(b.Last, "mcCaseRecordResults"));
-			// The hidden tabs stay hidden on later requests.
+			// The hidden tabs and Record Results stay hidden on later requests.
 			r = Click(b, "tabPage4");
 			Assert.False(Shown(r, "tabPage1_Tab"));
 			Assert.True(Shown(r, "tabPage4_c_ebResult"));
+			Assert.False(Shown(r, "mcCaseRecordResults"));
 
-			// NOTICE is granted nothing: only the placeholder tab, Reports disabled.
+			// NOTICE is granted nothing: only the placeholder tab, loaded, Reports disabled.
 			r = Open(20).Last;
 			Assert.Single(Regex.Matches(r.Body, "class=\"tab[ \"]"));
-			Assert.True(Shown(r, "tabPageHidden_Tab"));
+			Assert.Contains("You do not have access to any part", r.Body);
 			Assert.Contains("disabled", Tag(r, "btReports"));
 		}
 

@@ -112,7 +112,7 @@ namespace Welririx.CDR.CodeEnforcement.Tests
 		#region Issue 9: the to-do list
 
 		[Fact]
-		public void ToDoListShowsOwnOpenReviewsAndAnotherReviewersOnReload()
+		public void ToDoListShowsOwnOpenReviewsWithAddressesAndKeepsTheReviewerAfterRecording()
 		{
 			Browser b = m_Host.Open("todo", "", "/Host/ToDo.aspx?applet=CaseReviewCheckToDoListApplet_");
 			List<string> rows = Rows(b.Last.Body);
@@ -122,17 +122,17 @@ namespace Welririx.CDR.CodeEnforcement.Tests
 			Assert.DoesNotContain("2", rows);
 			Assert.DoesNotContain("4", rows);
 			Assert.Contains("<th>A/P #</th>", b.Last.Body);
+			Assert.Contains(">17 Elm Ct<", b.Last.Body);
 			PageResponse r = b.PostBack("gToDoList$on", "1", "ebReviewer", "BJONES", "__hostevent", "btReload");
 			Assert.Equal(new List<string> { "4" }, Rows(r.Body));
 
-			// Record Results on the selected review, back to the list after.
+			// Record Results on the selected review, back to the reviewer's list, reloaded, after.
 			string url = b.CurrentUrl;
 			b.PostBack("gToDoList$on", "1", "ebReviewer", "BJONES", "gToDoList$sel", "0", "__hostevent", "todo|OnRecordResult");
 			Assert.StartsWith("/CaseReviewRecordResult.aspx?applet=CaseReviewRecordResultApplet_", b.CurrentUrl);
-			string cancel = Regex.Match(b.Last.Body, "value=\"([^\"]*btnCancel)\"").Groups[1].Value;
-			b.PostBack("__hostevent", cancel);
+			b.PostBack("tpgDetails_c$ebReviewResult", "PASS", "__hostevent", "btnSaveClose");
 			Assert.Equal(url, b.CurrentUrl);
-			Assert.Contains("6", Rows(b.Last.Body));
+			Assert.Empty(Rows(b.Last.Body));
 		}
 
 		#endregion

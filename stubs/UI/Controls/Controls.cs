@@ -65,6 +65,11 @@ namespace Welririx.UI.Web.Controls
 		public bool HostRecordSaved { get; internal set; }
 
 		/// <summary>
+		/// True while the host runs the applets for the request: what they set on controls is kept.
+		/// </summary>
+		internal bool HostTracking { get; set; }
+
+		/// <summary>
 		/// True for host pages that show no applet (the message page).
 		/// </summary>
 		protected internal virtual bool IsStandalone
@@ -224,6 +229,32 @@ namespace Welririx.UI.Web.Controls
 		/// Set when the posted text could not be written to the bound property.
 		/// </summary>
 		internal bool HostKeepPosted { get; set; }
+
+		/// <summary>
+		/// Shown or hidden; what the applet sets holds on the later requests of its window.
+		/// </summary>
+		public override bool Visible
+		{
+			get { return base.Visible; }
+			set
+			{
+				base.Visible = value;
+				PageFlow.Remember(this, "Visible", value);
+			}
+		}
+
+		/// <summary>
+		/// Enabled or locked; what the applet sets holds on the later requests of its window.
+		/// </summary>
+		public override bool Enabled
+		{
+			get { return base.Enabled; }
+			set
+			{
+				base.Enabled = value;
+				PageFlow.Remember(this, "Enabled", value);
+			}
+		}
 
 		protected void RenderCaption(HtmlTextWriter writer)
 		{
@@ -524,7 +555,10 @@ namespace Welririx.UI.Web.Controls
 			}
 		}
 
-		protected override void Render(HtmlTextWriter writer)
+		/// <summary>
+		/// The tab the pane shows: the current one when visible, else the first visible one.
+		/// </summary>
+		internal TabPage ShownTab()
 		{
 			List<TabPage> tabs = TabPages;
 			TabPage current = null;
@@ -542,6 +576,13 @@ namespace Welririx.UI.Web.Controls
 					current = t;
 				}
 			}
+			return current;
+		}
+
+		protected override void Render(HtmlTextWriter writer)
+		{
+			List<TabPage> tabs = TabPages;
+			TabPage current = ShownTab();
 			writer.Write("<div class=\"tabpane\" id=\"" + ClientID + "\"><div class=\"tabstrip\">");
 			foreach (TabPage t in tabs)
 			{

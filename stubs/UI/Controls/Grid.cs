@@ -544,14 +544,14 @@ namespace Welririx.UI.Web.Controls
 			bool same = columns.Count == m_Columns.Count;
 			for (int i = 0; same && i < columns.Count; i++)
 			{
-				same = columns[i].ID == m_Columns[i].ID && columns[i].Bind == m_Columns[i].Bind;
+				same = ColumnId(columns[i]) == m_Columns[i].ID && columns[i].Bind == m_Columns[i].Bind;
 			}
 			if (!same)
 			{
 				m_Columns.Clear();
 				foreach (GridColumn c in columns)
 				{
-					m_Columns.Add(new GridStateColumn(c.ID ?? c.Bind, c.HeaderText, c.Bind));
+					m_Columns.Add(new GridStateColumn(ColumnId(c), c.HeaderText, c.Bind));
 				}
 			}
 			for (int i = 0; i < columns.Count; i++)
@@ -560,6 +560,15 @@ namespace Welririx.UI.Web.Controls
 				m_Columns[i].ZoomColumn = columns[i].ZoomColumn;
 				m_Columns[i].Hidden = columns[i].HideAlways || !columns[i].Visible;
 			}
+		}
+
+		/// <summary>
+		/// The data column a grid column shows: the full address for a column whose source is the
+		/// address-columns applet, else its id (or bind).
+		/// </summary>
+		private static string ColumnId(GridColumn c)
+		{
+			return c.SourceMoniker == "Welririx.Property.AddressColumnsApplet" ? "FULLADDRESS" : c.ID ?? c.Bind;
 		}
 
 		/// <summary>

@@ -444,7 +444,7 @@ namespace Welririx.UI.Web
 			try
 			{
 				VisualApplet applet;
-				Open(moniker, null, null, args, out applet);
+				Result res = Open(moniker, null, null, args, out applet);
 				if (applet != null && !applet.HostClosed)
 				{
 					if (applet.CurrentWindowUrl == null && applet is IToDoList)
@@ -458,6 +458,10 @@ namespace Welririx.UI.Web
 					else
 					{
 						Discard(applet);
+						if (PeekMessages().Count == 0)
+						{
+							AddMessage(res.Description, res.HasFailed ? CmdShowMessageBox.MessageBoxType.Error : CmdShowMessageBox.MessageBoxType.Warning);
+						}
 					}
 				}
 				else if (applet != null && applet.HostClosed)

@@ -50,6 +50,7 @@ namespace Welririx.UI.Web
 				}
 				page.HostPrepare(applet);
 				RestoreContents(page);
+				page.HostTracking = true;
 				bool isPost = page.Request.HttpMethod == "POST";
 				List<VisualApplet> contained = EnsureContained(page);
 				if (isPost)
@@ -62,8 +63,12 @@ namespace Welririx.UI.Web
 				else
 				{
 					SeedCheckBoxes(page);
-					Guard(applet, delegate { return applet.HostInitialLoad(); });
-					page.HostFirstLoad(applet);
+					// A window that comes back from a child or a dialog is not loaded again.
+					if (applet.HostShown.Add(page.AppRelativeVirtualPath))
+					{
+						Guard(applet, delegate { return applet.HostInitialLoad(); });
+						page.HostFirstLoad(applet);
+					}
 					contained.AddRange(EnsureContained(page));
 					FirstLoadNew(contained);
 					FirstLoadNew(EnsureContained(page));
@@ -75,21 +80,30 @@ namespace Welririx.UI.Web
 						: AppletHost.UrlOf(state.NextWindow);
 					if (!IsCurrentPage(page, target))
 					{
+						// A dialog closed back to its applet's window: what it queued goes there.
+						if (state.NextWindow == applet && !applet.HostClosed && applet.CurrentWindowUrl != page.AppRelativeVirtualPath)
+						{
+							applet.HostKeepCommands(page.Commands);
+						}
 						Redirect(page, target);
 						return;
 					}
 				}
-				ApplyCommands(page, true);
-				BindControls(page, !isPost);
-				foreach (VisualApplet a in AppletsOf(page))
+				Show(page, isPost);
+				int applied = page.Commands.Count;
+				if (LoadShownTabs(page))
 				{
-					a.PerformToWindow = true;
+					for (int i = 0; i < applied; i++)
+					{
+						page.Commands.RemoveAt(0);
+					}
+					Show(page, isPost);
 				}
-				ApplyCommands(page, false);
 				ShowHeaderAndMessages(page, applet);
 			}
 			finally
 			{
+				page.HostTracking = false;
 				AppletHost.EndRequest();
 			}
 		}
@@ -111,6 +125,48 @@ namespace Welririx.UI.Web
 					a.VContext.Page = null;
 				}
 			}
+		}
+
+		/// <summary>
+		/// Applies the queued commands and binds the controls.
+		/// </summary>
+		private static void Show(WebPage page, bool isPost)
+		{
+			ApplyCommands(page, true);
+			BindControls(page, !isPost);
+			foreach (VisualApplet a in AppletsOf(page))
+			{
+				a.PerformToWindow = true;
+			}
+			ApplyCommands(page, false);
+		}
+
+		/// <summary>
+		/// Loads, as a click would, the tab each pane shows when it has no content yet (its tabs
+		/// before it hidden); true when one was loaded.
+		/// </summary>
+		private static bool LoadShownTabs(WebPage page)
+		{
+			List<TabPage> empty = new List<TabPage>();
+			Walk(page, delegate(Control c)
+			{
+				TabPage shown = c is TabPane ? ((TabPane)c).ShownTab() : null;
+				if (shown != null && !string.IsNullOrEmpty(shown.Method) && !IsLoaded(shown))
+				{
+					empty.Add(shown);
+				}
+			});
+			foreach (TabPage tab in empty)
+			{
+				RunEvent(page, tab.UniqueID);
+				FirstLoadNew(EnsureContained(page));
+			}
+			return empty.Count > 0;
+		}
+
+		private static bool IsLoaded(Control container)
+		{
+			return container.Controls.Count == 1 && container.Controls[0].ID == container.ID + "_c";
 		}
 
 		private static void Wake(VisualApplet applet, WebPage page)
@@ -383,11 +439,6 @@ namespace Welririx.UI.Web
 			if (res.IsSuccess)
 			{
 				tab.Visible = true;
-				WebPage page = tab.Page as WebPage;
-				if (page != null && page.HostApplet != null)
-				{
-					page.HostApplet.HostTabVisibility[Key(page, tab)] = true;
-				}
 				res += SetCurrentTab(applet, pane.ClientID, tab.ID);
 				res += Guard(applet, delegate { return applet.HostInitialLoad(tab.ID); });
 			}
@@ -427,8 +478,7 @@ namespace Welririx.UI.Web
 				List<Control> missing = new List<Control>();
 				Walk(page, delegate(Control c)
 				{
-					if (c.ID != null && applet.HostContents.ContainsKey(Key(page, c))
-						&& !(c.Controls.Count == 1 && c.Controls[0].ID == c.ID + "_c"))
+					if (c.ID != null && applet.HostContents.ContainsKey(Key(page, c)) && !IsLoaded(c))
 					{
 						missing.Add(c);
 					}
@@ -459,13 +509,18 @@ namespace Welririx.UI.Web
 				{
 					pane.CurrentTab = tab;
 				}
-				// A tab hidden or shown by CmdShowTab stays so on later requests.
-				bool visible;
-				if (c is TabPage && applet.HostTabVisibility.TryGetValue(Key(page, c), out visible))
-				{
-					c.Visible = visible;
-				}
 			});
+			// What the applets set on the window's controls stays so on later requests.
+			string prefix = page.AppRelativeVirtualPath + "|";
+			foreach (KeyValuePair<string, object> setting in applet.HostSettings)
+			{
+				int bar = setting.Key.LastIndexOf('|');
+				Control c = setting.Key.StartsWith(prefix) ? FindByClientId(page, setting.Key.Substring(prefix.Length, bar - prefix.Length)) : null;
+				if (c != null)
+				{
+					SetAttribute(c, setting.Key.Substring(bar + 1), setting.Value);
+				}
+			}
 		}
 
 		/// <summary>
@@ -667,8 +722,7 @@ namespace Welririx.UI.Web
 				// A tab whose content is loaded already (the first tab, loaded by InitialLoad) just
 				// becomes current when its applet has no method of that name.
 				object[] tabArgs;
-				bool loaded = tab.Controls.Count == 1 && tab.Controls[0].ID == tab.ID + "_c";
-				if (!string.IsNullOrEmpty(tab.Method) && (!loaded || AppletHost.ChooseMethod(owner.GetType(), tab.Method, new object[] { tab.ID }, out tabArgs) != null))
+				if (!string.IsNullOrEmpty(tab.Method) && (!IsLoaded(tab) || AppletHost.ChooseMethod(owner.GetType(), tab.Method, new object[] { tab.ID }, out tabArgs) != null))
 				{
 					Call(owner, tab.Method, new object[] { tab.ID });
 				}
@@ -950,7 +1004,6 @@ namespace Welririx.UI.Web
 				if (tab != null)
 				{
 					tab.Visible = showTab.Visible;
-					page.HostApplet.HostTabVisibility[Key(page, tab)] = showTab.Visible;
 				}
 				return;
 			}
@@ -961,6 +1014,7 @@ namespace Welririx.UI.Web
 				if (c != null)
 				{
 					SetAttribute(c, attr.Attribute, attr.Value);
+					Remember(c, attr.Attribute, attr.Value);
 				}
 				return;
 			}
@@ -1058,6 +1112,27 @@ namespace Welririx.UI.Web
 			{
 				wc.Attributes[name] = Convert.ToString(value);
 			}
+		}
+
+		/// <summary>
+		/// Keeps what an applet set on a control of its window for the later requests of that window.
+		/// </summary>
+		internal static void Remember(Control c, string name, object value)
+		{
+			WebPage page = c.Page as WebPage;
+			if (page == null || !page.HostTracking || c.ID == null)
+			{
+				return;
+			}
+			// Only a control in the page's tree has its final ClientID.
+			for (Control p = c; p != page; p = p.Parent)
+			{
+				if (p == null)
+				{
+					return;
+				}
+			}
+			page.HostApplet.HostSettings[Key(page, c) + "|" + name] = value;
 		}
 
 		/// <summary>

@@ -29,7 +29,8 @@ namespace Welririx.UI.Web
 		private readonly List<string> m_ModalUrls = new List<string>();
 		private readonly Dictionary<string, string> m_Contents = new Dictionary<string, string>();
 		private readonly Dictionary<string, string> m_CurrentTabs = new Dictionary<string, string>();
-		private readonly Dictionary<string, bool> m_TabVisibility = new Dictionary<string, bool>();
+		private readonly Dictionary<string, object> m_Settings = new Dictionary<string, object>();
+		private readonly HashSet<string> m_Shown = new HashSet<string>();
 		private readonly Dictionary<string, string> m_Contained = new Dictionary<string, string>();
 		[NonSerialized]
 		private Welririx.UI.Web.Controls.Page m_DetachedPage;
@@ -191,11 +192,20 @@ namespace Welririx.UI.Web
 		}
 
 		/// <summary>
-		/// Tabs shown or hidden by CmdShowTab, by "page|tab ClientID"; kept for later requests.
+		/// What the applet set on its window's controls (Visible, Enabled, attributes), by
+		/// "page|control ClientID|name"; kept for later requests.
 		/// </summary>
-		internal Dictionary<string, bool> HostTabVisibility
+		internal Dictionary<string, object> HostSettings
 		{
-			get { return m_TabVisibility; }
+			get { return m_Settings; }
+		}
+
+		/// <summary>
+		/// The pages of the applet's windows that had their first load.
+		/// </summary>
+		internal HashSet<string> HostShown
+		{
+			get { return m_Shown; }
 		}
 
 		/// <summary>
@@ -218,6 +228,21 @@ namespace Welririx.UI.Web
 				m_DetachedPage.Commands.Clear();
 			}
 			return list;
+		}
+
+		/// <summary>
+		/// Keeps commands for the next request of the applet's window.
+		/// </summary>
+		internal void HostKeepCommands(IEnumerable<Command> commands)
+		{
+			if (m_DetachedPage == null)
+			{
+				m_DetachedPage = new Welririx.UI.Web.Controls.Page();
+			}
+			foreach (Command c in commands)
+			{
+				m_DetachedPage.AddCommand(c);
+			}
 		}
 
 		/// <summary>
@@ -498,7 +523,17 @@ namespace Welririx.UI.Web
 			Result res = Result.Success;
 			if (m_ModalUrls.Count > 0)
 			{
+				// A dialog opened again starts afresh.
+				string closed = m_ModalUrls[m_ModalUrls.Count - 1];
 				m_ModalUrls.RemoveAt(m_ModalUrls.Count - 1);
+				m_Shown.Remove(closed);
+				foreach (string key in new List<string>(m_Settings.Keys))
+				{
+					if (key.StartsWith(closed + "|"))
+					{
+						m_Settings.Remove(key);
+					}
+				}
 				AppletHost.SetNextWindow(AppletHost.WindowOwner(this));
 				string method = values != null && values.Length > 0 ? values[0] as string : null;
 				if (method != null)
