@@ -100,6 +100,18 @@ namespace Welririx.CDR.CodeEnforcement.Tests
 			return b.PostBack(grid + "$on", "1", grid + "$sel", row.ToString(), "__hostevent", select);
 		}
 
+		/// <summary>
+		/// Saves the code and the other fields on the review's record page: the message shows and
+		/// the code is not recorded.
+		/// </summary>
+		private void Refused(int key, string code, string message, params string[] fields)
+		{
+			List<string> f = new List<string> { Result, code, "__hostevent", "btnAssignReview" };
+			f.AddRange(fields);
+			Assert.Contains(message, Open(key).PostBack(f.ToArray()).Body);
+			Assert.NotEqual(code, m_Host.Sql("SELECT RESULT FROM CASEREVIEW WHERE APCASEREVIEWKEY = " + key));
+		}
+
 		#region Jobs
 
 		[Fact]
@@ -134,6 +146,18 @@ namespace Welririx.CDR.CodeEnforcement.Tests
 			Assert.StartsWith(RecordPage, b.CurrentUrl);
 			Assert.DoesNotContain("msgbox", r.Body);
 			Assert.Equal(" ", m_Host.Sql("SELECT RESULT FROM CASEREVIEW WHERE APCASEREVIEWKEY = 4"));
+		}
+
+		[Fact]
+		public void TypedDateThatIsNoDateIsShownAndSavesNothing()
+		{
+			Refused(5, "PASS", "tpgDetails_c_ebStartDate_Msg\">Not a date: notadate</span>", "tpgDetails_c$ebStartDate", "notadate");
+		}
+
+		[Fact]
+		public void ExpiredResultCodeIsInvalid()
+		{
+			Refused(7, "OLDPASS", "tpgDetails_c_ebReviewResult_Msg\">Invalid Review Result</span>");
 		}
 
 		[Fact]

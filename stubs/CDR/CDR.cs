@@ -79,8 +79,9 @@ namespace Welririx.CDR
 		/// <summary>
 		/// A code is valid for a review type when a filter group linked to that type holds it, or
 		/// when the type has no filter group or one that shows all codes. The code must be a
-		/// result code. Every kind of group (groupType) linked to the type counts: in this stand-in
-		/// all groups hold review result codes.
+		/// result code in force today: no effective date or one on or before today, no expiry date
+		/// or one on or after today. Every kind of group (groupType) linked to the type counts: in
+		/// this stand-in all groups hold review result codes.
 		/// </summary>
 		public static bool ValidateFilterCode(CDRProductFamily family, CDRFilterCodeGroupType groupType, int reviewTypeKey, string code, IAccessUser user)
 		{
@@ -90,7 +91,7 @@ namespace Welririx.CDR
 			}
 			DBProvider db = DBProvider.Current;
 			string wanted = code.Trim();
-			if (Converter.CastToInt(db.Scalar("SELECT COUNT(*) FROM CASEREVIEWRESULT WHERE CODE = @p0", wanted)) == 0)
+			if (Converter.CastToInt(db.Scalar("SELECT COUNT(*) FROM CASEREVIEWRESULT WHERE CODE = @p0 AND (EFFDT IS NULL OR date(EFFDT) <= date(@p1)) AND (EXPDT IS NULL OR date(EXPDT) >= date(@p1))", wanted, ServerApplication.GetDateToday())) == 0)
 			{
 				return false;
 			}

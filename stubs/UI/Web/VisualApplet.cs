@@ -144,7 +144,8 @@ namespace Welririx.UI.Web
 		public bool PerformToWindow { get; set; }
 
 		/// <summary>
-		/// How the page's controls are checked on a postback.
+		/// How the page's controls are checked on a postback; NoValidation turns off only a check
+		/// the host would make by itself, not ValidatePageControls.
 		/// </summary>
 		public PageValidationMode PageValidationMode { get; set; }
 
@@ -902,10 +903,6 @@ namespace Welririx.UI.Web
 		/// </summary>
 		public bool ValidatePageControls()
 		{
-			if (PageValidationMode == PageValidationMode.NoValidation)
-			{
-				return true;
-			}
 			return PageFlow.Validate(this);
 		}
 
