@@ -43,6 +43,21 @@ namespace Welririx.CDR.CodeEnforcement.Tests
 			return m_Db.Number("SELECT COUNT(*) FROM CASEREVIEW WHERE APCASEKEY = @p0", caseKey);
 		}
 
+		/// <summary>
+		/// Records PARTIAL on review 3 with the compliance status REFERRED, the date and comments.
+		/// </summary>
+		private void RecordReferred(DateTime statusDate, string comments)
+		{
+			IReview review = LoadReview(3);
+			review.ReviewResult.Code = "PARTIAL";
+			IViolatedCode info = ServerApplication.NewComponent<IViolatedCode>(m_User);
+			info.ViolationStatus.Code = "REFERRED";
+			info.StatusDateTime = statusDate;
+			info.Comments = comments;
+			Result res = review.RecordReviewResult(ServerApplication.NewComponent<IReview>(m_User), info);
+			Assert.True(res.IsSuccess, res.ToString());
+		}
+
 		#endregion
 
 		#region Recording results
@@ -93,17 +108,18 @@ namespace Welririx.CDR.CodeEnforcement.Tests
 		[Fact]
 		public void ComplyWithComplianceInfoGivesItsStatusAndDate()
 		{
-			IReview review = LoadReview(3);
-			review.ReviewResult.Code = "PARTIAL";
-			IViolatedCode info = ServerApplication.NewComponent<IViolatedCode>(m_User);
-			info.ViolationStatus.Code = "REFERRED";
-			info.StatusDateTime = new DateTime(2024, 3, 9, 8, 0, 0);
+			RecordReferred(new DateTime(2024, 3, 9, 8, 0, 0), "");
 
-			Result res = review.RecordReviewResult(ServerApplication.NewComponent<IReview>(m_User), info);
-
-			Assert.True(res.IsSuccess, res.ToString());
 			Assert.Equal(2, m_Db.Number("SELECT COUNT(*) FROM CEVIOLATEDCODE WHERE APCASEKEY = 2 AND STATUS = 'REFERRED' AND STATUSDTTM = '2024-03-09 08:00:00'"));
 			Assert.Equal(2, ReviewCount(2));
+		}
+
+		[Fact]
+		public void ComplianceInfoCommentsAreAddedToTheViolations()
+		{
+			RecordReferred(new DateTime(2024, 3, 9), "Owner cleared the yard");
+
+			Assert.Equal("North wall.<br><br>Owner cleared the yard|Owner cleared the yard|Mowed.", m_Db.Text("SELECT GROUP_CONCAT(COMMENTS, '|') FROM (SELECT COMMENTS FROM CEVIOLATEDCODE WHERE APCASEKEY = 2 ORDER BY VIOLATIONKEY)"));
 		}
 
 		[Fact]

@@ -246,7 +246,8 @@ namespace Welririx.CDR.CodeEnforcement
 		/// Records the result as RecordReviewResult() does. When the result asks for a re-review
 		/// (Reschedule, ScheduleReReview, ReReviewIsRequired) the re-review is added to the case,
 		/// assigned when its employee is given; when the compliance information holds a violation
-		/// status, the case's open violated codes get that status and date.
+		/// status, the case's open violated codes get that status and date, and its comments are
+		/// added to theirs.
 		/// </summary>
 		public Result RecordReviewResult(IReview reReview, IViolatedCode complianceInfo)
 		{
@@ -339,10 +340,12 @@ namespace Welririx.CDR.CodeEnforcement
 
 				// The compliance of the open violated codes.
 				string status = NullDefault.StringDefault;
+				string comments = NullDefault.StringDefault;
 				DateTime statusDate = now;
 				if (complianceInfo != null && !BusinessRules.IsBlank(complianceInfo.ViolationStatus.Code))
 				{
 					status = complianceInfo.ViolationStatus.Code.Trim();
+					comments = complianceInfo.Comments;
 					if (BusinessRules.IsSet(complianceInfo.StatusDateTime))
 					{
 						statusDate = complianceInfo.StatusDateTime;
@@ -358,9 +361,11 @@ namespace Welririx.CDR.CodeEnforcement
 				}
 				if (res.IsSuccess && status.Length > 0)
 				{
+					// The comments are added as the code-violation status update adds its comments.
 					GetProvider().Execute(
-						"UPDATE CEVIOLATEDCODE SET STATUS = @p0, STATUSDTTM = @p1 WHERE APCASEKEY = @p2 AND (STATUS IS NULL OR TRIM(STATUS) = '')",
-						status, statusDate, Case.CaseKey);
+						"UPDATE CEVIOLATEDCODE SET STATUS = @p0, STATUSDTTM = @p1, COMMENTS = CASE WHEN IFNULL(COMMENTS, '') = '' THEN @p3 WHEN @p3 = '' THEN COMMENTS"
+						+ " ELSE REPLACE(COMMENTS, '<br><br>', '<br>') || '<br><br>' || @p3 END WHERE APCASEKEY = @p2 AND (STATUS IS NULL OR TRIM(STATUS) = '')",
+						status, statusDate, Case.CaseKey, comments);
 				}
 			}
 			catch (Exception ex)
