@@ -21,8 +21,7 @@
 		<w:EditBox id="ebDueDate" runat="server" Caption="Due" Bind="Review.DueDate" DataType="Date" />
 	</w:GroupBox>
 	<w:GroupBox id="gbResult" runat="server" Text="Result">
-		<w:EditBox id="ebReviewResult" runat="server" Caption="Result" Bind="Review.ReviewResult.Code" />
-		<w:Button id="btResultLookup" runat="server" Text="Result..." Method="OnResultCodePopup" />
+		<w:EditBox id="ebReviewResult" runat="server" Caption="Result" Bind="Review.ReviewResult.Code" Method="OnResultCodePopup" />
 		<w:EditBox id="ebResultBy" runat="server" Caption="Result By" Bind="Review.ResultBy.EmployeeID" />
 		<w:EditBox id="ebReviewActualTime" runat="server" Caption="Actual Time" Bind="Review.ActualTime" />
 		<br />

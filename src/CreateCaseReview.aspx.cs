@@ -515,6 +515,8 @@ namespace Welririx.CDR.CodeEnforcement
                 {
                     string strPopupSource = ( string )VContext.Session[ SessionPopupSource ];
                     VContext.Session.Remove( SessionPopupSource );
+                    // The picked value shows in the source box instead of the bound component's.
+                    PerformToWindow = false;
 
                     GridState m_objSelected = info[ 0 ] as GridState;
                     // A picked row can set the code, the description and the case number into the
@@ -553,7 +555,7 @@ namespace Welririx.CDR.CodeEnforcement
                                             }
                                         }
                                     }
-                                    else if (cell.Column.Bind.CompareTo("Case.CaseNumber") == 0)
+                                    else if (cell.Column.Bind.CompareTo("Case.CaseNumber") == 0 || cell.Column.Bind.CompareTo("Code") == 0)
                                     {
                                         SetControlValue(strPopupSource, cell.Value.ToString());
                                     }

@@ -201,8 +201,18 @@ namespace Welririx.CDR.CodeEnforcement.Tests
 			Browser b = m_Host.Open("create", "CE-2024-0001", "/CreateCaseReview.aspx?applet=CreateCaseReviewApplet_");
 			Assert.Contains("Welririx.CDR.CodeEnforcement.CodeEnforcementPopupApplet(True) is not part of this module.", b.PostBack("__hostevent", "btCaseLookup").Body);
 			Assert.Contains("Welririx.CDR.CodeEnforcement.CaseReviewTypePopupApplet(True, ", b.PostBack("ebReviewType", "IN%", "__hostevent", "btReviewTypeLookup").Body);
-			b.PostBack("ebReviewResult", "P", "__hostevent", "btResultLookup");
+		}
+
+		[Fact]
+		public void CreateResultLookupFillsTheResultBox()
+		{
+			Browser b = m_Host.Open("create", "CE-2024-0001", "/CreateCaseReview.aspx?applet=CreateCaseReviewApplet_");
+			string page = b.CurrentUrl;
+			b.PostBack("ebReviewResult", "P", "__hostevent", "ebReviewResult");
 			Assert.StartsWith("/CaseReviewResultCodePopup.aspx?applet=CaseReviewResultCodePopupApplet_", b.CurrentUrl);
+			PageResponse r = b.PostBack("gReviewResult$on", "1", "gReviewResult$sel", "1", "__hostevent", "btSelect");
+			Assert.Equal(page, b.CurrentUrl);
+			Assert.Equal("PASS", Markup.Box(r.Body, "ebReviewResult"));
 		}
 
 		#endregion
