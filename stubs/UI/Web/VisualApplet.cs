@@ -90,10 +90,17 @@ namespace Welririx.UI.Web
 			get
 			{
 				Welririx.UI.Web.Controls.Page live = m_VContext == null ? null : m_VContext.Page as Welririx.UI.Web.Controls.Page;
-				if (live != null)
-				{
-					return live;
-				}
+				return live ?? DetachedPage;
+			}
+		}
+
+		/// <summary>
+		/// The page that holds commands queued while no page is live.
+		/// </summary>
+		private Welririx.UI.Web.Controls.Page DetachedPage
+		{
+			get
+			{
 				if (m_DetachedPage == null)
 				{
 					m_DetachedPage = new Welririx.UI.Web.Controls.Page();
@@ -144,8 +151,8 @@ namespace Welririx.UI.Web
 		public bool PerformToWindow { get; set; }
 
 		/// <summary>
-		/// How the page's controls are checked on a postback; NoValidation turns off only a check
-		/// the host would make by itself, not ValidatePageControls.
+		/// How the page's controls are checked on a postback. The host makes no check of its own,
+		/// so every mode leaves the checks to the applet's ValidatePageControls calls.
 		/// </summary>
 		public PageValidationMode PageValidationMode { get; set; }
 
@@ -236,13 +243,9 @@ namespace Welririx.UI.Web
 		/// </summary>
 		internal void HostKeepCommands(IEnumerable<Command> commands)
 		{
-			if (m_DetachedPage == null)
-			{
-				m_DetachedPage = new Welririx.UI.Web.Controls.Page();
-			}
 			foreach (Command c in commands)
 			{
-				m_DetachedPage.AddCommand(c);
+				DetachedPage.AddCommand(c);
 			}
 		}
 
