@@ -392,11 +392,11 @@ namespace Welririx.CDR.CodeEnforcement
                         handler.RollBackTransaction();
                     }
                 }
-                catch
+                catch (Exception ex)
                 {
-                    // The exception is swallowed here, so res may still report success after the
-                    // rollback.
+                    // The failure is kept in res after the rollback.
                     handler.RollBackTransaction();
+                    res += new Result(-1, ResultSeverity.Error, ex.Message, ex);
                 }
             }
 

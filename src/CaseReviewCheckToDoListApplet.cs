@@ -107,14 +107,14 @@ namespace Welririx.CDR.CodeEnforcement
         public Result UpdateToDoListGrid(string gridId, GridState gstate, IAccessUser user, StringDictionary parameters)
         {
             DataTablePager pager = null;
-            ReturnDataTable(user.Employee.EmployeeID, out pager);
+            Result res = ReturnDataTable(user.Employee.EmployeeID, out pager);
 
-            if (gstate != null)
+            if (res.IsSuccess && gstate != null)
             {
                 gstate.AddData(pager, false);
             }
 
-            return Result.Success;
+            return res;
         }
 
         public Result SetToDoListGridId(string gridId)
@@ -145,7 +145,7 @@ namespace Welririx.CDR.CodeEnforcement
             SaveStateValue("ReviewerID", sEmployeeID);
 
             DataTablePager dt = null;
-            ReturnDataTable(user.Employee.EmployeeID, out dt);
+            Result res = ReturnDataTable(user.Employee.EmployeeID, out dt);
 
             // Grid criteria for reviewer to do list columns        
             // Review Number
@@ -208,12 +208,15 @@ namespace Welririx.CDR.CodeEnforcement
             gridCol.Moniker = "Welririx.CDR.CodeEnforcement.Review";
             workingGrid.Columns.Add(gridCol);
 
-            // Selections report this column's value, which OnRecordResult casts to int.
+            // Selections report this column's value, which OnRecordResult converts to int.
             workingGrid.KeyColumn = "APCASEREVIEWKEY";
 
-            workingGrid.AddData(dt);
+            if (res.IsSuccess)
+            {
+                workingGrid.AddData(dt);
+            }
 
-            return Result.Success;
+            return res;
         }
 
         public Result PopulateToDoListActionCommands(MenuCommandCollection commands)
@@ -234,9 +237,8 @@ namespace Welririx.CDR.CodeEnforcement
             int selectedKey = 0;
             if (selectedKeyObj != null)
             {
-                // Assumes the key column arrives boxed as int; any other boxed type makes this
-                // cast throw.
-                selectedKey = (int)selectedKeyObj;
+                // The key column is a long column, so the key may arrive boxed as a long.
+                selectedKey = Converter.CastToInt(selectedKeyObj);
             }
             // Keys of 0 and 1 are both skipped, so a review whose key is 1 cannot be opened from
             // here.
@@ -391,7 +393,7 @@ namespace Welririx.CDR.CodeEnforcement
  
         /// <summary>
         /// Builds and runs the to-do query. On any failure, dt stays null and the error result is
-        /// returned, or the error box is shown.
+        /// returned; an exception also shows the error box.
         /// </summary>
         private Result ReturnDataTable(string sEmployeeID, out DataTablePager dt)
         {
@@ -478,6 +480,7 @@ namespace Welririx.CDR.CodeEnforcement
             catch (System.Exception ex)
             {
                 OpenErrorBox(ex);
+                result = new Result(-1, ResultSeverity.Error, ex.Message, ex);
             }
             return result;
         }

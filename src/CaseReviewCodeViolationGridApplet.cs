@@ -118,6 +118,7 @@ namespace Welririx.CDR.CodeEnforcement
                     rev.Clear();
                     
                     // Load the Review object
+                    rev.ReviewKey = (int)key;
                     rev.ReviewCodeViolations.ReviewKey = (int)key;
                     result = rev.LoadByKey();
 

@@ -269,7 +269,8 @@ namespace Welririx.CDR.CodeEnforcement
             // Default return values for an empty selection: empty namespace, empty class name and
             // key 1.
             object[] retVal = new object[] { "", "", 1 };
-            GridState gridState = (GridState)GetControlValue(ReviewDetailTypeGridID);
+            // The grid is found by partial ID, since the control ID carries a prefix.
+            GridState gridState = (GridState)GetControlValueContaining(ReviewDetailTypeGridID);
 
             // gridState is not null-checked here; this code relies on the grid existing when
             // Select is pressed.

@@ -1270,9 +1270,8 @@ namespace Welririx.CDR.CodeEnforcement
                                 if (this.CurrentUser.HaveAccRight(accPath + "/Delete",
                                     "CDR/Code Enforcement/Status Codes/Case Detail/Delete/Status/" + cseDetail.Case.CaseInfoStatus.Code))
                                 {
-                                    // base.DeleteGridRows gets the whole grid state, so it runs
-                                    // once for each allowed key in the loop.
-                                    result += base.DeleteGridRows(gs, compID);
+                                    // Only this allowed detail is deleted.
+                                    result += cseDetail.Delete();
                                 }
                                 else
                                 {
@@ -1318,7 +1317,7 @@ namespace Welririx.CDR.CodeEnforcement
                                 if (this.CurrentUser.HaveAccRight(accPath + "/Delete",
                                     "CDR/Code Enforcement/Status Codes/Review/Review Detail/Delete/Status/" + revDetail.Review.Case.CaseInfoStatus.Code))
                                 {
-                                    result += base.DeleteGridRows(gs, compID);
+                                    result += revDetail.Delete();
                                 }
                                 else
                                 {
@@ -1755,8 +1754,8 @@ namespace Welririx.CDR.CodeEnforcement
                 string caseType = reviewComp.ReviewType.CaseType.CaseType;
                 string revType = reviewComp.ReviewType.Code;
 
-                // Tab and save access are recomputed only when the case/review type pair changes.
-                // Paging to a review of the same type just re-enables save.
+                // Tab access is recomputed only when the case/review type pair changes. Paging to
+                // a review of the same type checks save again, since its case status can differ.
                 if (CurrentRevType == null || CurrentRevType != (caseType + "/" + revType))
                 {
                     CurrentRevType = caseType + "/" + revType;
@@ -1771,9 +1770,8 @@ namespace Welririx.CDR.CodeEnforcement
                 }
                 else if (cameFromNextPrevious)
                 {
-                    // Save is enabled without rechecking the status right, because the type pair
-                    // is unchanged.
-                    this.DisableSaveButton(false);
+                    this.DisableSaveButton(!CurrentUser.HaveAccRight("CDR/Code Enforcement/Case Types/" + caseType + "/Review/" + revType + "/Record Review Results/Record Review Results",
+                        "CDR/Code Enforcement/Status Codes/Review/Record Review Results/View/Status/" + reviewComp.Case.CaseInfoStatus.Code));
                 }
 
                 // Applied on every call, since the case status can differ between reviews of the

@@ -742,6 +742,7 @@ namespace Welririx.CDR.CodeEnforcement
                     GridState.GridRowCollection selectedRecords = grdCodeViolationState.SelectedRows;
 
                     string status = NullDefault.StringDefault;
+                    ArrayList caseKeys = new ArrayList();
                     {
                         IViolatedCode codeViol = NewComponent(REVIEWCODEVIOLATIONMONIKER, CurrentUser) as IViolatedCode;
                         if (codeViol != null)
@@ -804,6 +805,10 @@ namespace Welririx.CDR.CodeEnforcement
                                         }
 
                                         res1 += codeViol.Update();
+                                        if (!caseKeys.Contains(codeViol.Case.CaseKey))
+                                        {
+                                            caseKeys.Add(codeViol.Case.CaseKey);
+                                        }
                                     }
                                 }
 
@@ -813,8 +818,14 @@ namespace Welririx.CDR.CodeEnforcement
 
                                     if (res1.IsSuccess)
                                     {
-                                        // Fire case status update event
-                                        res1 += codeViol.Case.ProcessNextState();
+                                        // Fire case status update event for each case of the
+                                        // updated violations
+                                        foreach (int caseKey in caseKeys)
+                                        {
+                                            codeViol.Case.CaseKey = caseKey;
+                                            res1 += codeViol.Case.LoadByKey();
+                                            res1 += codeViol.Case.ProcessNextState();
+                                        }
 
                                         if (res1.IsSuccess)
                                         {

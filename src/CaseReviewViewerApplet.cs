@@ -281,9 +281,12 @@ namespace Welririx.CDR.CodeEnforcement
 			IReview comReview = (IReview) CompList.GetByID(m_REV);
 			if (comReview != null)
 			{
-				//IF WE GO HERE THEN THIS IS ZOOMED IN VIEW
+				//IF WE GO HERE THEN THIS IS ZOOMED IN VIEW, UNLESS THE CALLER SAID OTHERWISE
 				//ONLY IN ZOOMED IN VIEW CAN THE RECORD RESULTS BUTTON BE CLICKED.
-				SaveStateValue("IsZoomView", true);
+				if (GetStateValue("IsZoomView") == null)
+				{
+					SaveStateValue("IsZoomView", true);
+				}
 
 				//Get the project by the key
 				comReview.ReviewKey = nAPCaseReviewKey;
@@ -291,7 +294,7 @@ namespace Welririx.CDR.CodeEnforcement
 			}
 
 			// A found review reopens the window through the parameterless overload. Zoom mode was
-			// already saved as true above.
+			// already saved above.
 			if (res.IsSuccess && !res.IsNoDataFound)
 			{
 				res = InitView(new object[0]);
@@ -363,8 +366,7 @@ namespace Welririx.CDR.CodeEnforcement
 						else SaveStateValue("IsZoomView", false);
 					}
 
-					// InitView(int) always saves IsZoomView as true when the review component
-					// exists, overriding a false passed here.
+					// InitView(int) keeps the zoom mode saved here.
 					res = InitView(nRevKey);
 					break;
 				}
@@ -859,10 +861,8 @@ namespace Welririx.CDR.CodeEnforcement
 
 								if (Permission == true)
 								{
-									// The base delete runs once per permitted key, but each call
-									// gets the whole grid state, so it acts on all of the grid's
-									// deleted keys, not just this one.
-									result += base.DeleteGridRows(gs);
+									// Only this permitted detail is deleted.
+									result += comCaseDetails.Delete();
 								}
 								else
 								{
@@ -911,7 +911,7 @@ namespace Welririx.CDR.CodeEnforcement
 
 								if (Permission == true)
 								{
-									result += base.DeleteGridRows(gs);
+									result += comRevDetails.Delete();
 								}
 								else
 								{

@@ -170,6 +170,15 @@ namespace Welririx.CDR.CodeEnforcement.Tests
 			Assert.Equal("Rewired.", m_Host.Sql("SELECT COMMENTS FROM CEVIOLATEDCODE WHERE VIOLATIONKEY = 6"));
 			// The grid is read again: the violation is no longer open.
 			Assert.DoesNotContain("PMC 605.1", r.Body);
+
+			// Violations of two cases (70 and 71, at intake): each case moves to its next state.
+			m_Host.Sql("INSERT INTO CECASE (APCASEKEY, APNO, CASETYPEKEY, STATUS, PROCESSSTATEKEY, ADDRKEY, EXPDTTM) VALUES (70, 'CE-2024-0070', 2, 'OPEN', 2, 2, '2030-12-31 00:00:00'), (71, 'CE-2024-0071', 2, 'OPEN', 2, 3, '2030-12-31 00:00:00')");
+			m_Host.Sql("INSERT INTO CASEREVIEW (APCASEREVIEWKEY, APCASEKEY, REVIEWTYPEKEY, TYPENO) VALUES (70, 70, 2, 1), (71, 71, 2, 1)");
+			m_Host.Sql("INSERT INTO CEVIOLATEDCODE (VIOLATIONKEY, APCASEKEY, APCASEREVIEWKEY, CODE) VALUES (70, 70, 70, 'PMC 304.1'), (71, 71, 71, 'PMC 308.1')");
+			b = OpenGroup("70,71");
+			b.PostBack("uccSwap_c$grdViolatedCode$on", "1", "uccSwap_c$grdViolatedCode$sel", "0", "uccSwap_c$grdViolatedCode$sel", "1", "__hostevent", "btUpdateStatus");
+			b.PostBack("ebStatusCode", "VOIDED", "__hostevent", "btOk");
+			Assert.Equal("3,3", m_Host.Sql("SELECT group_concat(PROCESSSTATEKEY) FROM CECASE WHERE APCASEKEY IN (70, 71)"));
 		}
 
 		[Fact]

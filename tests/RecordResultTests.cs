@@ -257,6 +257,12 @@ namespace Welririx.CDR.CodeEnforcement.Tests
 		}
 
 		[Fact]
+		public void DeletingSeveralDetailsKeepsTheOnesWithoutTheGrant()
+		{
+			ReviewViewerTests.DeleteDetailsWithAndWithoutTheGrant(m_Host, Open(7));
+		}
+
+		[Fact]
 		public void UpdateStatusChangesTheSelectedViolationsOrAsksForARow()
 		{
 			const string V = "tpgCodeViolations_c$gViolatedCode", L = "tpgCodeViolations_c$lblUpdateStatus";
@@ -285,6 +291,23 @@ namespace Welririx.CDR.CodeEnforcement.Tests
 			r = b.PostBack("__hostevent", "button1");
 			Assert.Equal("5", Box(r.Body, "ebReviewNo"));
 			Assert.False(Disabled(r.Body, "btnSaveClose"));
+
+			// Reviews 70 and 71 are both HOUSING follow-ups; only OPEN cases' results may be
+			// recorded, so paging to 71 (case 5, on hold) disables saving.
+			m_Host.Sql("INSERT INTO CASEREVIEW (APCASEREVIEWKEY, APCASEKEY, REVIEWTYPEKEY, TYPENO) VALUES (70, 2, 3, 2), (71, 5, 3, 1)");
+			m_Host.Sql("UPDATE USERGRANT SET PATH = 'CDR/Code Enforcement/Status Codes/Review/Record Review Results/View/Status/OPEN' WHERE PATH = 'CDR/Code Enforcement/Status Codes'");
+			try
+			{
+				b = Open(70);
+				Assert.False(Disabled(b.Last.Body, "btnSaveClose"));
+				r = b.PostBack("__hostevent", "button2");
+				Assert.Equal("71", Box(r.Body, "ebReviewNo"));
+				Assert.True(Disabled(r.Body, "btnSaveClose"));
+			}
+			finally
+			{
+				m_Host.Sql("UPDATE USERGRANT SET PATH = 'CDR/Code Enforcement/Status Codes' WHERE PATH LIKE 'CDR/Code Enforcement/Status Codes/%'");
+			}
 		}
 
 		#endregion

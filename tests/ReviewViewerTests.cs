@@ -211,6 +211,33 @@ namespace Welririx.CDR.CodeEnforcement.Tests
 		}
 
 		[Fact]
+		public void DeletingSeveralDetailsKeepsTheOnesWithoutTheGrant()
+		{
+			DeleteDetailsWithAndWithoutTheGrant(m_Host, Open(7));
+		}
+
+		/// <summary>
+		/// Case 5 (review 7) gets, beside an occupancy detail and an inspection report, details of
+		/// types with no access item, which are never deleted; all are marked for deletion on the
+		/// review's page (the viewer or the record page, which show the same grids).
+		/// </summary>
+		internal static void DeleteDetailsWithAndWithoutTheGrant(PageHost host, Browser b)
+		{
+			host.Sql("INSERT INTO CECASEDETAILTYPE (CASEDETAILTYPEKEY, CASETYPEKEY, DESCRIPTION, CLASSNAME, ACCESSID) VALUES (70, 2, 'Legal hold', 'HoldDetail', 0)");
+			host.Sql("INSERT INTO CECASEDETAIL (CASEDETAILKEY, CASEDETAILTYPEKEY, APCASEKEY) VALUES (70, 70, 5), (71, 2, 5)");
+			host.Sql("INSERT INTO CEREVIEWDETAILTYPE (APCASEREVDTLTYPEKEY, REVIEWTYPEKEY, DESCRIPTION, CLASSNAME, ACCESSID) VALUES (70, 4, 'Legal notes', 'Welririx.CDR.CodeEnforcement.LegalDetail', 0)");
+			host.Sql("INSERT INTO CEREVIEWDETAIL (REVIEWDETAILKEY, APCASEREVDTLTYPEKEY, APCASEREVIEWKEY) VALUES (70, 70, 7), (71, 40, 7)");
+			const string C = "tpgCaseDetailsPage", R = "tpgReviewDetailsPage";
+			Click(b, C);
+			PageResponse r = Click(b, C + "_c$gridCaseDetails|delete", C + "_c$gridCaseDetails$on", "1", C + "_c$gridCaseDetails$del", "0", C + "_c$gridCaseDetails$del", "1");
+			Assert.Contains("User does not have access to delete Legal hold case details.", r.Body);
+			Click(b, R);
+			r = Click(b, R + "_c$gridReviewDetails|delete", R + "_c$gridReviewDetails$on", "1", R + "_c$gridReviewDetails$del", "0", R + "_c$gridReviewDetails$del", "1");
+			Assert.Contains("User does not have access to delete Legal notes review details.", r.Body);
+			Assert.Equal("70|70", host.Sql("SELECT (SELECT group_concat(CASEDETAILKEY) FROM CECASEDETAIL WHERE APCASEKEY = 5) || '|' || group_concat(REVIEWDETAILKEY) FROM CEREVIEWDETAIL WHERE APCASEREVIEWKEY = 7"));
+		}
+
+		[Fact]
 		public void ReviewDetailIsAddedOnceThroughThePopup()
 		{
 			Browser b = Open(4);
