@@ -4,7 +4,7 @@ using Xunit;
 namespace Welririx.CDR.CodeEnforcement.Tests
 {
 	/// <summary>
-	/// Jobs of issues 7 (one result for several reviews) and 8 (assign several reviews), through
+	/// Recording one result for several reviews and assigning several reviews, through
 	/// the start page and the real pages. Each test uses reviews whose rows the others leave alone.
 	/// </summary>
 	public class GroupAndAssignTests : IClassFixture<PageHostFixture>
@@ -37,7 +37,7 @@ namespace Welririx.CDR.CodeEnforcement.Tests
 			return m_Host.Open("recordgroup", keys, GroupPage);
 		}
 
-		#region Assign (issue 8)
+		#region Assign
 
 		[Fact]
 		public void AssignGivesEveryReviewTheEmployeeAndTheDepartmentAndCloses()
@@ -72,7 +72,7 @@ namespace Welririx.CDR.CodeEnforcement.Tests
 
 		#endregion
 
-		#region Record one result for several reviews (issue 7)
+		#region Record one result for several reviews
 
 		[Fact]
 		public void GroupWithAKeyOfNoReviewStopsWithTheLoadFailedMessage()

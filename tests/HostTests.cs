@@ -306,7 +306,7 @@ namespace Welririx.CDR.CodeEnforcement.Tests
 
 		#endregion
 
-		#region The first job: a review detail's log
+		#region A review detail's log
 
 		[Fact]
 		public void DetailLogWithANonNumberKeyShowsTheErrorBox()

@@ -45,7 +45,7 @@ namespace Welririx.CDR.CodeEnforcement.Tests
 			return b.PostBack(f.ToArray());
 		}
 
-		#region Issue 9: the review search
+		#region The review search
 
 		[Fact]
 		public void SearchOpensWithDefaultsAndFindsTypedReviewsWithoutResult()
@@ -109,7 +109,7 @@ namespace Welririx.CDR.CodeEnforcement.Tests
 
 		#endregion
 
-		#region Issue 9: the to-do list
+		#region The to-do list
 
 		[Fact]
 		public void ToDoListShowsOwnOpenReviewsWithAddressesAndKeepsTheReviewerAfterRecording()
@@ -137,7 +137,7 @@ namespace Welririx.CDR.CodeEnforcement.Tests
 
 		#endregion
 
-		#region Issue 10: create a case review
+		#region Create a case review
 
 		[Fact]
 		public void CreateFromACaseAddsTheReviewAndClosesWithTheStatusMessage()

@@ -234,7 +234,7 @@ INSERT INTO CECASE (APCASEKEY, APNO, CASENAME, CASETYPEKEY, STATUS, PROCESSSTATE
 INSERT INTO CASEREVIEW (APCASEREVIEWKEY, APCASEKEY, REVIEWTYPEKEY, TYPENO, RESULT, ASSIGNEDTO, DEPTCODE, RESULTBY, SCHEDULEDBY, ISASSIGNED, COMMENTS, ACTUALTIME, ISSDTTM, SCHEDDTTM, SUSPDT, STARTDTTM, COMPLDTTM, RESULTDTTM, LASTMODDTTM)
 	VALUES (20, 20, 20, 1, 'PASS', 'MLEE', 'CODE', 'MLEE', 'MLEE', 1, 'Notice posted on the fence.', 0.5, '2024-05-01 09:00:00', '2024-05-02 09:00:00', '2024-05-03 00:00:00', '2024-05-02 09:00:00', '2024-05-02 09:20:00', '2024-05-02 09:30:00', '2024-05-02 09:30:00');
 
--- Issue 11: a review detail type whose class is named in full (namespace and class), as the
+-- A review detail type whose class is named in full (namespace and class), as the
 -- review detail types popup returns them.
 INSERT INTO ACCESSITEM (ACCESSID, PATH) VALUES (42, 'CDR/Code Enforcement/Case Types/HOUSING/Review/FINAL/Review Details/Inspection report/View');
 INSERT INTO CEREVIEWDETAILTYPE (APCASEREVDTLTYPEKEY, REVIEWTYPEKEY, DESCRIPTION, CLASSNAME, PAGEPATH, DISPLAYORDER, ACCESSID, FORMULAKEY) VALUES (40, 4, 'Inspection report', 'Welririx.CDR.CodeEnforcement.InspectionReportDetail', 'CaseReviewDetailBlankPage.ascx', 1, 42, NULL);
