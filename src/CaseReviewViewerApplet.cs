@@ -117,7 +117,7 @@ namespace Welririx.CDR.CodeEnforcement
 			Result res = Result.Success;
 
 			IReview rev = (IReview) CompList.GetByID(m_REV);
-			bool hasAccessAdd = true;
+			bool hasUpdateAccess = true;
 
 			//the update permissions are the ones that will prevent users from accessing the edit screen.
 			string[] pathToCheckUpdate = new string[8]
@@ -125,9 +125,9 @@ namespace Welririx.CDR.CodeEnforcement
 			string[] pathToCheckStatusUpdate = new string[8]
 				{ "CDR", "Code Enforcement", "Status Codes", m_REV, "View Review", "Update", "Status", rev.Case.CaseInfoStatus.Code};//View Update
 
-			hasAccessAdd = CurrentUser.HasAccess(pathToCheckUpdate) && CurrentUser.HasAccess(pathToCheckStatusUpdate);
+			hasUpdateAccess = CurrentUser.HasAccess(pathToCheckUpdate) && CurrentUser.HasAccess(pathToCheckStatusUpdate);
 
-			if (hasAccessAdd)
+			if (hasUpdateAccess)
 				res = base.InfoEditButtonClicked(editID);
 			else
 			{
@@ -1559,9 +1559,9 @@ namespace Welririx.CDR.CodeEnforcement
 			bool bVisible;
 
 			string sBasePath		= "CDR/Code Enforcement/Case Types/" + caseType + "/" + m_REV + "/" + revType + "/View " + m_REV + "/";
-			// Despite its name, this flag is true when any tab is visible. Only when none is
+			// This flag is true when any tab is visible. Only when none is
 			// visible is the placeholder tab shown and reports disabled.
-			bool hideAll			= false;
+			bool bAnyVisible			= false;
 
 			ICase comCase = ((IReview) CompList.GetByID(m_REV)).Case;
 
@@ -1571,7 +1571,7 @@ namespace Welririx.CDR.CodeEnforcement
 				"CDR/Code Enforcement/Status Codes/" + m_REV + "/View " + m_REV + "/View " + m_REV + " Details/View/Status/" + comCase.CaseInfoStatus.Code);
 			result					+= Page.AddCommand(new CmdShowTab("tpReviewCaseInfo", "tpgReviewDetailsPage", bVisible));
 			if(bVisible)
-				hideAll = true;
+				bAnyVisible = true;
 
 			// case details, view case detail
 			bVisible			= CurrentUser.HaveAccRight(
@@ -1579,7 +1579,7 @@ namespace Welririx.CDR.CodeEnforcement
 				"CDR/Code Enforcement/Status Codes/" + m_REV + "/View " + m_REV + "/View Case Details/View/Status/" + comCase.CaseInfoStatus.Code);
 			result					+= Page.AddCommand(new CmdShowTab("tpReviewCaseInfo", "tpgCaseDetailsPage", bVisible));
 			if(bVisible)
-				hideAll = true;
+				bAnyVisible = true;
 
 			// attachments, view attachment
 			bVisible			= CurrentUser.HaveAccRight(
@@ -1587,7 +1587,7 @@ namespace Welririx.CDR.CodeEnforcement
 				"CDR/Code Enforcement/Status Codes/" + m_REV + "/View " + m_REV + "/View Attachments/View/Status/" + comCase.CaseInfoStatus.Code);
 			result					+= Page.AddCommand(new CmdShowTab("tpReviewCaseInfo", "tabPage6", bVisible));
 			if(bVisible)
-				hideAll = true;
+				bAnyVisible = true;
 
 			//Log tab
 			bVisible			= CurrentUser.HaveAccRight(
@@ -1595,7 +1595,7 @@ namespace Welririx.CDR.CodeEnforcement
 				"CDR/Code Enforcement/Status Codes/" + m_REV + "/View " + m_REV + "/View Log/View Log/View/Status/" + comCase.CaseInfoStatus.Code);
 			result					+= Page.AddCommand(new CmdShowTab("tpReviewCaseInfo", "tabPage7", bVisible));
 			if(bVisible)
-				hideAll = true;
+				bAnyVisible = true;
 
 			// tp code violation, view code violation
 			bVisible			= CurrentUser.HaveAccRight(
@@ -1603,7 +1603,7 @@ namespace Welririx.CDR.CodeEnforcement
 				"CDR/Code Enforcement/Status Codes/" + m_REV + "/View " + m_REV + "/View Code Violations/View/Status/" + comCase.CaseInfoStatus.Code);
 			result					+= Page.AddCommand(new CmdShowTab("tpReviewCaseInfo", "tabPage5", bVisible));
 			if(bVisible)
-				hideAll = true;
+				bAnyVisible = true;
 
 			// tp result, view res
 			bVisible			= CurrentUser.HaveAccRight(
@@ -1611,7 +1611,7 @@ namespace Welririx.CDR.CodeEnforcement
 				"CDR/Code Enforcement/Status Codes/" + m_REV + "/View " + m_REV + "/View Result/View/Status/" + comCase.CaseInfoStatus.Code);
 			result					+= Page.AddCommand(new CmdShowTab("tpReviewCaseInfo", "tabPage4", bVisible));
 			if(bVisible)
-				hideAll = true;
+				bAnyVisible = true;
 
 			// tp site
 			//view site prop
@@ -1640,7 +1640,7 @@ namespace Welririx.CDR.CodeEnforcement
 			}
 			result					+= Page.AddCommand(new CmdShowTab("tpReviewCaseInfo", "tabPage3", bVisible));
 			if(bVisible)
-				hideAll = true;
+				bAnyVisible = true;
 
 			// tp info
 			bVisible			= CurrentUser.HaveAccRight(
@@ -1648,7 +1648,7 @@ namespace Welririx.CDR.CodeEnforcement
 				"CDR/Code Enforcement/Status Codes/" + m_REV + "/View " + m_REV + "/View Case Information/View/Status/" + comCase.CaseInfoStatus.Code);
 			result					+= Page.AddCommand(new CmdShowTab("tpReviewCaseInfo", "tabPage2", bVisible));
 			if(bVisible)
-				hideAll = true;
+				bAnyVisible = true;
 
 			// tp insp
 			bVisible			= CurrentUser.HaveAccRight(
@@ -1656,7 +1656,7 @@ namespace Welririx.CDR.CodeEnforcement
 				"CDR/Code Enforcement/Status Codes/" + m_REV + "/View " + m_REV + "/View Case Review/View/Status/" + comCase.CaseInfoStatus.Code);
 			result					+= Page.AddCommand(new CmdShowTab("tpReviewCaseInfo", "tabPage1", bVisible));
 			if(bVisible)
-				hideAll = true;
+				bAnyVisible = true;
 
 			// The history tab uses HasAccess on path segments, while the other tabs use
 			// HaveAccRight on full path strings.
@@ -1664,10 +1664,10 @@ namespace Welririx.CDR.CodeEnforcement
 				&& CurrentUser.HasAccess("CDR", "Code Enforcement", "Status Codes", m_REV, "View " + m_REV, "View History", "View", "Status", comCase.CaseInfoStatus.Code);
 			result					+= Page.AddCommand(new CmdShowTab("tpReviewCaseInfo", "tabHistory", bHistoryVisible));
 			if(bHistoryVisible)
-				hideAll = true;
+				bAnyVisible = true;
 
 			// hide a build in tab
-			if (hideAll)
+			if (bAnyVisible)
 			{
 				result += Page.AddCommand(new CmdShowTab("tpReviewCaseInfo", "tabPageHidden", false));
 			}
