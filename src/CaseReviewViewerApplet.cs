@@ -840,16 +840,16 @@ namespace Welririx.CDR.CodeEnforcement
 					if (result.IsSuccess)
 					{
 
-						int mainParent = comCaseDetails.CaseDetailType.AccessItem.AccessId;
+						int accessId = comCaseDetails.CaseDetailType.AccessItem.AccessId;
 
 						// Access ids 0 and 1 are treated as no access item, so such detail types
 						// can never be deleted from this grid.
-						if (mainParent != 0 && mainParent != 1)
+						if (accessId != 0 && accessId != 1)
 						{
 							string path = "";
-							Result productres = CurrentUser.GetAccPath(mainParent, ref path);
+							Result pathRes = CurrentUser.GetAccPath(accessId, ref path);
 
-							if (productres.IsSuccess)
+							if (pathRes.IsSuccess)
 							{
 								int location = path.LastIndexOf("/");
 								// Drops the last path segment, so a path ending in ".../X/View"
@@ -895,14 +895,14 @@ namespace Welririx.CDR.CodeEnforcement
 					if (result.IsSuccess)
 					{
 
-						int mainParent = comRevDetails.ReviewDetailType.AccessItem.AccessId;
+						int accessId = comRevDetails.ReviewDetailType.AccessItem.AccessId;
 
-						if (mainParent != 0 && mainParent != 1)
+						if (accessId != 0 && accessId != 1)
 						{
 							string path = "";
-							Result productres = CurrentUser.GetAccPath(mainParent, ref path);
+							Result pathRes = CurrentUser.GetAccPath(accessId, ref path);
 
-							if (productres.IsSuccess)
+							if (pathRes.IsSuccess)
 							{
 								int location = path.LastIndexOf("/");
 								path = path.Remove(location, path.Length-location);
