@@ -1157,13 +1157,13 @@ namespace Welririx.CDR.CodeEnforcement
 		{
 			// Matches the exact id, or any key containing "_" plus the id, so decorated names like
 			// "x_gridCaseDetails" are found. The first match in dictionary order wins.
-			string sTemp = "_" + sGridID;
+			string sPrefixedID = "_" + sGridID;
 
 			IDictionaryEnumerator idEnumCV	= VContext.ControlValues.GetEnumerator();
 
 			while (idEnumCV.MoveNext())
 			{
-				if (idEnumCV.Key.ToString() == sGridID || idEnumCV.Key.ToString().IndexOf(sTemp) != -1)
+				if (idEnumCV.Key.ToString() == sGridID || idEnumCV.Key.ToString().IndexOf(sPrefixedID) != -1)
 				{
 					if (idEnumCV.Value.GetType().FullName == "Welririx.UI.Web.Controls.GridState")
 					{
@@ -1422,25 +1422,25 @@ namespace Welririx.CDR.CodeEnforcement
 
 				string GridName = "gridCaseDetails";
 
-				Welririx.UI.Web.Controls.Grid grdTest = (Welririx.UI.Web.Controls.Grid) FindControl(GetDecoratedName(GridName));
+				Welririx.UI.Web.Controls.Grid grdCaseDetails = (Welririx.UI.Web.Controls.Grid) FindControl(GetDecoratedName(GridName));
 
 				// A grid in the control tree is set server-side. Otherwise the posted grid state
 				// is changed and the outer wrapper is shown or hidden.
-				if (grdTest != null)
+				if (grdCaseDetails != null)
 				{
-					grdTest.ViewAccessID = hasAccess ? 0 : -1;
-					grdTest.DeleteAccessID = hasDeleteAccess ? 0 : -1;
-					grdTest.AddAccessID = hasAddAccess ? 0 : -1;
+					grdCaseDetails.ViewAccessID = hasAccess ? 0 : -1;
+					grdCaseDetails.DeleteAccessID = hasDeleteAccess ? 0 : -1;
+					grdCaseDetails.AddAccessID = hasAddAccess ? 0 : -1;
 				}
 				else
 				{
 					//This is the update access area.
-					GridState	gsTest = GetControlValueContaining<GridState>(GetDecoratedName(GridName));
+					GridState	gsCaseDetails = GetControlValueContaining<GridState>(GetDecoratedName(GridName));
 
-					if (gsTest != null)
+					if (gsCaseDetails != null)
 					{
-						gsTest.CanDelete = hasDeleteAccess;
-						gsTest.CanAdd = hasAddAccess;
+						gsCaseDetails.CanDelete = hasDeleteAccess;
+						gsCaseDetails.CanAdd = hasAddAccess;
 						result	+= ShowControl(GetDecoratedName(GridName) + "_Outer", hasAccess);
 					}
 				}
@@ -1484,23 +1484,23 @@ namespace Welririx.CDR.CodeEnforcement
 
 				string GridName = "gridReviewDetails";
 
-				Welririx.UI.Web.Controls.Grid grdTest = (Welririx.UI.Web.Controls.Grid) FindControl(GetDecoratedName(GridName));
+				Welririx.UI.Web.Controls.Grid grdReviewDetails = (Welririx.UI.Web.Controls.Grid) FindControl(GetDecoratedName(GridName));
 
-				if (grdTest != null)
+				if (grdReviewDetails != null)
 				{
-					grdTest.ViewAccessID	= hasAccess ? 0 : -1;
-					grdTest.DeleteAccessID	= hasDeleteAccess ? 0 : -1;
-					grdTest.AddAccessID		= hasAddAccess ? 0: -1;
+					grdReviewDetails.ViewAccessID	= hasAccess ? 0 : -1;
+					grdReviewDetails.DeleteAccessID	= hasDeleteAccess ? 0 : -1;
+					grdReviewDetails.AddAccessID		= hasAddAccess ? 0: -1;
 				}
 				else
 				{
 					//This is the update access area.
-					GridState	gsTest = GetControlValueContaining<GridState>(GetDecoratedName(GridName));
+					GridState	gsReviewDetails = GetControlValueContaining<GridState>(GetDecoratedName(GridName));
 
-					if (gsTest != null)
+					if (gsReviewDetails != null)
 					{
-						gsTest.CanDelete = hasDeleteAccess;
-						gsTest.CanAdd = hasAddAccess;
+						gsReviewDetails.CanDelete = hasDeleteAccess;
+						gsReviewDetails.CanAdd = hasAddAccess;
 						result	+= ShowControl(GetDecoratedName(GridName) + "_Outer", hasAccess);
 					}
 				}
@@ -1796,17 +1796,17 @@ namespace Welririx.CDR.CodeEnforcement
 							// change the field.
 							if (comConstraint.Setting != CDRConstraintsEnum.Mandatory)
 							{
-								EditBox test = (EditBox) FindControl(GetDecoratedName("ebCaseGroup"));
+								EditBox eb = (EditBox) FindControl(GetDecoratedName("ebCaseGroup"));
 
-								if (test != null)
+								if (eb != null)
 								{
 									switch (comConstraint.Setting)
 									{
 										case CDRConstraintsEnum.Hide:
-											test.Visible = false;
+											eb.Visible = false;
 											break;
 										case CDRConstraintsEnum.ReadOnly:
-											test.Enabled = false;
+											eb.Enabled = false;
 											break;
 									}
 								}
@@ -1828,17 +1828,17 @@ namespace Welririx.CDR.CodeEnforcement
 						{
 							if (comConstraint.Setting != CDRConstraintsEnum.Mandatory)
 							{
-								EditBox test = (EditBox) FindControl(GetDecoratedName("ebResolutionCode"));
+								EditBox eb = (EditBox) FindControl(GetDecoratedName("ebResolutionCode"));
 
-								if (test != null)
+								if (eb != null)
 								{
 									switch (comConstraint.Setting)
 									{
 										case CDRConstraintsEnum.Hide:
-											test.Visible = false;
+											eb.Visible = false;
 											break;
 										case CDRConstraintsEnum.ReadOnly:
-											test.Enabled = false;
+											eb.Enabled = false;
 											break;
 									}
 								}
@@ -1857,17 +1857,17 @@ namespace Welririx.CDR.CodeEnforcement
 						{
 							if (comConstraint.Setting != CDRConstraintsEnum.Mandatory)
 							{
-								EditBox test = (EditBox) FindControl(GetDecoratedName("ebSource"));
+								EditBox eb = (EditBox) FindControl(GetDecoratedName("ebSource"));
 
-								if (test != null)
+								if (eb != null)
 								{
 									switch (comConstraint.Setting)
 									{
 										case CDRConstraintsEnum.Hide:
-											test.Visible = false;
+											eb.Visible = false;
 											break;
 										case CDRConstraintsEnum.ReadOnly:
-											test.Enabled = false;
+											eb.Enabled = false;
 											break;
 									}
 								}
@@ -1885,17 +1885,17 @@ namespace Welririx.CDR.CodeEnforcement
 						{
 							if (comConstraint.Setting != CDRConstraintsEnum.Mandatory)
 							{
-								EditBox test = (EditBox) FindControl(GetDecoratedName("ebExpireDateTime"));
+								EditBox eb = (EditBox) FindControl(GetDecoratedName("ebExpireDateTime"));
 
-								if (test != null)
+								if (eb != null)
 								{
 									switch (comConstraint.Setting)
 									{
 										case CDRConstraintsEnum.Hide:
-											test.Visible = false;
+											eb.Visible = false;
 											break;
 										case CDRConstraintsEnum.ReadOnly:
-											test.Enabled = false;
+											eb.Enabled = false;
 											break;
 									}
 								}
@@ -1914,17 +1914,17 @@ namespace Welririx.CDR.CodeEnforcement
 						{
 							if (comConstraint.Setting != CDRConstraintsEnum.Mandatory)
 							{
-								EditBox test = (EditBox) FindControl(GetDecoratedName("ebCaseName"));
+								EditBox eb = (EditBox) FindControl(GetDecoratedName("ebCaseName"));
 
-								if (test != null)
+								if (eb != null)
 								{
 									switch (comConstraint.Setting)
 									{
 										case CDRConstraintsEnum.Hide:
-											test.Visible = false;
+											eb.Visible = false;
 											break;
 										case CDRConstraintsEnum.ReadOnly:
-											test.Enabled = false;
+											eb.Enabled = false;
 											break;
 									}
 								}
@@ -1943,16 +1943,16 @@ namespace Welririx.CDR.CodeEnforcement
 						{
 							if (comConstraint.Setting != CDRConstraintsEnum.Mandatory)
 							{
-								EditBox test = (EditBox) FindControl(GetDecoratedName("ebPriority"));
-								if (test != null)
+								EditBox eb = (EditBox) FindControl(GetDecoratedName("ebPriority"));
+								if (eb != null)
 								{
 									switch (comConstraint.Setting)
 									{
 										case CDRConstraintsEnum.Hide:
-											test.Visible = false;
+											eb.Visible = false;
 											break;
 										case CDRConstraintsEnum.ReadOnly:
-											test.Enabled = false;
+											eb.Enabled = false;
 											break;
 									}
 								}
@@ -2325,26 +2325,26 @@ namespace Welririx.CDR.CodeEnforcement
 		{
 			Result result = Result.Success;
 
-			IReview r = (IReview) CompList.GetByID(m_REV);
-			if(r != null)
+			IReview comRev = (IReview) CompList.GetByID(m_REV);
+			if(comRev != null)
 			{
-				if(!r.Case.IsLoaded)
+				if(!comRev.Case.IsLoaded)
 				{
-					r.Case.LoadByKey();
+					comRev.Case.LoadByKey();
 				}
 
-				int iAssetKey = r.Case.Asset.AssetKey;
+				int iAssetKey = comRev.Case.Asset.AssetKey;
 				if(iAssetKey > 1)
 				{
 					// A case with linear from/to offsets opens the roadway viewer at that span.
 					// Otherwise the plain asset viewer opens.
-					if(r.Case.LinearFromFeet <= 0 && r.Case.LinearToFeet <= 0)
+					if(comRev.Case.LinearFromFeet <= 0 && comRev.Case.LinearToFeet <= 0)
 					{
-						result = CallChildApplet("Welririx.AssetManagement.AssetInfoViewerApplet", null, r.Case.Asset.AssetKey);
+						result = CallChildApplet("Welririx.AssetManagement.AssetInfoViewerApplet", null, comRev.Case.Asset.AssetKey);
 					}
 					else
 					{
-						result = CallChildApplet("Welririx.AssetManagement.Roadway.RoadwayInfoViewerApplet", null, r.Case.Asset.AssetKey, r.Case.LinearFromFeet, r.Case.LinearToFeet, true);
+						result = CallChildApplet("Welririx.AssetManagement.Roadway.RoadwayInfoViewerApplet", null, comRev.Case.Asset.AssetKey, comRev.Case.LinearFromFeet, comRev.Case.LinearToFeet, true);
 					}
 				}
 			}
