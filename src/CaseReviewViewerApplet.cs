@@ -131,8 +131,7 @@ namespace Welririx.CDR.CodeEnforcement
 				res = base.InfoEditButtonClicked(editID);
 			else
 			{
-				string s = "NoEditAccess";
-				string sMsg = LoadLocalString(s);
+				string sMsg = LoadLocalString("NoEditAccess");
 				res = OpenMessageBox(sMsg);
 			}
 
