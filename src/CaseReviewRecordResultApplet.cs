@@ -215,17 +215,17 @@ namespace Welririx.CDR.CodeEnforcement
                 {
                     CompList.Add(newRev, m_Review);
                 }
-                IReview newRevUpdate = ServerApplication.NewComponent("Welririx.CDR.CodeEnforcement.Review", null, CurrentUser) as IReview;
-                if (newRevUpdate != null)
+                IReview newReReview = ServerApplication.NewComponent("Welririx.CDR.CodeEnforcement.Review", null, CurrentUser) as IReview;
+                if (newReReview != null)
                 {
-                    CompList.Add(newRevUpdate, m_CaseReReview);
+                    CompList.Add(newReReview, m_CaseReReview);
                 }
                 // Receives compliance info from the compliance modal. It is passed with the
                 // re-review to RecordReviewResult in SaveReview.
-                IViolatedCode newViolType = ServerApplication.NewComponent("Welririx.CDR.CodeEnforcement.ViolatedCode", null, CurrentUser) as IViolatedCode;
-                if (newViolType != null)
+                IViolatedCode newComplianceInfo = ServerApplication.NewComponent("Welririx.CDR.CodeEnforcement.ViolatedCode", null, CurrentUser) as IViolatedCode;
+                if (newComplianceInfo != null)
                 {
-                    CompList.Add(newViolType, m_CaseComplianceInfo);
+                    CompList.Add(newComplianceInfo, m_CaseComplianceInfo);
                 }
                 // OnCancelClick and OnClose cast this value to bool, so it must exist before
                 // either can run.
@@ -373,15 +373,15 @@ namespace Welririx.CDR.CodeEnforcement
             // content, does not also run the tab-swap access logic.
             this.SaveStateValue("InOriginalInitialLoad", true);
 
-            string str = "";
-            str = (string)this.GetStateValue("CurrentPage");
+            string strCurrentPage = "";
+            strCurrentPage = (string)this.GetStateValue("CurrentPage");
 
             // Only the main result page loads the tabs and applies access. The re-review and
             // compliance modals share this applet but also pass through here, and they skip this
             // block.
             if (
-                str.Length > 0 &&
-                str.CompareTo("CaseReviewRecordResult.aspx") == 0)
+                strCurrentPage.Length > 0 &&
+                strCurrentPage.CompareTo("CaseReviewRecordResult.aspx") == 0)
             {
 
                 CaseReviewRecordResult page = VContext.Page as CaseReviewRecordResult;
@@ -565,10 +565,10 @@ namespace Welririx.CDR.CodeEnforcement
             {
                 int reviewkey = reviewComponent.ReviewKey;
             }
-            IReviewResult review = ServerApplication.NewComponent("Welririx.CDR.CodeEnforcement.ReviewResult", null, CurrentUser) as IReviewResult;
-            if (review != null)
+            IReviewResult reviewResult = ServerApplication.NewComponent("Welririx.CDR.CodeEnforcement.ReviewResult", null, CurrentUser) as IReviewResult;
+            if (reviewResult != null)
             {
-                review.Code = (string)GetControlValueContaining("ebReviewResult");
+                reviewResult.Code = (string)GetControlValueContaining("ebReviewResult");
             }
 
             IReview reviewComponent1 = (IReview)CompList.GetByID(m_Review);
@@ -582,7 +582,7 @@ namespace Welririx.CDR.CodeEnforcement
                 // review key for its condition formulas.
                 r = CallChildApplet("Welririx.CDR.CodeEnforcement.CaseReviewResultCodePopupApplet",
                         new EventDelegate(PopupClosed),
-                        review, reviewComponent1.ReviewKey);
+                        reviewResult, reviewComponent1.ReviewKey);
             }
             return r;
         }
@@ -824,7 +824,7 @@ namespace Welririx.CDR.CodeEnforcement
         {
             Result result = Result.Success;
 
-            string loadLocalString = "RecordResultSuccess";
+            string strSuccessMsgID = "RecordResultSuccess";
             IReview reviewComponent = (IReview)CompList.GetByID(m_Review);
 
             if (reviewComponent != null)
@@ -931,7 +931,7 @@ namespace Welririx.CDR.CodeEnforcement
                                     }
                                     else
                                     {
-                                        base.OpenMessageBox(base.LoadLocalString(loadLocalString));
+                                        base.OpenMessageBox(base.LoadLocalString(strSuccessMsgID));
                                         // After a Comply save the violation statuses have changed,
                                         // so the grid is reloaded when the window stays open.
                                         result = ReloadCodeViolGrid();
@@ -963,7 +963,7 @@ namespace Welririx.CDR.CodeEnforcement
                                 }
                                 else
                                 {
-                                    base.OpenMessageBox(base.LoadLocalString(loadLocalString));
+                                    base.OpenMessageBox(base.LoadLocalString(strSuccessMsgID));
                                 }
                             }
                         }
@@ -1127,7 +1127,7 @@ namespace Welririx.CDR.CodeEnforcement
 
                 if (val[2].ToString().Length > 0)
                 {
-                    bool _p_bExists = false;
+                    bool bExists = false;
 
                     // int.Parse throws on non-numeric text.
                     caseDetailTypeKey = int.Parse(val[2].ToString());
@@ -1140,12 +1140,12 @@ namespace Welririx.CDR.CodeEnforcement
                     {
                         if (detail.CaseDetailType.CaseDetailTypeKey == caseDetailTypeKey)
                         {
-                            _p_bExists = true;
+                            bExists = true;
                             break;
                         }
                     }
 
-                    if (!_p_bExists)
+                    if (!bExists)
                     {
                         ICaseDetail cseDetail = (ICaseDetail)NewComponent(CaseDetailMoniker);
                         cseDetail.CaseDetailType.CaseDetailTypeKey = caseDetailTypeKey;
@@ -1177,7 +1177,7 @@ namespace Welririx.CDR.CodeEnforcement
 
                 if (val[2].ToString().Length > 0)
                 {
-                    bool _p_bExists = false;
+                    bool bExists = false;
 
                     reviewDetailTypeKey = int.Parse(val[2].ToString());
 
@@ -1189,12 +1189,12 @@ namespace Welririx.CDR.CodeEnforcement
                     {
                         if (detail.ReviewDetailType.ReviewDetailTypeKey == reviewDetailTypeKey)
                         {
-                            _p_bExists = true;
+                            bExists = true;
                             break;
                         }
                     }
 
-                    if (!_p_bExists)
+                    if (!bExists)
                     {
                         IReviewDetail revDetail = (IReviewDetail)NewComponent(ReviewDetailMoniker);
                         revDetail.ReviewDetailType.ReviewDetailTypeKey = reviewDetailTypeKey;
@@ -1862,12 +1862,12 @@ namespace Welririx.CDR.CodeEnforcement
 
 				// Both the update right for this case and review type and the update right for the
 				// current status are needed to show the link.
-				bool access1 = this.CurrentUser.HasAccess(access) && this.CurrentUser.HasAccess(status);
+				bool hasUpdateAccess = this.CurrentUser.HasAccess(access) && this.CurrentUser.HasAccess(status);
                 
                 Label lblCtl = (Label)this.FindControl("lblUpdateStatus");
                 if ( lblCtl != null)
                 {
-                    lblCtl.IsVisible = access1;
+                    lblCtl.IsVisible = hasUpdateAccess;
                 }
                 else
                 {
@@ -1877,7 +1877,7 @@ namespace Welririx.CDR.CodeEnforcement
 
                 	if (!fullName.Equals(NullDefault.StringDefault))
                 	{
-                    	result += base.SetControlAttribute (fullName, "Visible", access1);
+                    	result += base.SetControlAttribute (fullName, "Visible", hasUpdateAccess);
                 	}
                 }
 			}
