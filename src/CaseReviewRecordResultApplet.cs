@@ -151,9 +151,7 @@ namespace Welririx.CDR.CodeEnforcement
 
         protected override Result RetrieveStateSettings()
         {
-            Result r = base.RetrieveStateSettings();
-
-            return r;
+            return base.RetrieveStateSettings();
         }
 
         protected override void SaveStateSettings(bool final)
@@ -836,9 +834,7 @@ namespace Welririx.CDR.CodeEnforcement
                 if (reviewComponent.ReviewResult.Code.Trim() != "" && !CDRUtils.ValidateFilterCode(CDRProductFamily.CodeEnforcement, CDRFilterCodeGroupType.ReviewResult,
                         reviewComponent.ReviewType.ReviewTypeKey, reviewComponent.ReviewResult.Code, CurrentUser))
                 {
-                    string sMessage = "Invalid Review Result";
-
-                    result += SetValidationMessage(GetDecoratedName("ebReviewResult"), sMessage);
+                    result += SetValidationMessage(GetDecoratedName("ebReviewResult"), "Invalid Review Result");
                     _bCodeIsValid = false;
                 }
 
