@@ -165,13 +165,13 @@ namespace Welririx.CDR.CodeEnforcement
             Result res = Result.Success;
             // The template component holds the AssignedTo and Department values taken from the
             // page, while review is reused to load and save each key in turn.
-            IReview reviewKey = (IReview)CompList.GetByID(m_CaseReview);
+            IReview templateReview = (IReview)CompList.GetByID(m_CaseReview);
             IReview review = (IReview)NewComponent("Welririx.CDR.CodeEnforcement.Review");
             bool bSaved = false;
 
             if (ValidatePageControls())
             {
-                if (reviewKey != null && review != null)
+                if (templateReview != null && review != null)
                 {
                     // After the first failure, the remaining keys are skipped, but reviews that
                     // were already assigned stay changed.
@@ -188,13 +188,13 @@ namespace Welririx.CDR.CodeEnforcement
                                 {
                                     // This replaces res, which discards any earlier accumulated
                                     // messages.
-                                    res = review.AssignReview(reviewKey.AssignedTo);
+                                    res = review.AssignReview(templateReview.AssignedTo);
                                     bSaved = true;
                                 }
 
                                 if (res.IsSuccess && (bool)GetControlValue("cbAssignToDepartment"))
                                 {
-                                    res = review.AssignDepartment(reviewKey.Department);
+                                    res = review.AssignDepartment(templateReview.Department);
                                     bSaved = true;
                                 }
                             }
