@@ -247,11 +247,11 @@ namespace Welririx.CDR.CodeEnforcement
                             }
                             else if (oReviewTypeCollection.Count == 1)
                             {
-                                IReviewType reviewype = NewComponent<IReviewType>();
-                                reviewype.Code = reviewtype;
-                                reviewype.CaseType.CaseTypeKey = oComponent.Case.CaseType.CaseTypeKey;
-                                reviewype.Load();
-                                res = res + SetControlValueContaining("ebReviewDescription", reviewype.Description);
+                                IReviewType oReviewType = NewComponent<IReviewType>();
+                                oReviewType.Code = reviewtype;
+                                oReviewType.CaseType.CaseTypeKey = oComponent.Case.CaseType.CaseTypeKey;
+                                oReviewType.Load();
+                                res = res + SetControlValueContaining("ebReviewDescription", oReviewType.Description);
                             }
                         }
 
@@ -577,17 +577,17 @@ namespace Welririx.CDR.CodeEnforcement
         public Result OnResultCodePopup()
         {
             Result res = Result.Success;
-            IReviewResult oObject = ( IReviewResult )ServerApplication.NewComponent( "Welririx.CDR.CodeEnforcement.ReviewResult", null, CurrentUser );
-            if ( oObject != null )
+            IReviewResult oReviewResult = ( IReviewResult )ServerApplication.NewComponent( "Welririx.CDR.CodeEnforcement.ReviewResult", null, CurrentUser );
+            if ( oReviewResult != null )
             {
-                // If the component is not created, the next call reads oObject.Code and throws.
-                oObject.Code = (string)GetControlValueContaining( "ebReviewResult" );
+                // If the component is not created, the next call reads oReviewResult.Code and throws.
+                oReviewResult.Code = (string)GetControlValueContaining( "ebReviewResult" );
             }
             IReview objReview = ( IReview )CompList.GetByID( m_REVIEW );
             if (objReview != null)
             {
                 VContext.Session[SessionPopupSource] = VContext.SourceID;
-                res = CallChildApplet("Welririx.CDR.CodeEnforcement.CaseReviewResultCodePopupApplet", new EventDelegate(PopupClosed), oObject);
+                res = CallChildApplet("Welririx.CDR.CodeEnforcement.CaseReviewResultCodePopupApplet", new EventDelegate(PopupClosed), oReviewResult);
             }
 
             return res;
