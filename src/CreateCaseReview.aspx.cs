@@ -286,7 +286,7 @@ namespace Welririx.CDR.CodeEnforcement
                             {
                                 // 7310004 is the code for which the add failure is shown as an
                                 // invalid review type. Other failures pass back unchanged in res.
-                                if (res.Code == 7310004)
+                                if (res.Code == BusinessRules.InvalidReviewType)
                                     res = res + DisplayMessage("InvalidReviewType", "ebReviewType");
                             }
                             else if (res.IsSuccess)
