@@ -80,7 +80,7 @@ namespace Welririx.CDR.CodeEnforcement
         // This method initializes this Applet with a case, using its case number.
         public Result InitView( ICase comp )
         {
-            return InitView( ( object )comp.CaseNumber );
+            return InitView( comp.CaseNumber );
         }	
 
         // This method initializes this Applet with a case number.
