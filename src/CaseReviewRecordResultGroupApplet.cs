@@ -165,12 +165,12 @@ namespace Welririx.CDR.CodeEnforcement
 
         public Result InitView(object[] ReviewKeys)
         {
-            System.Collections.Generic.IList<int> iList = new System.Collections.Generic.List<int>();
+            System.Collections.Generic.IList<int> intReviewKeys = new System.Collections.Generic.List<int>();
             foreach (object reviewKey in ReviewKeys)
             {
-                iList.Add(Converter.CastToInt(reviewKey));
+                intReviewKeys.Add(Converter.CastToInt(reviewKey));
             }
-            return InitView(iList.ToArray());
+            return InitView(intReviewKeys.ToArray());
         }
 
         public Result InitView(int[] ReviewKeys)
@@ -916,8 +916,8 @@ namespace Welririx.CDR.CodeEnforcement
                 {
                     // Case keys are worked out once and kept in state, so a refresh reuses the
                     // same set even if the reviews change. CleanUpStateSettings clears them.
-                    object key = GetStateValue(M_SVARRCASEKEYS);
-                    if (key != null)
+                    object savedCaseKeys = GetStateValue(M_SVARRCASEKEYS);
+                    if (savedCaseKeys != null)
                     {
                         arrCaseKeys = (ArrayList)GetStateValue(M_SVARRCASEKEYS);
                     }
