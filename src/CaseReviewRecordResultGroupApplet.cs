@@ -91,8 +91,7 @@ namespace Welririx.CDR.CodeEnforcement
 
         protected override Result RetrieveStateSettings()
         {
-            Result res = base.RetrieveStateSettings();
-            return res;
+            return base.RetrieveStateSettings();
         }
 
         protected override void CleanUpStateSettings()
