@@ -150,14 +150,14 @@ namespace Welririx.CDR.CodeEnforcement
 						{
 							if (ctrl != null) 
 							{
-								Grid grid1 = ctrl as Grid;
-								if (grid1 != null)
+								Grid grid = ctrl as Grid;
+								if (grid != null)
 								{
-									if (m_GridNamesList != null && grid1.ClientID.Length > 0)
+									if (m_GridNamesList != null && grid.ClientID.Length > 0)
 									{
 										// Client ids are appended on each call with no duplicate
 										// check, so the same grid name can appear more than once.
-										m_GridNamesList.Add(grid1.ClientID.ToString());
+										m_GridNamesList.Add(grid.ClientID.ToString());
 									}
 								}
 							}
@@ -183,8 +183,8 @@ namespace Welririx.CDR.CodeEnforcement
 		{
 			Result res = base.InitialLoad();
 			string strParentAppletID = this.ParentDelegate.AppletID;
-			Grid granGrid = (Grid)this.FindControl("gEventLog");
-			if (granGrid != null)
+			Grid gEventLog = (Grid)this.FindControl("gEventLog");
+			if (gEventLog != null)
 			{
 				// The parent applet id is matched case-insensitively on a substring, so any id
 				// containing either name gets the access setup.
@@ -203,9 +203,9 @@ namespace Welririx.CDR.CodeEnforcement
 				
 				// The grid's client id is recorded here as well, so lookups by "gEventLog" work
 				// even when InitViewEx found no grids.
-				if (m_GridNamesList != null && granGrid.ClientID.Length > 0)
+				if (m_GridNamesList != null && gEventLog.ClientID.Length > 0)
 				{
-					m_GridNamesList.Add(granGrid.ClientID.ToString());
+					m_GridNamesList.Add(gEventLog.ClientID.ToString());
 				}
 				
 			}
@@ -350,7 +350,7 @@ namespace Welririx.CDR.CodeEnforcement
 		public Result OnLogDelete()
 		{
 			Result res = Result.Success;
-			ILog fOne = (ILog)NewComponent("Welririx.CDR.CodeEnforcement.Log"); 
+			ILog log = (ILog)NewComponent("Welririx.CDR.CodeEnforcement.Log"); 
 			string grdName = GetGridID("gEventLog");
 			if(grdName != null)
 			{
@@ -367,7 +367,7 @@ namespace Welririx.CDR.CodeEnforcement
 						{
 							// A key that will not convert to an int gives error result 1004 and
 							// skips the delete.
-							fOne.CaseEventLogKey =
+							log.CaseEventLogKey =
 								(int)(System.ComponentModel.TypeDescriptor.GetConverter(typeof(int)).ConvertFromString(key));
 						}
 						catch (Exception exp)
@@ -377,12 +377,12 @@ namespace Welririx.CDR.CodeEnforcement
 						
 						// A key of 1 or less is never loaded or deleted, matching the review key
 						// rule used elsewhere.
-						if(res.IsSuccess && fOne.CaseEventLogKey >1)
+						if(res.IsSuccess && log.CaseEventLogKey >1)
 						{
-							res = fOne.LoadByKey();
+							res = log.LoadByKey();
 							if(res.IsSuccess)
 							{
-								res = fOne.Delete();
+								res = log.Delete();
 							}
 						}
 					}
@@ -465,11 +465,11 @@ namespace Welririx.CDR.CodeEnforcement
 						if (rows.Count == 1)
 						{
 							
-							foreach (GridState.GridCell cells in rows[0].Cells)
+							foreach (GridState.GridCell cell in rows[0].Cells)
 							{
-								if (cells.Column.ID != null && cells.Column.Bind.CompareTo(sBind) == 0)
+								if (cell.Column.ID != null && cell.Column.Bind.CompareTo(sBind) == 0)
 								{
-									value = cells.Value.ToString();
+									value = cell.Value.ToString();
 									break;
 								}
 							}
@@ -576,17 +576,17 @@ namespace Welririx.CDR.CodeEnforcement
 		protected override Result LoadPrimaryComponent()
 		{
 			Result res = Result.Success;
-			IReview fOne = (IReview)(CompList.GetByID(m_CaseReview));
-			if (null != fOne)
+			IReview review = (IReview)(CompList.GetByID(m_CaseReview));
+			if (null != review)
 			{
-				fOne.Clear();
+				review.Clear();
 				// PrimaryKey must hold an int here or the cast throws.
-				fOne.ReviewKey = (int)PrimaryKey;
-				res = ((Welririx.Core.Business.IComponent)fOne).LoadByKey();
-				GridState eventLog = (GridState)GetControlValueContaining("gEventLog");
-				if (eventLog != null)
+				review.ReviewKey = (int)PrimaryKey;
+				res = ((Welririx.Core.Business.IComponent)review).LoadByKey();
+				GridState gsEventLog = (GridState)GetControlValueContaining("gEventLog");
+				if (gsEventLog != null)
 				{
-					eventLog.Refresh(true);
+					gsEventLog.Refresh(true);
 				}
 			}
 			if(res.IsSuccess)
