@@ -69,7 +69,7 @@ namespace Welririx.CDR.CodeEnforcement
 					{
 						CaseReview = (IReview)NewComponent("Welririx.CDR.CodeEnforcement.Review", CurrentUser);
 						if (CaseReview != null)
-							CompList.Add((Welririx.Core.Business.IComponent)CaseReview, m_CaseReview);
+							CompList.Add(CaseReview, m_CaseReview);
 					}
 					
 					CompList.Add("Welririx.CDR.CodeEnforcement.Log",m_Log);
@@ -119,7 +119,7 @@ namespace Welririx.CDR.CodeEnforcement
 				// Here the key is set through the review's log, while InitViewEx sets ReviewKey
 				// directly; both then load by key.
 				CaseReview.Log.Review = (int)key;
-				res = ((Welririx.Core.Business.IComponent)CaseReview).LoadByKey();
+				res = CaseReview.LoadByKey();
 			}
 			return res;
 		}
@@ -169,7 +169,7 @@ namespace Welririx.CDR.CodeEnforcement
 					IReview CaseReview = (IReview)(CompList.GetByID(m_CaseReview));
 					CaseReview.Clear();
 					CaseReview.ReviewKey = (int)key;
-					res = ((Welririx.Core.Business.IComponent)CaseReview).LoadByKey();
+					res = CaseReview.LoadByKey();
 				}
 			}
 			return res;
@@ -266,7 +266,7 @@ namespace Welririx.CDR.CodeEnforcement
 			IReview CaseReview = (IReview)(CompList.GetByID(m_CaseReview));
 			if (CaseReview != null)
 			{
-				res += ((Welririx.Core.Business.IComponent)CaseReview).LoadByKey();
+				res += CaseReview.LoadByKey();
 				if (res.IsSuccess)
 				{
 					GridState grid = (GridState)GetControlValueContaining("gEventLog");
@@ -530,13 +530,13 @@ namespace Welririx.CDR.CodeEnforcement
 						// Each right is checked against both a base path and a path for the case's
 						// current status code, so rights can differ by status.
 						Add = CurrentUser.HaveAccRight(basePath + "View Log/View Log/Add",
-							tabName + "View Log/View Log/Add/Status/" + ((ICaseBase)cCase).CaseInfoStatus.Code);
+							tabName + "View Log/View Log/Add/Status/" + cCase.CaseInfoStatus.Code);
 						Update = CurrentUser.HaveAccRight(basePath + "View Log/View Log/Update",
-							tabName + "View Log/View Log/Update/Status/" + ((ICaseBase)cCase).CaseInfoStatus.Code);
+							tabName + "View Log/View Log/Update/Status/" + cCase.CaseInfoStatus.Code);
 						Delete = CurrentUser.HaveAccRight(basePath + "View Log/View Log/Delete",
-							tabName + "View Log/View Log/Delete/Status/" + ((ICaseBase)cCase).CaseInfoStatus.Code);
+							tabName + "View Log/View Log/Delete/Status/" + cCase.CaseInfoStatus.Code);
 						View = CurrentUser.HaveAccRight(basePath + "View Log/View Log/View Log",
-							tabName + "View Log/View Log/View/Status/" + ((ICaseBase)cCase).CaseInfoStatus.Code);
+							tabName + "View Log/View Log/View/Status/" + cCase.CaseInfoStatus.Code);
 					}
 				
 				
@@ -582,7 +582,7 @@ namespace Welririx.CDR.CodeEnforcement
 				review.Clear();
 				// PrimaryKey must hold an int here or the cast throws.
 				review.ReviewKey = (int)PrimaryKey;
-				res = ((Welririx.Core.Business.IComponent)review).LoadByKey();
+				res = review.LoadByKey();
 				GridState gsEventLog = (GridState)GetControlValueContaining("gEventLog");
 				if (gsEventLog != null)
 				{
