@@ -71,10 +71,10 @@ base.PagePath + "/CaseReviewResultCodePopup.aspx";
             res = base.DeleteGridRows(gs, comp);//actually deletes records
             
             // refresh the form
-            IReviewResultCollection objRev = (IReviewResultCollection)CompList.GetByID(comp);
-            if (objRev != null)
+            IReviewResultCollection objResColl = (IReviewResultCollection)CompList.GetByID(comp);
+            if (objResColl != null)
             {
-                res += objRev.Load();
+                res += objResColl.Load();
             }
         }
         else
@@ -284,11 +284,11 @@ base.PagePath + "/CaseReviewResultCodePopup.aspx";
     public Welririx.Core.Result OnAddConditionFormula()
     {
         Welririx.Core.Result res = Welririx.Core.Result.Success;
-        String sVal = GetControlValue("gReviewResult!ResultAction") as String;
+        String sResultAction = GetControlValue("gReviewResult!ResultAction") as String;
         IReview objReview =
                 (IReview)ServerApplication.NewComponent("Welririx.CDR.CodeEnforcement.Review", null, base.CurrentUser);
         // A condition formula is refused when the result action is already ReReviewIsRequired.
-        if (objReview != null && sVal!=CaseReviewResultAction.ReReviewIsRequired.ToString())
+        if (objReview != null && sResultAction!=CaseReviewResultAction.ReReviewIsRequired.ToString())
         {
             // With no review key in state, review 1 is loaded so that case type, review type and
             // status can still be read.
@@ -337,13 +337,13 @@ base.PagePath + "/CaseReviewResultCodePopup.aspx";
         GridState objGridSource = GetControlValueContaining("gReviewResult") as GridState;
         if (val != null && objGridSource!=null)
         {
-            int ki = int.Parse(((GridState)val[0]).SelectedKey.ToString());
-            if (ki > 1)
+            int nFormulaKey = int.Parse(((GridState)val[0]).SelectedKey.ToString());
+            if (nFormulaKey > 1)
             {
                 // The formula name goes into the handler key control, and the key goes into column
                 // 7 of the editor record.
                 SetControlValue("gReviewResult!AddFollowUpReviewFormula.HandlerKey", ((GridState)val[0]).SelectedRows[0].Cells.GetByInternalColumnID("FormulaName").Value.ToString());
-                objGridSource.SetCellValue("_EDITOR_RECORD_", objGridSource.Columns[7], ki);
+                objGridSource.SetCellValue("_EDITOR_RECORD_", objGridSource.Columns[7], nFormulaKey);
                 // Posting is turned off so the values set here are not overwritten by the grid's
                 // own posted data.
                 objGridSource.GridCommand.PostData = false;
@@ -372,11 +372,11 @@ base.PagePath + "/CaseReviewResultCodePopup.aspx";
                 control_list.Add(control_values.Key.ToString());
             }
         }
-        foreach (object val in control_list)
+        foreach (object ctrlName in control_list)
         {
-            if (((string)val).Length > 0)
+            if (((string)ctrlName).Length > 0)
             {
-                res = SetControlValue((string)val, "");
+                res = SetControlValue((string)ctrlName, "");
             }
 
             if (res.IsSuccess == false)
@@ -402,10 +402,10 @@ base.PagePath + "/CaseReviewResultCodePopup.aspx";
     public 
       Welririx.Core.Result OnReviewResultSelect() {
       Welririx.Core.Result res = Welririx.Core.Result.Success;
-      string comp_res = "gReviewResult";
+      string strGridId = "gReviewResult";
 
-      if (comp_res != null) {
-        GridState grdReviewRes = GetControlValue(comp_res) as GridState;
+      if (strGridId != null) {
+        GridState grdReviewRes = GetControlValue(strGridId) as GridState;
         
         // Nothing closes without a selected row. The caller gets the whole grid state back.
         if (grdReviewRes != null && grdReviewRes.SelectedRows.Count > 0) {
@@ -446,7 +446,7 @@ base.PagePath + "/CaseReviewResultCodePopup.aspx";
         //Load components
         if (objFilterGroups.Count > 0){
            if (objResColl != null) {
-            IReviewResultGroupLinkCollection objFilterGroupColl = (IReviewResultGroupLinkCollection)NewComponent("Welririx.CDR.CodeEnforcement.ReviewResultGroupLinkCollection", base.CurrentUser);
+            IReviewResultGroupLinkCollection objGroupLinkColl = (IReviewResultGroupLinkCollection)NewComponent("Welririx.CDR.CodeEnforcement.ReviewResultGroupLinkCollection", base.CurrentUser);
             DBOperativeCollection opCollection = new DBOperativeCollection();
             opCollection = new DBOperativeCollection();
             foreach (IFilterGroup objFilterGroup in objFilterGroups) {
@@ -486,19 +486,19 @@ base.PagePath + "/CaseReviewResultCodePopup.aspx";
                 coAnd.Add(new IDOpNestCollection(subNest, Concatinator.Or, Concatinator.And));
             }
                 
-              res = objFilterGroupColl.Load(coAnd);
+              res = objGroupLinkColl.Load(coAnd);
               // One result can be linked to several groups. Each is loaded by code and added only
               // once.
-              foreach (IReviewResultGroupLink objFilterGroupLink in objFilterGroupColl) {
-                IReviewResult objRev = (IReviewResult)NewComponent("Welririx.CDR.CodeEnforcement.ReviewResult", base.CurrentUser);
-                objRev.Code = objFilterGroupLink.ReviewResult.Code;
-                res += objRev.LoadByKey();
+              foreach (IReviewResultGroupLink objFilterGroupLink in objGroupLinkColl) {
+                IReviewResult objResult = (IReviewResult)NewComponent("Welririx.CDR.CodeEnforcement.ReviewResult", base.CurrentUser);
+                objResult.Code = objFilterGroupLink.ReviewResult.Code;
+                res += objResult.LoadByKey();
                 if (res.IsSuccess==true && res.IsNoDataFound==false) {
                   IReviewResult tmpResult = null;
                   
-                  objResColl.FindByKey(objRev.Code, ref tmpResult);
+                  objResColl.FindByKey(objResult.Code, ref tmpResult);
                   if (tmpResult == null) {
-                    res = objResColl.Add(objRev);
+                    res = objResColl.Add(objResult);
                   }
                 }
               }
