@@ -264,13 +264,13 @@ namespace Welririx.CDR.CodeEnforcement
             try
             {
                 object reviewer = GetControlValue("ebReviewer");
-                string s = null;
+                string sReviewerID = null;
                 if (reviewer != null)
                 {
-                    s = reviewer.ToString();
+                    sReviewerID = reviewer.ToString();
                 }
 
-                result = LoadNotResolvedReview(s);
+                result = LoadNotResolvedReview(sReviewerID);
             }
             catch (System.Exception ex)
             {
@@ -423,13 +423,13 @@ namespace Welririx.CDR.CodeEnforcement
                 // An unresolved review is one whose result is a single space, not null or empty.
                 opColl.Add(new IDOperativeByCommonID("CDR.CodeEnforcement", "Review.ReviewResult", ComparisonOperator.EqualTo, " "));
 
-                DBOperativeCollection opColl2 = new DBOperativeCollection();
+                DBOperativeCollection expiryOpColl = new DBOperativeCollection();
                 // Lets a case pass when its expiry is later than today or not set at all.
-                opColl2.Add<IReview>(x => x.Case.ExpireDateTime > ServerApplication.GetDateToday());
-                opColl2.Add<IReview>(x => x.Case.ExpireDateTime == (System.DateTime?)null);
+                expiryOpColl.Add<IReview>(x => x.Case.ExpireDateTime > ServerApplication.GetDateToday());
+                expiryOpColl.Add<IReview>(x => x.Case.ExpireDateTime == (System.DateTime?)null);
                 // The two expiry tests are ORed together, and that group is ANDed with the
                 // assignee and result filters.
-                opColl.Add(new IDOpNestCollection(opColl2, Concatinator.Or, Concatinator.And));
+                opColl.Add(new IDOpNestCollection(expiryOpColl, Concatinator.Or, Concatinator.And));
 
                 // Data source to retrieve data
                 DataSource ds = new DataSource();
