@@ -297,11 +297,11 @@ namespace Welririx.CDR.CodeEnforcement
                 string sSource = (string)VContext.Session[SessionPopupSource];
                 VContext.Session.Remove(SessionPopupSource);
 
-                GridState gridState1 = info[0] as GridState;
+                GridState gridState = info[0] as GridState;
 
-                if (gridState1.SelectedKey != null)
+                if (gridState.SelectedKey != null)
                 {
-                    return SetControlValue(sSource, Converter.CastToString(gridState1.SelectedKey));
+                    return SetControlValue(sSource, Converter.CastToString(gridState.SelectedKey));
                 }
             }
 
@@ -346,11 +346,11 @@ namespace Welririx.CDR.CodeEnforcement
                         // AddedRows and UpdatedRows collections.
                         if (rows.Count == 1)
                         {
-                            foreach (GridState.GridCell gridState1 in rows[0].Cells)
+                            foreach (GridState.GridCell cell in rows[0].Cells)
                             {
-                                if (gridState1.Column.ID != null && gridState1.Column.Bind.CompareTo(sBind) == 0)
+                                if (cell.Column.ID != null && cell.Column.Bind.CompareTo(sBind) == 0)
                                 {
-                                    retVal = gridState1.Value.ToString();
+                                    retVal = cell.Value.ToString();
                                     break;
                                 }
                             }
@@ -392,7 +392,7 @@ namespace Welririx.CDR.CodeEnforcement
         /// <param name="CanDelete">if set to <c>true</c> [can delete].</param>
         private Result SetAccessOnGridState(GridState gridState, bool CanAdd, bool CanEdit, bool CanDelete)
         {
-            Result rsltBool = Result.Success;
+            Result rsltSetAccess = Result.Success;
 
             if (gridState != null)
             {
@@ -403,9 +403,9 @@ namespace Welririx.CDR.CodeEnforcement
             }
             else
             {
-                rsltBool = new Result(this, (int)CustomResultCodes.GridStateIsNull, ResultSeverity.Error,"GridState was null in SetAccessOnGridState()");
+                rsltSetAccess = new Result(this, (int)CustomResultCodes.GridStateIsNull, ResultSeverity.Error,"GridState was null in SetAccessOnGridState()");
             }
-            return rsltBool;
+            return rsltSetAccess;
         }
 
         #region Command Capable Methods
@@ -463,24 +463,24 @@ namespace Welririx.CDR.CodeEnforcement
         {
             Result rsltRefreshComplist = Result.Success;
 
-            IReview vioCode = (IReview)CompList.GetByID(m_CaseReview);
+            IReview rev = (IReview)CompList.GetByID(m_CaseReview);
 
-            if(vioCode != null)
+            if(rev != null)
             { 
             
                 // Keys of 1 or less are treated as unset and nothing is reloaded.
-                if(vioCode.ReviewKey > 1 )
+                if(rev.ReviewKey > 1 )
                 {
 
                     // The key is saved before Clear, which resets it, and then restored so
                     // LoadByKey can find the record.
-                    int vioKey = vioCode.ReviewKey;
+                    int nReviewKey = rev.ReviewKey;
 
-                    rsltRefreshComplist += vioCode.Clear();
+                    rsltRefreshComplist += rev.Clear();
                     if(rsltRefreshComplist.IsSuccess)
                     {
-                        vioCode.ReviewKey = vioKey;
-                        rsltRefreshComplist += vioCode.LoadByKey();
+                        rev.ReviewKey = nReviewKey;
+                        rsltRefreshComplist += rev.LoadByKey();
                     }
                 }
             }
