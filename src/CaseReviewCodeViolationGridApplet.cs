@@ -486,7 +486,7 @@ namespace Welririx.CDR.CodeEnforcement
             }
             else
             {
-                rsltRefreshComplist += new Result((long)ResultCodesApplet.NULLCodeViolation, ResultSeverity.Error, "Unable to retrive Code Violation object from the complist in RefreshComplist()");
+                rsltRefreshComplist += new Result(ResultCodesApplet.NULLCodeViolation, ResultSeverity.Error, "Unable to retrive Code Violation object from the complist in RefreshComplist()");
             }
             return rsltRefreshComplist;
         }      
