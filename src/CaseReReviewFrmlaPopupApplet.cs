@@ -257,7 +257,7 @@ namespace Welririx.CDR.CodeEnforcement
             {
                 // Only AddAccess is checked for null, so the update and delete keys must be saved
                 // along with it.
-                intAddAccess = (int)GetStateValue("AddAccess"); ;
+                intAddAccess = (int)GetStateValue("AddAccess");
                 intUpdAccess = (int)GetStateValue("UpdAccess");
                 intDelAccess = (int)GetStateValue("DelAccess");
                 bUseLimit = false; //false if using the Access ID.
