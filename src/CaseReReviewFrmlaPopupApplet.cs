@@ -369,10 +369,10 @@ namespace Welririx.CDR.CodeEnforcement
             GridState gsData = (GridState)GetControlValue("CalcGrid");
             // Only the first deleted key is processed, and it must parse as an int; an empty
             // DeletedKeys throws.
-            int calcName = int.Parse(gsData.DeletedKeys[0].ToString());
+            int handlerKey = int.Parse(gsData.DeletedKeys[0].ToString());
 
             IEventHandler handler = (IEventHandler)ServerApplication.NewComponent("Welririx.Core.EventHandler", null, CurrentUser);
-            handler.HandlerKey = calcName;
+            handler.HandlerKey = handlerKey;
             Result res = handler.Load();
 
             if (res.IsSuccess)
