@@ -105,17 +105,17 @@ namespace Welririx.CDR.CodeEnforcement
         /// <returns></returns>
         public override Result InitView()
         {
-            Result rsltBool = Result.Success;
+            Result rsltOpen = Result.Success;
 
             try
             {
-                rsltBool = OpenModalWindow(PageUrl, 625, 296, POPUPTITLE);
+                rsltOpen = OpenModalWindow(PageUrl, 625, 296, POPUPTITLE);
             }
             catch (Exception ex)
             {
                 OpenErrorBox(ex);
             }
-            return rsltBool;
+            return rsltOpen;
         }
 
         /// <summary>
@@ -125,7 +125,7 @@ namespace Welririx.CDR.CodeEnforcement
         /// <returns></returns>
         public override Result InitView(object key)
         {
-            Result rsltBool = Result.Success;
+            Result rsltOpen = Result.Success;
 
             try
             {
@@ -140,13 +140,13 @@ namespace Welririx.CDR.CodeEnforcement
                     reviewDetailType.ReviewType.LoadByKey();
                 }
 
-                rsltBool = OpenModalWindow(PageUrl, 625, 296, POPUPTITLE);
+                rsltOpen = OpenModalWindow(PageUrl, 625, 296, POPUPTITLE);
             }
             catch (Exception ex)
             {
                 OpenErrorBox(ex);
             }
-            return rsltBool;
+            return rsltOpen;
         }
         #endregion
         #region MethodsEx
@@ -301,7 +301,7 @@ namespace Welririx.CDR.CodeEnforcement
         /// <returns></returns>
         private Result LoadReviewDetailType(IReviewDetailType reviewDetailType)
         {
-            Result rsltBool = Result.Success;
+            Result rsltQuery = Result.Success;
 
             SqlBuilder sqlBuilder = new SqlBuilder(reviewDetailType.UserInfo.UsersDefaultProvider);
             sqlBuilder.InitializeQuery();
@@ -356,10 +356,10 @@ namespace Welririx.CDR.CodeEnforcement
             sqlBuilder.AddOrderBy("CDR.CodeEnforcement", "ReviewDetailType.Description");
 
             DataSetPager dsPager;
-            rsltBool = sqlBuilder.ExecuteSql(out dsPager);
+            rsltQuery = sqlBuilder.ExecuteSql(out dsPager);
 
             // IF: result is success and RestrictResults is set to TRUE
-            if (rsltBool.IsSuccess && this.RestrictResults)
+            if (rsltQuery.IsSuccess && this.RestrictResults)
             {
                 ArrayList codesToRemove = new ArrayList();
 
@@ -405,7 +405,7 @@ namespace Welririx.CDR.CodeEnforcement
                 }
 
                 // Re-run the DataSetPager fetch with modified WHERE clauses
-                if (rsltBool.IsSuccess && codesToRemove.Count > 0)
+                if (rsltQuery.IsSuccess && codesToRemove.Count > 0)
                 {
                     // The existing filters are kept, and the NOT IN filter on the collected keys
                     // is added to them.
@@ -421,12 +421,12 @@ namespace Welririx.CDR.CodeEnforcement
                     sqlBuilder.SetAllWhereOperatives(operCol);
 
                     // Run the query again to fetch the results
-                    rsltBool = sqlBuilder.ExecuteSql(out dsPager);
+                    rsltQuery = sqlBuilder.ExecuteSql(out dsPager);
                 }
             }
 
             // IF: result is still a success
-            if (rsltBool.IsSuccess)
+            if (rsltQuery.IsSuccess)
             {
                 // Put this DataTablePager results into the grid
                 GridState gridState = (GridState)GetControlValue(ReviewDetailTypeGridID);
@@ -452,7 +452,7 @@ namespace Welririx.CDR.CodeEnforcement
                 }
             }
 
-            return rsltBool;
+            return rsltQuery;
         }
 	}
 }
