@@ -241,7 +241,7 @@ namespace Welririx.CDR.CodeEnforcement
         /// </summary>
         public Result OnRowSelected()
         {
-            Result rlstResult = Result.Success;
+            Result result = Result.Success;
 
             bool newSelectBtnDisabled = false;
             // The grid is found by partial ID, since the control ID carries a prefix.
@@ -253,12 +253,12 @@ namespace Welririx.CDR.CodeEnforcement
             }
 
             SelectBtnDisabled = newSelectBtnDisabled;
-            rlstResult += Page.AddCommand(
+            result += Page.AddCommand(
                     new CmdSetInternalButtonDisabled(
                     NavigationBarSelectButtonID, newSelectBtnDisabled)
                 );
 
-            return rlstResult;
+            return result;
         }
 
         /// <summary>
