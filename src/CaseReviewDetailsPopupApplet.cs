@@ -369,7 +369,7 @@ namespace Welririx.CDR.CodeEnforcement
                 {
                     // Raw column names are used here; they must match what the SqlBuilder produces
                     // for the key and access columns.
-                    int atCaseDetailTypeKey = Converter.CastToInt(row["APCASEREVDTLTYPEKEY"]);
+                    int reviewDetailTypeKey = Converter.CastToInt(row["APCASEREVDTLTYPEKEY"]);
                     int accessCode = ((IReadOnlyComponent)this.CurrentUser).GetProvider().GetInt(row["ACCESSID"]);
 
                     // Access IDs of 0 and 1 count as no access item, so those detail types are
@@ -389,18 +389,18 @@ namespace Welririx.CDR.CodeEnforcement
 
                             if (!this.CurrentUser.HaveAccRight(accPath + "/Add"))
                             {
-                                codesToRemove.Add(atCaseDetailTypeKey);
+                                codesToRemove.Add(reviewDetailTypeKey);
                             }
                         }
                         else
                         {
                             // If the access path cannot be resolved, the row is hidden.
-                            codesToRemove.Add(atCaseDetailTypeKey);
+                            codesToRemove.Add(reviewDetailTypeKey);
                         }
                     }
                     else
                     {
-                        codesToRemove.Add(atCaseDetailTypeKey);
+                        codesToRemove.Add(reviewDetailTypeKey);
                     }
                 }
 
