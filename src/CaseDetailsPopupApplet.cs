@@ -100,13 +100,13 @@ namespace Welririx.CDR.CodeEnforcement
 
 			if (res.IsSuccess && dsPager.Tables.Count > 0)
 			{
-				DataTablePager rows = dsPager.Tables[0];
+				DataTablePager dtPager = dsPager.Tables[0];
 
 				// A type is kept only when the user may add details under its access path, as in
 				// the review detail types popup.
 				if ((bool)GetStateValue("RestrictResults"))
 				{
-					foreach (DataRow row in new ArrayList(rows.Rows))
+					foreach (DataRow row in new ArrayList(dtPager.Rows))
 					{
 						string accPath = "";
 						int accessId = Converter.CastToInt(row["ACCESSID"]);
@@ -114,7 +114,7 @@ namespace Welririx.CDR.CodeEnforcement
 						if (accessId <= 1 || !CurrentUser.GetAccPath(accessId, ref accPath).IsSuccess
 							|| !CurrentUser.HaveAccRight(accPath.Substring(0, Math.Max(accPath.LastIndexOf("/"), 0)) + "/Add"))
 						{
-							rows.Rows.Remove(row);
+							dtPager.Rows.Remove(row);
 						}
 					}
 				}
@@ -122,7 +122,7 @@ namespace Welririx.CDR.CodeEnforcement
 				Grid grid = FindControl<Grid>(CaseDetailTypeGridID);
 				if (grid != null)
 				{
-					res += grid.AddData(rows);
+					res += grid.AddData(dtPager);
 				}
 			}
 
