@@ -125,9 +125,9 @@ namespace Welririx.CDR.CodeEnforcement
 
                         if (gridstate != null && gridstate.SelectedRows.Count > 0)
                         {
-                            foreach (GridState.GridRow rows in gridstate.SelectedRows)
+                            foreach (GridState.GridRow row in gridstate.SelectedRows)
                             {
-                                foreach (GridState.GridCell cell in rows.Cells)
+                                foreach (GridState.GridCell cell in row.Cells)
                                 {
                                     if (cell.Column.ID != null)
                                     {
