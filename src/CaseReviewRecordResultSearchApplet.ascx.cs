@@ -299,12 +299,12 @@ namespace Welririx.CDR.CodeEnforcement
             Result result = Result.Success;
 
             // Single true flag passed to the code enforcement popup.
-            object[] vals2 = new object[1];
-            vals2[0] = true;
+            object[] popupArgs = new object[1];
+            popupArgs[0] = true;
             // Save the actual source ControlID before calling the popup
             this.VContext.Session[this.SessionPopupSource] = this.VContext.SourceID;
             // Call the code enforcement popup applet
-            result = this.CallChildApplet("Welririx.CDR.CodeEnforcement.CodeEnforcementPopupApplet", new EventDelegate(this.PopupClosed), vals2);
+            result = this.CallChildApplet("Welririx.CDR.CodeEnforcement.CodeEnforcementPopupApplet", new EventDelegate(this.PopupClosed), popupArgs);
             return result;
         }
 
