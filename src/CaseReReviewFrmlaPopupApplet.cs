@@ -36,9 +36,7 @@ namespace Welririx.CDR.CodeEnforcement
         // Returns previously saved data.
         protected override Result RetrieveStateSettings()
         {
-            Result res = base.RetrieveStateSettings();
-
-            return res;
+            return base.RetrieveStateSettings();
         }
 
         // Saves your data before processFlow() is returned.
