@@ -719,19 +719,19 @@ namespace Welririx.CDR.CodeEnforcement
 
             if (ValidatePageControls())
             {
-                IReview reviewComponent = (IReview)CompList.GetByID(m_CaseReReview);
-                if (reviewComponent != null)
+                IReview reviewCompRe = (IReview)CompList.GetByID(m_CaseReReview);
+                if (reviewCompRe != null)
                 {
                     // An assignee counts only if EmployeeID is non-empty and is not a single
                     // space. A single space is treated as blank, the same as in the review-result
                     // checks.
-                    if (reviewComponent.AssignedTo != null && reviewComponent.AssignedTo.EmployeeID.Length > 0 && reviewComponent.AssignedTo.EmployeeID.CompareTo(" ") != 0)
+                    if (reviewCompRe.AssignedTo != null && reviewCompRe.AssignedTo.EmployeeID.Length > 0 && reviewCompRe.AssignedTo.EmployeeID.CompareTo(" ") != 0)
                     {
-                        reviewComponent.IsAssigned = true;
+                        reviewCompRe.IsAssigned = true;
                     }
                     else
                     {
-                        reviewComponent.IsAssigned = false;
+                        reviewCompRe.IsAssigned = false;
                     }
 
                     this.SaveStateValue(UPDATED, true);
